@@ -1,0 +1,22 @@
+using Abp.Dependency;
+using Abp.Domain.Uow;
+using Abp.MultiTenancy;
+using Peltafen.Compliance.Common;
+using Peltafen.Compliance.Data.Query;
+using Peltafen.Compliance.Exceptions;
+using Peltafen.Compliance.SosModule.Common;
+using Peltafen.Compliance.SosModule.Cumplimiento;
+using Peltafen.Compliance.SosModule.Universal;
+using MultiTenancy = Peltafen.Compliance.MultiTenancy;
+
+namespace Peltafen.Compliance.SosModule.Psp {
+	/// <summary>
+	/// Psp binding of the shared operation business process. It adds nothing and runs tenant-side
+	/// only.
+	/// </summary>
+	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	public class SosPspOperacionBusinessProcess0 : SosOperacionBusinessProcess0, ITransientDependency {
+
+	}
+
+}

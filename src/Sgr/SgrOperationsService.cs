@@ -1,0 +1,26 @@
+using Peltafen.Compliance.Activity;
+using Peltafen.Compliance.Backup.Queries;
+using Peltafen.Compliance.Data.Query;
+using Peltafen.Compliance.EventsTimeline;
+using Peltafen.Compliance.People.Queries;
+using Peltafen.Compliance.SosModule.Common;
+using Peltafen.Compliance.SosModule.Cumplimiento;
+using Peltafen.Compliance.SosModule.Operations;
+using Peltafen.Compliance.SosModule.Parametrization;
+
+namespace Peltafen.Compliance.SosModule.Sgr {
+	/// <summary>
+	/// Operations service for the Sgr business line. All behaviour is inherited, and only the
+	/// Business discriminator differs from the Psp service.
+	/// </summary>
+	public class SgrOperationsService : OperationsServiceBase {
+
+		public SgrOperationsService() : base() {
+		}
+
+		public override SosBusinesses Business {
+			get { return SosBusinesses.Sgr; }
+		}
+
+	}
+}
