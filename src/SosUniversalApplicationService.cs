@@ -77,8 +77,7 @@ namespace Peltafen.Compliance.SosModule
         {
             var tenantId = this.AbpSession.TenantId.Value;
 
-            // Returns null both when no snapshot row exists for the alert and on the path below,
-            // so callers cannot tell the two cases apart from the result.
+            // Returns null when no snapshot row exists for the alert.
             var snapshotStore = await this._snapshotStoreRepository.FirstOrDefaultAsync(s => s.AlertId == alertId);
             if (snapshotStore is null)
             {
@@ -86,10 +85,10 @@ namespace Peltafen.Compliance.SosModule
             }
 
 
-            var dto = JsonConvert.DeserializeObject<SosAlertSnapshot?>("");
+            var dto = JsonConvert.DeserializeObject<SosAlertSnapshot?>(snapshotStore.Snapshot);
             
 
-            return null;
+            return dto;
         }
 
         [HttpPost]
@@ -272,7 +271,7 @@ namespace Peltafen.Compliance.SosModule
                 var mapper = mapperConfig.CreateMapper();
                 var dtos = mapper.Map<List<SosCuenta>, List<SosCuentaDto>>(result);
                 return new PagedResultDto<SosCuentaDto>(
-                    count: count, items: dtos);
+                    totalCount: count, items: dtos);
             }
         }
 
@@ -467,7 +466,7 @@ namespace Peltafen.Compliance.SosModule
                 var dtos = mapper.Map<List<Person>, List<PersonDto2>>(result);
 
                 return new PagedResultDto<PersonDto2>(
-                    count: count, items: dtos);
+                    totalCount: count, items: dtos);
             }
         }
 
@@ -596,7 +595,7 @@ namespace Peltafen.Compliance.SosModule
                 var cuentaPerson = await this._sosCuentaPersonRepository.FirstOrDefaultAsync(cp => cp.Id == input.Id);
                 // This is a real delete: the row is removed and cannot be restored by
                 // RecoverCuentaPerson.
-                await _sosCuentaPersonRepository.DeleteAsync(cuentaPerson);
+                await _sosCuentaPersonRepository.HardDeleteAsync(cuentaPerson);
                 UnitOfWorkManager.Current.SaveChanges();
             }
         }

@@ -79,7 +79,7 @@ namespace Peltafen.Compliance.SosModule.Operations
 
                     // The authorization uses the statistics exclusion and the opinion set on oo
                     // above.
-                    await SosApplicationModule.AlertService.AuthorizeOperationalAlertAsync(oo);
+                    await ComplianceSosApplicationModule.AlertService.AuthorizeOperationalAlertAsync(oo);
 
                     CarrierEventArgs args2 = new CarrierEventArgs(this.JobTypeId, args.InvokedByUserId, TaskName, null, sos_Operation.Id, oo.OriginOperationId, contador);
                     await this.EventBus.TriggerAsync(args2);

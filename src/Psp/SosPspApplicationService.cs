@@ -52,7 +52,7 @@ namespace Peltafen.Compliance.SosModule.Psp {
 	/// This mirrors the Sgr service over the Psp tables. Everything is tenant-scoped and needs the
 	/// Sos.Tenant permission.
 	/// </summary>
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	[AbpAuthorize("Sos.Tenant")]
 	public class SosPspApplicationService : SosApplicationServiceBase, ISosPspApplicationService {
 

@@ -14,7 +14,7 @@ namespace Peltafen.Compliance.SosModule.Psp {
 	/// Psp binding of the shared operation business process. It adds nothing and runs tenant-side
 	/// only.
 	/// </summary>
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	public class SosPspOperacionBusinessProcess0 : SosOperacionBusinessProcess0, ITransientDependency {
 
 	}

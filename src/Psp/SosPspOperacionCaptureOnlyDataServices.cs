@@ -47,7 +47,7 @@ namespace Peltafen.Compliance.SosModule.Psp {
 	/// Capture-only data service for Psp operations. All logic comes from DataServices, and the
 	/// attribute keeps it tenant-side only.
 	/// </summary>
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	public class SosPspOperacionCaptureOnlyDataServices : DataServices, ITransientDependency {
 
 	}

@@ -67,7 +67,7 @@ using Microsoft.EntityFrameworkCore.SqlServer;
 using Peltafen.Compliance.Expertivity.Commons;
 
 namespace Peltafen.Compliance.SosModule.Settings {
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	[AbpAuthorize("Sos.Tenant.ParametrizationManager")]
 	public class SosSettingsApplicationService : SosApplicationServiceBase, ISosSettingsApplicationService {
 

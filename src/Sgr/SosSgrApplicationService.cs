@@ -52,7 +52,7 @@ namespace Peltafen.Compliance.SosModule.Sgr {
 	/// Every operation this service touches is filtered by the current tenant, and callers need the
 	/// Sos.Tenant permission.
 	/// </summary>
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	[AbpAuthorize("Sos.Tenant")]
 	public class SosSgrApplicationService : SosApplicationServiceBase, ISosSgrApplicationService {
 

@@ -14,7 +14,7 @@ namespace Peltafen.Compliance.SosModule.Sgr {
 	/// Sgr binding of the shared operation business process. It inherits everything and runs
 	/// tenant-side only.
 	/// </summary>
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	public class SosSgrOperacionBusinessProcess0 : SosOperacionBusinessProcess0, ITransientDependency {
 
 	}

@@ -47,7 +47,7 @@ namespace Peltafen.Compliance.SosModule.Sgr {
 	/// Capture-only data service for Sgr operations, resolved for the operations_sgr names. All
 	/// logic comes from DataServices, and the attribute keeps it tenant-side only.
 	/// </summary>
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	public class SosSgrOperacionCaptureOnlyDataServices : DataServices, ITransientDependency {
 
 	}

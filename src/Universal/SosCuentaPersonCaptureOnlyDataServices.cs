@@ -54,7 +54,7 @@ namespace Peltafen.Compliance.SosModule.Universal {
 	/// The attribute limits it to tenant-side use, so it is never resolved in a host context, where
 	/// there is no tenant id to scope rows.
 	/// </summary>
-	[MultiTenancySide(behavior: MultiTenancySides.Tenant)]
+	[MultiTenancySide(MultiTenancySides.Tenant)]
 	public class SosCuentaPersonCaptureOnlyDataServices : DataServices, ITransientDependency {
 
 	}

@@ -1,0 +1,18 @@
+using Abp.Domain.Entities;
+
+namespace Peltafen.Compliance.Commons
+{
+    /// <summary>
+    /// A tenant's lookup value; ModuleTypeKey names the list it belongs to (see GlobalDescriptives).
+    /// </summary>
+    public class Descriptive : Entity<long>, IMustHaveTenant, ISoftDelete
+    {
+        public int TenantId { get; set; }
+
+        public string ModuleTypeKey { get; set; }
+
+        public string Nombre { get; set; }
+
+        public bool IsDeleted { get; set; }
+    }
+}

@@ -1,0 +1,46 @@
+using Abp.AspNetCore;
+using Abp.AspNetCore.Configuration;
+using Abp.AutoMapper;
+using Abp.Dependency;
+using Abp.EntityFrameworkCore;
+using Abp.Modules;
+using Abp.Reflection.Extensions;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Peltafen.Compliance.EntityFrameworkCore;
+
+namespace Peltafen.Compliance.SosModule
+{
+    /// <summary>
+    /// The SOS module: registers its services, settings and application services (served as
+    /// /api/services/app/...) and makes the database schema when it starts.
+    /// </summary>
+    [DependsOn(typeof(AbpAspNetCoreModule), typeof(AbpAutoMapperModule), typeof(AbpEntityFrameworkCoreModule))]
+    public class ComplianceSosApplicationModule : AbpModule
+    {
+        public override void PreInitialize()
+        {
+            Configuration.MultiTenancy.IsEnabled = true;
+            if (IocManager.IsRegistered<IConfiguration>())
+            {
+                Configuration.DefaultNameOrConnectionString = IocManager.Resolve<IConfiguration>().GetConnectionString("Default");
+            }
+            Configuration.Settings.Providers.Add<SosSettingProvider>();
+            Configuration.Modules.AbpAspNetCore().CreateControllersForAppServices(typeof(ComplianceSosApplicationModule).GetAssembly());
+        }
+
+        public override void Initialize()
+        {
+            IocManager.RegisterAssemblyByConvention(typeof(ComplianceSosApplicationModule).GetAssembly());
+            IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<DbContextOptions<ComplianceDbContext>>()
+                .Instance(new DbContextOptionsBuilder<ComplianceDbContext>().UseSqlite(Configuration.DefaultNameOrConnectionString).Options));
+            AbpEntityFrameworkCoreModule.RegisterDbContext<ComplianceDbContext>(IocManager);
+        }
+
+        public override void PostInitialize()
+        {
+            using var dbContext = IocManager.ResolveAsDisposable<ComplianceDbContext>();
+            dbContext.Object.Database.EnsureCreated();
+        }
+    }
+}
