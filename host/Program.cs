@@ -3,10 +3,13 @@ using Abp;
 using Abp.AspNetCore;
 using Abp.AspNetCore.Dependency;
 using Abp.Dependency;
+using Castle.Facilities.Logging;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Peltafen.Compliance.SosModule.Host;
 using Peltafen.Compliance.SosModule;
 using Peltafen.Compliance.Stubs;
 
@@ -18,7 +21,9 @@ builder.Services.AddDataProtection()
 builder.Services.AddAuthentication(HeaderSignInHandler.SchemeName)
     .AddScheme<AuthenticationSchemeOptions, HeaderSignInHandler>(HeaderSignInHandler.SchemeName, null);
 builder.Services.AddControllers();
-builder.Services.AddAbpWithoutCreatingServiceProvider<ComplianceSosApplicationModule>();
+var loggerFactory = LoggerFactory.Create(b => b.AddConfiguration(builder.Configuration.GetSection("Logging")).AddConsole());
+builder.Services.AddAbpWithoutCreatingServiceProvider<ComplianceSosApplicationModule>(options =>
+    options.IocManager.IocContainer.AddFacility<LoggingFacility>(f => f.LogUsing(new CastleLoggerFactory(loggerFactory))));
 
 var app = builder.Build();
 app.UseAbp();
