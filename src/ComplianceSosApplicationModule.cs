@@ -1,6 +1,7 @@
 using Abp.AspNetCore;
 using Abp.AspNetCore.Configuration;
 using Abp.AutoMapper;
+using Abp.Configuration.Startup;
 using Abp.Dependency;
 using Abp.EntityFrameworkCore;
 using Abp.Modules;
@@ -26,6 +27,7 @@ namespace Peltafen.Compliance.SosModule
                 Configuration.DefaultNameOrConnectionString = IocManager.Resolve<IConfiguration>().GetConnectionString("Default");
             }
             Configuration.Settings.Providers.Add<SosSettingProvider>();
+            Configuration.ReplaceService<Abp.Configuration.ISettingStore, Peltafen.Compliance.Configuration.SettingStore>(DependencyLifeStyle.Transient);
             Configuration.Modules.AbpAspNetCore().CreateControllersForAppServices(typeof(ComplianceSosApplicationModule).GetAssembly());
         }
 

@@ -15,7 +15,8 @@ namespace Peltafen.Compliance.SosModule
         {
             var result = new List<SettingDefinition>
             {
-                new SettingDefinition("AcumulaPersonasCuenta", "1", scopes: SettingScopes.Tenant)
+                new SettingDefinition("AcumulaPersonasCuenta", "1", scopes: SettingScopes.Tenant),
+                new SettingDefinition(SosSettingNames.FinDeSemanaP, "true", scopes: SettingScopes.Tenant)
             };
 
             return result;

@@ -42,10 +42,10 @@ namespace Peltafen.Compliance.SosModule.Tests
         }
 
         /// <summary>
-        /// Calls /api/services/app/{service}/{method} as user 1 of the tenant; GET when body is null.
-        /// Returns ABP's whole answer (success, result, error).
+        /// Calls /api/services/app/{service}/{method} as user 1 of the tenant; GET when body is null,
+        /// else POST (or the verb given). Returns ABP's whole answer (success, result, error).
         /// </summary>
-        public async Task<JObject> Call(int tenantId, string service, string method, object body = null, string query = "")
+        public async Task<JObject> Call(int tenantId, string service, string method, object body = null, string query = "", HttpMethod verb = null)
         {
             using var client = _factory.CreateClient();
             client.DefaultRequestHeaders.Add("X-User-Id", "1");
@@ -53,7 +53,7 @@ namespace Peltafen.Compliance.SosModule.Tests
             var url = $"/api/services/app/{service}/{method}{query}";
             var response = body == null
                 ? await client.GetAsync(url)
-                : await client.PostAsync(url, new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"));
+                : await client.SendAsync(new HttpRequestMessage(verb ?? HttpMethod.Post, url) { Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json") });
             return JObject.Parse(await response.Content.ReadAsStringAsync());
         }
 

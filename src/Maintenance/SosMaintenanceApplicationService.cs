@@ -10,9 +10,11 @@ namespace Peltafen.Compliance.SosModule.Maintenance
     [AbpAuthorize]
     public class SosMaintenanceApplicationService : SosApplicationServiceBase, ISosMaintenanceApplicationService
     {
+        private readonly SosMaintenanceJobLauncher _maintenanceJobLauncher;
+
         public SosMaintenanceApplicationService(SosMaintenanceJobLauncher maintenanceJobLauncher)
         {
-
+            _maintenanceJobLauncher = maintenanceJobLauncher;
         }
 
         /// <summary>
@@ -23,7 +25,7 @@ namespace Peltafen.Compliance.SosModule.Maintenance
         [AbpAuthorize("Sos.Tenant.Management")]
         public async Task RecomputeRegisteredAcumulators()
         {
-            await Task.CompletedTask;
+            await _maintenanceJobLauncher.EnqueueRecomputeRegisteredAcumulatorsProcessAsync(AbpSession.TenantId.Value, AbpSession.UserId.Value);
         }
     }
 }

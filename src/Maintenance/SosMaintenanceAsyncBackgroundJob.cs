@@ -1,13 +1,9 @@
 using Abp.Dependency;
 using System.Threading.Tasks;
-using NLog;
-using NLog.Fluent;
 using System;
 using Peltafen.Compliance.Agent;
-using Peltafen.Compliance.SosModule.Maintenance.View;
 using Abp.MultiTenancy;
 using Abp.Domain.Uow;
-using Peltafen.Compliance.Logging.NLoggerService;
 
 using Peltafen.Compliance.SosModule.Universal;
 using Newtonsoft.Json;
@@ -15,11 +11,7 @@ using Peltafen.Compliance.Data.Query;
 using Peltafen.Compliance.Configuration;
 using System.Dynamic;
 using Peltafen.Compliance.EntityFrameworkCore;
-using Peltafen.Compliance.Data;
 using Peltafen.Compliance.SosModule.Maintenance;
-using Peltafen.Compliance.Common.Commons.IO;
-using Peltafen.Compliance.Common.Commons.NViewModel;
-using Peltafen.Compliance.Common.Commons.Languages;
 
 
 namespace Peltafen.Compliance.SosModule.Maintenance

@@ -4,9 +4,6 @@ using Abp.Domain.Uow;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Peltafen.Compliance.Agent;
-using Peltafen.Compliance.Application;
-using Peltafen.Compliance.Commons.DBHelper;
-using Peltafen.Compliance.SosModule.Maintenance.View;
 
 using System.Net.Mime;
 using System.Threading.Tasks;

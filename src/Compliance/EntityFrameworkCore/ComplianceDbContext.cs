@@ -1,7 +1,9 @@
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.Commons;
+using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.People;
+using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
 
 namespace Peltafen.Compliance.EntityFrameworkCore
@@ -23,8 +25,23 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<SosAlertSnapshotStore> SosAlertSnapshotStores { get; set; }
 
+        public DbSet<Setting> Settings { get; set; }
+
+        public DbSet<TenantParameter> TenantParameters { get; set; }
+
+        public DbSet<SosMoneda> SosMonedas { get; set; }
+
+        public DbSet<SosAcumulatorConfiguration> SosAcumulatorConfigurations { get; set; }
+
+        public DbSet<SosAcumulator> Sos_Acumuladores { get; set; }
+
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
         }
+
+        /// <summary>
+        /// The tenant the context works for (that of the unit of work, else of the session).
+        /// </summary>
+        public int? TenantId => CurrentTenantId;
     }
 }

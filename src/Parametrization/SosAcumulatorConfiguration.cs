@@ -1,0 +1,151 @@
+using System;
+using System.ComponentModel.DataAnnotations.Schema;
+using Abp.Domain.Entities.Auditing;
+
+namespace Peltafen.Compliance.SosModule.Parametrization
+{
+    /// <summary>
+    /// The configuration of an accumulator: which operations it counts and over which period.
+    /// </summary>
+    public class SosAcumulatorConfiguration : FullAuditedEntity<long>
+    {
+        /// <summary>
+        /// The configuration id as the accumulator keys carry it.
+        /// </summary>
+        [NotMapped]
+        public long AclId { get => Id; set => Id = value; }
+
+        public int TenId { get; set; }
+
+        public string BaseConceptId { get; set; }
+
+        public string AclNombre { get; set; }
+
+        public string AclDescripcion { get; set; }
+
+        /// <summary>
+        /// The operations table the accumulator counts; it is {a} in the formats and criteria.
+        /// </summary>
+        public string AclTabla { get; set; }
+
+        /// <summary>
+        /// The column of AclTabla holding the operation's date.
+        /// </summary>
+        public string AclColumnaFecha { get; set; }
+
+        /// <summary>
+        /// The column of AclTabla holding the operation's amount.
+        /// </summary>
+        public string AclColumnaMonto { get; set; }
+
+        /// <summary>
+        /// SQL giving an operation's accumulable id; {a} is the operation. Null: {a}.IdAcumulable.
+        /// </summary>
+        public string AclIdAcumulableFormato { get; set; }
+
+        /// <summary>
+        /// SQL condition an operation must meet to count; {a} is the operation and {Metadata} its
+        /// Metadata column. Null: every operation counts.
+        /// </summary>
+        public string AclFilterCriteria { get; set; }
+
+        public string AclCalculo { get; set; }
+
+        /// <summary>
+        /// DD, WW, MM or AA.
+        /// </summary>
+        public string AclPeriodo { get; set; }
+
+        public long FncId { get; set; }
+
+        public long? TbcId { get; set; }
+
+        public long? NprId { get; set; }
+
+        public string AclFiltroProductoSujeto { get; set; }
+
+        public long? OreId { get; set; }
+
+        public string AclFiltroOrigenSujeto { get; set; }
+
+        public int? AclSeverity { get; set; }
+
+        public int? AclScore { get; set; }
+
+        public int AclMaxOffset { get; set; }
+
+        public int AclToleranceOffset { get; set; }
+
+        public decimal AclDivisor { get; set; }
+
+        public int AclFlags { get; set; }
+
+        public bool AclMonitor { get; set; }
+
+        public decimal AclFactor { get; set; }
+
+        public string AclMoneda { get; set; }
+
+        public decimal? AclMonedaValor { get; set; }
+
+        public string AclInstrumentoBuro { get; set; }
+
+        public bool AclWhPartidaDoble { get; set; }
+
+        public bool AclSistema { get; set; }
+
+        public DateTime AclCreado { get; set; }
+
+        public DateTime AclModificado { get; set; }
+
+        public long? CfiId { get; set; }
+
+        public string AclAcumutter { get; set; }
+
+        public int AclEstado { get; set; }
+
+        public bool? AclWhVerificacion { get; set; }
+
+        public long AceID { get; set; }
+
+        public long AceIDSos { get; set; }
+
+        public string CatalogId { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsActive { get; set; }
+
+        public string Acumulator { get; set; }
+
+        public string AcumulatorBusinessLayerConfiguration { get; set; }
+
+        public string CaptureIdentifier { get; set; }
+
+        public string ImportJobIdentifier { get; set; }
+
+        public string RuleConfigurationForProcessIdentifier { get; set; }
+
+        public string AcumuladorIdentifierForPostProcessing { get; set; }
+
+        public bool PublicarEnPortalUsuario { get; set; }
+
+        public bool UseCongruenceSchemaForOurApplicationEngine { get; set; }
+
+        public bool NotifyUpdatesByEmail { get; set; }
+
+        public bool UseInDataCapture { get; set; }
+
+        public bool UseInDataImport { get; set; }
+
+        public bool UsePostProcessButton { get; set; }
+
+        public bool UseDataViewResult { get; set; }
+
+        public bool UseMasterWithOutDetail { get; set; }
+
+        public bool UseBackgroundJobForPostProcessing { get; set; }
+
+        public bool UseSosWorkProcessControl { get; set; }
+    }
+}
