@@ -12,7 +12,6 @@ using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.Authorization;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.EntityFrameworkCore;
-using Peltafen.Compliance.Renders;
 
 namespace Peltafen.Compliance.SosModule.Alyc
 {

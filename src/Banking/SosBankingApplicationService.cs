@@ -11,7 +11,6 @@ using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Parametrization;
-using Peltafen.Compliance.Textil;
 
 namespace Peltafen.Compliance.SosModule.Banking
 {

@@ -3,8 +3,8 @@ using Abp.MultiTenancy;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
-using Peltafen.Compliance.SosModule.Governance;
 using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Universal;
 

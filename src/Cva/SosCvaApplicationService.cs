@@ -2,14 +2,10 @@ using Abp.Authorization;
 using Abp.MultiTenancy;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
-using NLog;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Peltafen.Compliance.Application;
-using Peltafen.Compliance.Data;
 using Peltafen.Compliance.SosModule.Cva;
-using Peltafen.Compliance.SosModule.Governance;
 using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Universal;
 

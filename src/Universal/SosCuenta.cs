@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 
 namespace Peltafen.Compliance.SosModule.Universal
@@ -47,5 +48,13 @@ namespace Peltafen.Compliance.SosModule.Universal
         public DateTime? BloqueadaTimestamp { get; set; }
 
         public bool Supressed { get; set; }
+
+        public int EmpresaId { get; set; }
+
+        [NotMapped]
+        public string Name { get => Numero; set => Numero = value; }
+
+        [NotMapped]
+        public DateTime? ContratoFechaInicio { get => Apertura; set => Apertura = value; }
     }
 }

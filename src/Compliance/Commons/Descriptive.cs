@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 
 namespace Peltafen.Compliance.Commons
@@ -14,5 +15,14 @@ namespace Peltafen.Compliance.Commons
         public string Nombre { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        /// <summary>
+        /// Nombre, under the names some callers use.
+        /// </summary>
+        [NotMapped]
+        public string Name { get => Nombre; set => Nombre = value; }
+
+        [NotMapped]
+        public string Description { get => Nombre; set => Nombre = value; }
     }
 }

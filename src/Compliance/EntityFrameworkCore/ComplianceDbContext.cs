@@ -1,7 +1,17 @@
+using System.Linq;
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
+using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.People;
+using Peltafen.Compliance.SosModule.Alyc;
+using Peltafen.Compliance.SosModule.Banking;
+using Peltafen.Compliance.SosModule.Concesionarios;
+using Peltafen.Compliance.SosModule.Cva;
+using Peltafen.Compliance.SosModule.Operations;
+using Peltafen.Compliance.SosModule.Parametrization;
+using Peltafen.Compliance.SosModule.Psp;
+using Peltafen.Compliance.SosModule.Sgr;
 using Peltafen.Compliance.SosModule.Universal;
 
 namespace Peltafen.Compliance.EntityFrameworkCore
@@ -22,6 +32,47 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         public DbSet<SosCuentaPerson> SosCuentaPersons { get; set; }
 
         public DbSet<SosAlertSnapshotStore> SosAlertSnapshotStores { get; set; }
+
+        public DbSet<User> ComplianceUsers { get; set; }
+
+        public DbSet<NaturalPerson> NaturalPeople { get; set; }
+
+        public DbSet<LegalPerson> LegalPeople { get; set; }
+
+        public DbSet<PersonType> PersonTypes { get; set; }
+
+        public DbSet<HlPerson> HlPeople { get; set; }
+
+        public DbSet<SosOperacionTipo> SosOperacionTipos { get; set; }
+
+        public DbSet<SosProducto> SosProductos { get; set; }
+
+        public DbSet<SosMoneda> SosMonedas { get; set; }
+
+        public DbSet<SosCanalVentaProducto> SosCanalVentaProductos { get; set; }
+
+        public DbSet<SosAlycOperacion> SosAlycOperaciones { get; set; }
+
+        public DbSet<SosBankingOperacion> SosBankingOperaciones { get; set; }
+
+        public DbSet<SosBankingOperacionDetalle> SosBankingOperacionDetalles { get; set; }
+
+        public DbSet<SosConcesionariosOperacion> SosConcesionariosOperacion { get; set; }
+
+        public DbSet<SosCvaOperacion> SosCvaOperacion { get; set; }
+
+        public DbSet<SosPspOperacion> SosPspOperacions { get; set; }
+
+        public DbSet<SosSgrOperacion> SosSgrOperacions { get; set; }
+
+        public IQueryable<Person> People => Persons;
+
+        public IQueryable<SosAlycOperacionListView> SosAlycOperacionListViews => SosOperacionListView.From<SosAlycOperacionListView, SosAlycOperacion>(this, SosAlycOperaciones);
+
+        /// <summary>
+        /// The tenant this context reads and writes for (the unit of work's, else the session's).
+        /// </summary>
+        public int? TenantId => CurrentTenantId;
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 
 namespace Peltafen.Compliance.People
@@ -14,5 +15,26 @@ namespace Peltafen.Compliance.People
         public string Number { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        /// <summary>
+        /// The person's NaturalPerson, or 0 for a legal person (see LegalPersonId).
+        /// </summary>
+        public long NaturalPersonId { get; set; }
+
+        public long? LegalPersonId { get; set; }
+
+        public long? IdentificationTypeId { get; set; }
+
+        [NotMapped]
+        public string IdentificationDocument { get => Number; set => Number = value; }
+
+        [NotMapped]
+        public string Nombre { get => FullName; set => FullName = value; }
+
+        [NotMapped]
+        public long? TipoDocIdentidadId { get => IdentificationTypeId; set => IdentificationTypeId = value; }
+
+        [NotMapped]
+        public string TipoDocIdentidadNro { get => Number; set => Number = value; }
     }
 }

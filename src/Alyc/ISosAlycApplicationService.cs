@@ -1,0 +1,8 @@
+using Abp.Application.Services;
+
+namespace Peltafen.Compliance.SosModule.Alyc
+{
+    public interface ISosAlycApplicationService : IApplicationService
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+using Peltafen.Compliance.SosModule.Operations;
+
+namespace Peltafen.Compliance.SosModule.Cva
+{
+    public class SosCvaOperacion : SosOperacion
+    {
+        /// <summary>
+        /// The row version of the transaction, set by the database.
+        /// </summary>
+        [Timestamp]
+        public byte[] TransaccionTs { get; set; }
+    }
+}
