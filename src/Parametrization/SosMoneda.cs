@@ -1,12 +1,12 @@
-using Abp.Domain.Entities;
+using Peltafen.Compliance.Commons;
 
 namespace Peltafen.Compliance.SosModule.Parametrization
 {
     /// <summary>
-    /// A currency. Smallest version (its repository is injected into the settings service); the
-    /// parametrization issue gives it its fields.
+    /// A currency of the tenant (a descriptive); MonedaLocalId is the local currency it converts to.
     /// </summary>
-    public class SosMoneda : Entity<long>
+    public class SosMoneda : Descriptive
     {
+        public long MonedaLocalId { get; set; }
     }
 }

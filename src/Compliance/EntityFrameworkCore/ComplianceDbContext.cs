@@ -1,9 +1,18 @@
+using System.Linq;
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
+using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.People;
+using Peltafen.Compliance.SosModule.Alyc;
+using Peltafen.Compliance.SosModule.Banking;
+using Peltafen.Compliance.SosModule.Concesionarios;
+using Peltafen.Compliance.SosModule.Cva;
+using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Parametrization;
+using Peltafen.Compliance.SosModule.Psp;
+using Peltafen.Compliance.SosModule.Sgr;
 using Peltafen.Compliance.SosModule.Universal;
 
 namespace Peltafen.Compliance.EntityFrameworkCore
@@ -29,11 +38,45 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<TenantParameter> TenantParameters { get; set; }
 
-        public DbSet<SosMoneda> SosMonedas { get; set; }
-
         public DbSet<SosAcumulatorConfiguration> SosAcumulatorConfigurations { get; set; }
 
         public DbSet<SosAcumulator> Sos_Acumuladores { get; set; }
+
+        public DbSet<User> ComplianceUsers { get; set; }
+
+        public DbSet<NaturalPerson> NaturalPeople { get; set; }
+
+        public DbSet<LegalPerson> LegalPeople { get; set; }
+
+        public DbSet<PersonType> PersonTypes { get; set; }
+
+        public DbSet<HlPerson> HlPeople { get; set; }
+
+        public DbSet<SosOperacionTipo> SosOperacionTipos { get; set; }
+
+        public DbSet<SosProducto> SosProductos { get; set; }
+
+        public DbSet<SosMoneda> SosMonedas { get; set; }
+
+        public DbSet<SosCanalVentaProducto> SosCanalVentaProductos { get; set; }
+
+        public DbSet<SosAlycOperacion> SosAlycOperaciones { get; set; }
+
+        public DbSet<SosBankingOperacion> SosBankingOperaciones { get; set; }
+
+        public DbSet<SosBankingOperacionDetalle> SosBankingOperacionDetalles { get; set; }
+
+        public DbSet<SosConcesionariosOperacion> SosConcesionariosOperacion { get; set; }
+
+        public DbSet<SosCvaOperacion> SosCvaOperacion { get; set; }
+
+        public DbSet<SosPspOperacion> SosPspOperacions { get; set; }
+
+        public DbSet<SosSgrOperacion> SosSgrOperacions { get; set; }
+
+        public IQueryable<Person> People => Persons;
+
+        public IQueryable<SosAlycOperacionListView> SosAlycOperacionListViews => SosOperacionListView.From<SosAlycOperacionListView, SosAlycOperacion>(this, SosAlycOperaciones);
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
