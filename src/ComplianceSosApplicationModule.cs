@@ -5,8 +5,10 @@ using Abp.Dependency;
 using Abp.EntityFrameworkCore;
 using Abp.Modules;
 using Abp.Reflection.Extensions;
+using Hangfire;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
+using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.EntityFrameworkCore;
 
 namespace Peltafen.Compliance.SosModule
@@ -41,6 +43,17 @@ namespace Peltafen.Compliance.SosModule
         {
             using var dbContext = IocManager.ResolveAsDisposable<ComplianceDbContext>();
             dbContext.Object.Database.EnsureCreated();
+
+            // CaptureJobLauncher's jobs run on Hangfire, in memory, in this host.
+            GlobalConfiguration.Configuration.UseInMemoryStorage().UseActivator(new AbpHangfireJobActivator());
+            _hangfireServer = new BackgroundJobServer();
         }
+
+        public override void Shutdown()
+        {
+            _hangfireServer?.Dispose();
+        }
+
+        private BackgroundJobServer _hangfireServer;
     }
 }

@@ -1,9 +1,7 @@
 using Abp.Dependency;
 using Abp.MultiTenancy;
 
-using Peltafen.Compliance.Configuration.Tenants;
 using Peltafen.Compliance.Data.Query;
-using Peltafen.Compliance.Securitys;
 using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
 

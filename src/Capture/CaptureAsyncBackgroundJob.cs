@@ -24,13 +24,9 @@ using Peltafen.Compliance.Data.Capture.Services;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.Errors;
 using Peltafen.Compliance.Extensions;
-using Peltafen.Compliance.RiskMatrix;
 using Peltafen.Compliance.SosModule.Captura;
 using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
-using Peltafen.Compliance.Storage;
-using Peltafen.Compliance.TrackingNumbers;
-using Peltafen.Compliance.Universal;
 
 namespace Peltafen.Compliance.SosModule.Capture
 {
@@ -100,7 +96,7 @@ namespace Peltafen.Compliance.SosModule.Capture
 
                             var importService = new ImportPlainTextFileWithSeparatorsService { Configuration = icc };
 
-                            var ofKind = SosCaptureEntityKind.Operation;
+                            var ofKind = SosCaptureEntityKinds.Operation;
 
                             var cfgs = new List<ImportConfiguration>();
 

@@ -35,8 +35,8 @@ namespace Peltafen.Compliance.SosModule.Capture
 
             string fixedArgs = $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:RecurringJobId={recurringJobId} " +
                 $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:TenantId={tenantId} " +
-                $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:CaptureConfigurationId={config.Id} " +
-                $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:SkipImportProcess={skipCaptureProcess} " +
+                $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:ConfigurationId={config.Id} " +
+                $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:SkipImportProcess={skipCaptureProcess.ToString().ToLower()} " +
                 $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:SourceDirectory={LocalFileStorage.GetSourceDirectoryPath(null, tenantId, SosCaptureEntityKinds.Operation, config)} " +
                 $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:BackupDirectory={LocalFileStorage.GetBackupDirectoryPath(null, tenantId, SosCaptureEntityKinds.Operation, config)} ";
 
@@ -101,7 +101,7 @@ namespace Peltafen.Compliance.SosModule.Capture
             string fixedArgs = $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:RecurringJobId={recurringJobId} " +
                 $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:TenantId={tenantId} " +
                 $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:ConfigurationId={operacionCaptureConfigId} " +
-                $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:SkipImportProcess={skipCaptureProcess} " +
+                $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:SkipImportProcess={skipCaptureProcess.ToString().ToLower()} " +
                 $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:SourceDirectory={LocalFileStorage.GetSourceDirectoryPath(null, tenantId, SosCaptureEntityKinds.Operation, operacionCaptureConfigId)} " +
                 $"--{BackgroundJobArgsKeysOptions.ConfigurationSectionPath}:ArgsDictionary:BackupDirectory={LocalFileStorage.GetBackupDirectoryPath(null, tenantId, SosCaptureEntityKinds.Operation, operacionCaptureConfigId)} ";
 
@@ -117,6 +117,10 @@ namespace Peltafen.Compliance.SosModule.Capture
 
         public static void ScheduleJob(int tenantId, long userId, SosCaptureConfiguration config)
         {
+            using (var jm = new CaptureJobManager(tenantId, SosCaptureEntityKinds.Operation, config))
+            {
+                jm.ScheduleJob(userId);
+            }
         }
 
         public static void UnscheduleJob(int tenantId, SosCaptureConfiguration config)

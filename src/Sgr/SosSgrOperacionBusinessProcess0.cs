@@ -1,13 +1,8 @@
 using Abp.Dependency;
 using Abp.Domain.Uow;
 using Abp.MultiTenancy;
-using Peltafen.Compliance.Common;
 using Peltafen.Compliance.Data.Query;
-using Peltafen.Compliance.Exceptions;
-using Peltafen.Compliance.SosModule.Common;
-using Peltafen.Compliance.SosModule.Cumplimiento;
 using Peltafen.Compliance.SosModule.Universal;
-using MultiTenancy = Peltafen.Compliance.MultiTenancy;
 
 namespace Peltafen.Compliance.SosModule.Sgr {
 	/// <summary>

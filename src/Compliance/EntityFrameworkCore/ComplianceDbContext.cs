@@ -2,6 +2,10 @@ using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.People;
+using Peltafen.Compliance.Data.Capture;
+using Peltafen.Compliance.Errors;
+using Peltafen.Compliance.SosModule.Banking;
+using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
 
 namespace Peltafen.Compliance.EntityFrameworkCore
@@ -22,6 +26,14 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         public DbSet<SosCuentaPerson> SosCuentaPersons { get; set; }
 
         public DbSet<SosAlertSnapshotStore> SosAlertSnapshotStores { get; set; }
+
+        public DbSet<SosCaptureConfiguration> SosCaptureConfigurations { get; set; }
+
+        public DbSet<ImportConfiguration> ImportConfigurations { get; set; }
+
+        public DbSet<ErrorLog> ErrorLogs { get; set; }
+
+        public DbSet<SosBankingOperacion> SosBankingOperaciones { get; set; }
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {

@@ -1,0 +1,47 @@
+using Peltafen.Compliance.Data.Query;
+using System.Collections.Generic;
+using static Peltafen.Compliance.SosModule.Universal.SosCaptureBusinessRulesProcessControl;
+
+namespace Peltafen.Compliance.SosModule.Universal
+{
+    /// <summary>
+    /// The business process 0 shared by the businesses: a new operation adds to its pending
+    /// accumulators and, when the later business-rule pass applies, is submitted to it.
+    /// </summary>
+    public abstract class SosOperacionBusinessProcess0 : ISosOperacionBusinessProcess0
+    {
+        public virtual void ExecuteBusinessRulesForNewOperation(SqlServerApi dbapi,
+            SosCaptureBusinessRulesProcessControl brpc, string alertConfigurations, bool businessRules1)
+        {
+            if (brpc.AcumulatorsToProcess.Count > 0)
+                UpdateAcumulators(dbapi, brpc.TenantId, alertConfigurations, brpc.AcumulatorsToProcess);
+
+            if (businessRules1)
+                SubmitOperationToProcess(dbapi, brpc);
+        }
+
+        /// <summary>
+        /// Registers the operation in each accumulator, with the alert configurations it was
+        /// evaluated with.
+        /// </summary>
+        public virtual void UpdateAcumulators(SqlServerApi dbapi, int tenantId, string alertConfigurations, List<AcumulatorToProcess> acumulatorsToProcess)
+        {
+            foreach (var acumulator in acumulatorsToProcess)
+            {
+                dbapi.NQueryExecuteScalar(
+                    "INSERT INTO Sos_Acumulator (TenantId, AcumulatorId, OperationId, AlertConfigurations, Fecha) VALUES (@TenantId, @AcumulatorId, @OperationId, @AlertConfigurations, SYSDATETIME())",
+                    "TenantId", tenantId, "AcumulatorId", acumulator.AcumulatorId, "OperationId", acumulator.OperationId, "AlertConfigurations", alertConfigurations);
+            }
+        }
+
+        /// <summary>
+        /// Queues the operation for the business-rule pass that follows this one.
+        /// </summary>
+        public virtual void SubmitOperationToProcess(SqlServerApi dbapi, SosCaptureBusinessRulesProcessControl brpc)
+        {
+            dbapi.NQueryExecuteScalar(
+                "INSERT INTO Sos_OperationProcess (TenantId, OperationId, EntityName, Estado, Fecha) VALUES (@TenantId, @OperationId, @EntityName, 'Pending', SYSDATETIME())",
+                "TenantId", brpc.TenantId, "OperationId", brpc.Bri, "EntityName", brpc.Ic.BussinessEntityType);
+        }
+    }
+}
