@@ -131,7 +131,7 @@ namespace Peltafen.Compliance.SosModule.Tests
             Assert.Equal("OP-1", Query(db => db.SosBankingOperaciones.Single(x => x.TenantId == 305)).OperacionNro);
             var errors = Query(db => db.ErrorLogs.IgnoreQueryFilters().Where(x => x.TenantId == 305 && x.Severity == "Error").Select(x => x.Message).ToList());
             Assert.Equal(2, errors.Count);
-            Assert.Contains("línea 2: Línea 2: se esperaban 2 campos y hay 1.", errors[0]);
+            Assert.EndsWith("ops.txt, línea 2: Se esperaban 2 campos y hay 1.", errors[0]);
             Assert.Contains("línea 3", errors[1]);
         }
 

@@ -65,7 +65,7 @@ namespace Peltafen.Compliance.Data.Capture.Services
                 {
                     var values = lines[i].Split(ecic.Separator);
                     if (values.Length != columns.Length)
-                        throw new FormatException($"Línea {i + 1}: se esperaban {columns.Length} campos y hay {values.Length}.");
+                        throw new FormatException($"Se esperaban {columns.Length} campos y hay {values.Length}.");
 
                     var entity = Activator.CreateInstance(entityType.ClrType);
                     for (int c = 0; c < columns.Length; c++)
