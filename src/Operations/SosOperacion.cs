@@ -38,6 +38,14 @@ namespace Peltafen.Compliance.SosModule.Operations
 
         public string CreationApp { get; set; }
 
+        /// <summary>
+        /// The accumulators the capture left pending for the operation, comma-separated, and the alert
+        /// configurations its business rules take.
+        /// </summary>
+        public string AcumulatorInfo { get; set; }
+
+        public string AlertConfigurations { get; set; }
+
         public long? Field1Id { get; set; }
         public long? Field2Id { get; set; }
         public long? Field3Id { get; set; }

@@ -4,6 +4,8 @@ using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Configuration;
+using Peltafen.Compliance.Data.Capture;
+using Peltafen.Compliance.Errors;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Alyc;
 using Peltafen.Compliance.SosModule.Banking;
@@ -77,6 +79,13 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         public IQueryable<Person> People => Persons;
 
         public IQueryable<SosAlycOperacionListView> SosAlycOperacionListViews => SosOperacionListView.From<SosAlycOperacionListView, SosAlycOperacion>(this, SosAlycOperaciones);
+
+        public DbSet<SosCaptureConfiguration> SosCaptureConfigurations { get; set; }
+
+        public DbSet<ImportConfiguration> ImportConfigurations { get; set; }
+
+        public DbSet<ErrorLog> ErrorLogs { get; set; }
+
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
