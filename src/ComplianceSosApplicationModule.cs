@@ -36,6 +36,7 @@ namespace Peltafen.Compliance.SosModule
             IocManager.RegisterAssemblyByConvention(typeof(ComplianceSosApplicationModule).GetAssembly());
             IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<DbContextOptions<ComplianceDbContext>>()
                 .Instance(new DbContextOptionsBuilder<ComplianceDbContext>().UseSqlite(Configuration.DefaultNameOrConnectionString).Options));
+            ComplianceDbContext.DefaultOptions = IocManager.Resolve<DbContextOptions<ComplianceDbContext>>();
             AbpEntityFrameworkCoreModule.RegisterDbContext<ComplianceDbContext>(IocManager);
         }
 

@@ -13,7 +13,6 @@ using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Data.Responsability;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.MultiTenancy;
-using Peltafen.Compliance.SosModule.Data;
 using Peltafen.Compliance.SosModule.Parametrization;
 
 namespace Peltafen.Compliance.SosModule
@@ -36,7 +35,7 @@ namespace Peltafen.Compliance.SosModule
         {
             // When no operation-type descriptive exists for the target tenant, the new relations
             // fall back to reportability id 3.
-            var operacion = Context.Descriptives.Where(d => d.DscDescriptiveGroup == Descriptive.DscDescriptiveGroupFrOpType && d.TenId == toTenantId).FirstOrDefault();
+            var operacion = Context.Descriptives.Where(d => d.ModuleTypeKey == Descriptive.DscDescriptiveGroupFrOpType && d.TenantId == toTenantId).FirstOrDefault();
 
             // todos los acumuladores del modelo base...
             var acumuladores = Context.SosAcumulatorConfigurations

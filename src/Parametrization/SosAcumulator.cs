@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
 using Peltafen.Compliance.SosModule.Universal;
@@ -37,5 +38,10 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         /// The accumulated amount, as text with invariant (en-US) formatting.
         /// </summary>
         public string Amount { get; set; }
+
+        public long? SosConfigId { get; set; }
+
+        [ForeignKey(nameof(SosConfigId))]
+        public SosAcumulatorConfiguration SosConfig { get; set; }
     }
 }

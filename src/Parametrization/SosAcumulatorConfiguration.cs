@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
+using System.Globalization;
+using System.Linq;
 using Abp.Domain.Entities.Auditing;
+using Peltafen.Compliance.Commons;
+using Peltafen.Compliance.EntityFrameworkCore;
 
 namespace Peltafen.Compliance.SosModule.Parametrization
 {
@@ -147,5 +152,64 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         public bool UseBackgroundJobForPostProcessing { get; set; }
 
         public bool UseSosWorkProcessControl { get; set; }
+
+        public long? AcuTiposInstrEmail { get; set; }
+
+        public long? AcuOrigenPersonaEmail { get; set; }
+
+        public long? AcuTipoBusqRapida { get; set; }
+
+        public long? AcuTipoFiltroSegmento { get; set; }
+
+        public long? PlaId { get; set; }
+
+        public long? MonID { get; set; }
+
+        public long? AcuOrigenPersonaTrabajo { get; set; }
+
+        public long? AcuOrigenPersonaVivienda { get; set; }
+
+        public long? AcuOrigenPersonaJudicial { get; set; }
+
+        public long? AcuOrigenPersonaContacto { get; set; }
+
+        // What the columns above name, filled by PopulateProperty.
+        [NotMapped] public Descriptive Funcion { get; set; }
+        [NotMapped] public Descriptive Tablacorp { get; set; }
+        [NotMapped] public Descriptive Nivelproductosujeto { get; set; }
+        [NotMapped] public Descriptive Origensujeto { get; set; }
+        [NotMapped] public SosAcumulatorCalculo Calculo { get; set; }
+        [NotMapped] public Descriptive Tipoinstrumentoemail { get; set; }
+        [NotMapped] public Descriptive Origenpersonemail { get; set; }
+        [NotMapped] public Descriptive Tipobusquedarapida { get; set; }
+        [NotMapped] public Descriptive Tipofiltrosegmento { get; set; }
+        [NotMapped] public Descriptive Plantillaemail { get; set; }
+        [NotMapped] public Descriptive Actividadeconomica { get; set; }
+        [NotMapped] public SosMoneda Moneda { get; set; }
+        [NotMapped] public Descriptive Origenpersonatrabajo { get; set; }
+        [NotMapped] public Descriptive Origenpersonevivienda { get; set; }
+        [NotMapped] public Descriptive Origenpersonjudicial { get; set; }
+        [NotMapped] public Descriptive Origenpersoncontacto { get; set; }
+
+        /// <summary>
+        /// The values of an accumulator property (e.g. ItemCount or Amount) of the person's
+        /// accumulators of this configuration and period kind, oldest first; those whose column
+        /// (when given) holds columnValue, dated between from and to (whole days, when given).
+        /// </summary>
+        public List<decimal> GetPeriodPropertyValues(string periodKind, string property, string column, string columnValue, long personId, DateTime? from, DateTime? to)
+        {
+            using var db = new ComplianceDbContext();
+            string prefix = $"acc{Id}.", suffix = "." + periodKind;
+            var query = db.Sos_Acumuladores.Where(a => a.PersonId == personId && a.Id.StartsWith(prefix) && a.Id.EndsWith(suffix));
+            if (from != null)
+                query = query.Where(a => a.Fecha.Date >= from.Value.Date);
+            if (to != null)
+                query = query.Where(a => a.Fecha.Date <= to.Value.Date);
+            object Read(SosAcumulator a, string name) => typeof(SosAcumulator).GetProperty(name).GetValue(a);
+            return query.OrderBy(a => a.Fecha).AsEnumerable()
+                .Where(a => column == null || Convert.ToString(Read(a, column), CultureInfo.InvariantCulture) == columnValue)
+                .Select(a => Convert.ToDecimal(Read(a, property), CultureInfo.InvariantCulture))
+                .ToList();
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace Peltafen.Compliance.SosModule.Universal
         /// Picks the earliest-created FIRMEZA_IGR accumulator of the person that is not deleted,
         /// limited to the given dates when they are set. Returns -1 when none matches.
         /// </summary>
-        public long GetHigherRiskAcumulatorIdForIgrComputation(long personId, DateTime? from, DateTime? to)
+        public string GetHigherRiskAcumulatorIdForIgrComputation(long personId, DateTime? from, DateTime? to)
         {
             // A new context is opened per call here instead of the repository's own context, so
             // the query runs outside the current unit of work.
@@ -40,7 +40,7 @@ namespace Peltafen.Compliance.SosModule.Universal
 
                 var acumulator = query.FirstOrDefault();
 
-                return acumulator?.Id ?? -1;
+                return acumulator?.Id ?? "-1";
             }
         }
 

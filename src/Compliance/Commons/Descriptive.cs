@@ -14,5 +14,10 @@ namespace Peltafen.Compliance.Commons
         public string Nombre { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        /// <summary>
+        /// The ModuleTypeKey of the operation types.
+        /// </summary>
+        public const string DscDescriptiveGroupFrOpType = "FrOpType";
     }
 }

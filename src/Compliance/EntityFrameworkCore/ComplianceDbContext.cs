@@ -1,7 +1,10 @@
+using System.Linq;
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Configuration;
+using Peltafen.Compliance.Data.Responsability;
+using Peltafen.Compliance.Data.Rules;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
@@ -34,6 +37,32 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         public DbSet<SosAcumulatorConfiguration> SosAcumulatorConfigurations { get; set; }
 
         public DbSet<SosAcumulator> Sos_Acumuladores { get; set; }
+
+        public DbSet<ResponsabilityBase> ResponsabilityBases { get; set; }
+
+        public DbSet<ResponsabilityReportability> ResponsabilityReportability { get; set; }
+
+        public DbSet<SosPersonBehavior> SosPersonBehavior { get; set; }
+
+        public DbSet<SosSubAcumulator> SosSubAcumulators { get; set; }
+
+        public DbSet<SosAcumulatorCalculo> SosAcumulatorCalculos { get; set; }
+
+        public DbSet<RuleMetricComputation> RuleMetricComputations { get; set; }
+
+        /// <summary>
+        /// The accumulators with their configuration.
+        /// </summary>
+        public IQueryable<SosAcumulator> SosAcumulators => Sos_Acumuladores.Include(a => a.SosConfig);
+
+        /// <summary>
+        /// The options of a context made with new ComplianceDbContext() (set by the module at start).
+        /// </summary>
+        public static DbContextOptions<ComplianceDbContext> DefaultOptions { get; set; }
+
+        public ComplianceDbContext() : this(DefaultOptions)
+        {
+        }
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
