@@ -43,9 +43,15 @@ namespace Peltafen.Compliance.SosModule.Tests
             { TenantId = 901, PersonBehaviorId = behavior.Id, CatalogId = "CA", WhithCatalogId = "Caja", ThroughCatalogId = "Efectivo", CalcStatistic = true, Year = 2024, Month = month, ItemCount = count };
             _host.Seed(Acc("p901.1", SosValueType.Cred, 2, "100.5"), Acc("p901.2", SosValueType.Debt, 3, "40"), Sub(1, 10), Sub(3, 20));
 
+            var still = new SosPersonBehavior { TenantId = 901, PersonId = 9013, CatalogId = "Quieto" };
+            _host.Seed(still);
+            _host.Seed(new SosSubAcumulator { TenantId = 901, PersonBehaviorId = still.Id, CatalogId = "CA", CalcStatistic = true, Month = 1 });
+
             var service = _host.Resolve<IPersonInformationService>();
             var result = await service.GetPersonInformationAsync(901, 9011);
             var none = await service.GetPersonInformationAsync(901, 9012);
+            // No movement in any month: the average divides by zero, and what was built is returned.
+            var withoutMovement = await service.GetPersonInformationAsync(901, 9013);
 
             string Fields(int i) => string.Join(",", result.Sections[i].BasicFields.Select(f => $"{f.Name}={f.Value}"));
             Assert.Equal(new[] { "1", "2", "3", "4", "5" }, result.Sections.Select(s => s.Id));
@@ -57,6 +63,8 @@ namespace Peltafen.Compliance.SosModule.Tests
             Assert.Equal(16, result.Sections[4].MainColumnModel.Columns.Count);
             Assert.Equal("Personalizado/AcumulatorsPersonInformationService", result.Appearance);
             Assert.Empty(none.Sections);
+            Assert.Equal(new[] { "1", "2" }, withoutMovement.Sections.Select(s => s.Id));
+            Assert.Equal(result.Appearance, withoutMovement.Appearance);
         }
 
         [Fact]
