@@ -24,5 +24,10 @@ namespace Peltafen.Compliance.Commons
 
         [NotMapped]
         public string Description { get => Nombre; set => Nombre = value; }
+
+        /// <summary>
+        /// The ModuleTypeKey of the operation types.
+        /// </summary>
+        public const string DscDescriptiveGroupFrOpType = "FrOpType";
     }
 }
