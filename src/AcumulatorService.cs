@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Globalization;
 using System.Linq;
@@ -10,7 +11,9 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using Peltafen.Compliance.Data.Query;
 using Peltafen.Compliance.EntityFrameworkCore;
+using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Parametrization;
+using Peltafen.Compliance.SosModule.Universal;
 
 namespace Peltafen.Compliance.SosModule
 {
@@ -24,14 +27,17 @@ namespace Peltafen.Compliance.SosModule
 
         private readonly IRepository<SosAcumulator, string> _acumulatorRepository;
         private readonly IRepository<SosAcumulatorConfiguration, long> _configurationRepository;
+        private readonly IRepository<SosSubAcumulator, long> _subAcumulatorRepository;
         private readonly IDbContextProvider<ComplianceDbContext> _dbContextProvider;
         private readonly IUnitOfWorkManager _unitOfWorkManager;
 
         public AcumulatorService(IRepository<SosAcumulator, string> acumulatorRepository,
             IRepository<SosAcumulatorConfiguration, long> configurationRepository,
             IDbContextProvider<ComplianceDbContext> dbContextProvider,
-            IUnitOfWorkManager unitOfWorkManager)
+            IUnitOfWorkManager unitOfWorkManager,
+            IRepository<SosSubAcumulator, long> subAcumulatorRepository)
         {
+            _subAcumulatorRepository = subAcumulatorRepository;
             _acumulatorRepository = acumulatorRepository;
             _configurationRepository = configurationRepository;
             _dbContextProvider = dbContextProvider;
@@ -99,6 +105,28 @@ namespace Peltafen.Compliance.SosModule
             }
 
             _acumulatorRepository.Update(acumulator);
+        }
+
+        public SosAcumulatorRefCollection GetAcumulatorsRefByOperationId(SqlServerApi dbapi, string operationId)
+        {
+            var refs = new SosAcumulatorRefCollection();
+            refs.AddRange(_subAcumulatorRepository.GetAll().Where(s => s.OperationId == operationId));
+            return refs;
+        }
+
+        public void SubstractFromSeAcumulators(int tenantId, SosSeType seType, List<OperationInfo> operationSet)
+        {
+            using (_unitOfWorkManager.Current.SetTenantId(tenantId))
+            {
+                foreach (var subAcumulator in operationSet.SelectMany(o => o.Acumulators).Where(s => s.SeType == seType))
+                {
+                    var acumulator = _acumulatorRepository.FirstOrDefault(subAcumulator.AcumulatorId);
+                    if (acumulator == null)
+                        continue;
+                    acumulator.ItemCount -= subAcumulator.ItemCount;
+                    acumulator.Amount = (decimal.Parse(acumulator.Amount, CultureInfo.InvariantCulture) - subAcumulator.Amount).ToString(CultureInfo.InvariantCulture);
+                }
+            }
         }
 
         private static void AddParameter(DbCommand command, string name, object value)

@@ -5,9 +5,11 @@ using Abp.Configuration.Startup;
 using Abp.Dependency;
 using Abp.EntityFrameworkCore;
 using Abp.Modules;
+using Abp.MultiTenancy;
 using Abp.Reflection.Extensions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
+using Peltafen.Compliance.Alerts.Operational;
 using Peltafen.Compliance.EntityFrameworkCore;
 
 namespace Peltafen.Compliance.SosModule
@@ -19,6 +21,11 @@ namespace Peltafen.Compliance.SosModule
     [DependsOn(typeof(AbpAspNetCoreModule), typeof(AbpAutoMapperModule), typeof(AbpEntityFrameworkCoreModule))]
     public class ComplianceSosApplicationModule : AbpModule
     {
+        /// <summary>
+        /// The platform's alert service, for the jobs.
+        /// </summary>
+        public static IAlertService AlertService { get; private set; }
+
         public override void PreInitialize()
         {
             Configuration.MultiTenancy.IsEnabled = true;
@@ -27,6 +34,7 @@ namespace Peltafen.Compliance.SosModule
                 Configuration.DefaultNameOrConnectionString = IocManager.Resolve<IConfiguration>().GetConnectionString("Default");
             }
             Configuration.Settings.Providers.Add<SosSettingProvider>();
+            Configuration.Settings.Providers.Add<Peltafen.Compliance.Configuration.AppSettingProvider>();
             Configuration.ReplaceService<Abp.Configuration.ISettingStore, Peltafen.Compliance.Configuration.SettingStore>(DependencyLifeStyle.Transient);
             Configuration.Modules.AbpAspNetCore().CreateControllersForAppServices(typeof(ComplianceSosApplicationModule).GetAssembly());
         }
@@ -37,6 +45,8 @@ namespace Peltafen.Compliance.SosModule
             IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<DbContextOptions<ComplianceDbContext>>()
                 .Instance(new DbContextOptionsBuilder<ComplianceDbContext>().UseSqlite(Configuration.DefaultNameOrConnectionString).Options));
             AbpEntityFrameworkCoreModule.RegisterDbContext<ComplianceDbContext>(IocManager);
+            IocManager.Register<IDbPerTenantConnectionStringResolver, DbPerTenantConnectionStringResolver>(DependencyLifeStyle.Transient);
+            AlertService = IocManager.Resolve<IAlertService>();
         }
 
         public override void PostInitialize()

@@ -1,6 +1,8 @@
 using Abp.Domain.Repositories;
 using Peltafen.Compliance.Commons;
+using System.Collections.Generic;
 using Peltafen.Compliance.Data.Query;
+using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
 
@@ -22,5 +24,16 @@ namespace Peltafen.Compliance.SosModule
             SosAcumulatorConfiguration config, SosAcumulator acumulator);
 
         SosAcumulator GetAcumulator(int tenantId, SqlServerApi dbapi, string acumulatorId);
+
+        /// <summary>
+        /// What the operation added to accumulators.
+        /// </summary>
+        SosAcumulatorRefCollection GetAcumulatorsRefByOperationId(SqlServerApi dbapi, string operationId);
+
+        /// <summary>
+        /// Takes out of the tenant's accumulators what the operations of the set (their
+        /// Acumulators) added to them as SE of the given type.
+        /// </summary>
+        void SubstractFromSeAcumulators(int tenantId, SosSeType seType, List<OperationInfo> operationSet);
     }
 }

@@ -1,9 +1,14 @@
+using System.Linq;
 using System.Threading.Tasks;
+using Abp.Dependency;
 using Abp.Application.Services;
+using Abp.BackgroundJobs;
 using Abp.Configuration;
 using Abp.EntityFrameworkCore.Uow;
 using Abp.Runtime.Session;
 using Microsoft.EntityFrameworkCore;
+using Peltafen.Compliance.Agent;
+using Peltafen.Compliance.Alerts.Operational;
 using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.Data.Query;
 using Peltafen.Compliance.EntityFrameworkCore;
@@ -64,5 +69,23 @@ namespace Peltafen.Compliance.SosModule
             }
             parameters.Content = content;
         }
+
+        public IAlertService AlertService { get; set; }
+
+        protected IBackgroundJobManager BackgroundJobManager { get; set; }
+
+        protected TaskStatusService TaskStatusService { get; set; }
+
+        protected IAbpSession Session => AbpSession;
+
+        protected int TenantId => AbpSession.GetTenantId();
+
+        protected long? SosUserId => AbpSession.UserId;
+
+        /// <summary>
+        /// Every registered service that is a T.
+        /// </summary>
+        protected T[] ResolveAll<T>() => IocManager.Instance.IocContainer.Kernel.GetAssignableHandlers(typeof(T))
+            .Select(h => (T)IocManager.Instance.IocContainer.Resolve(h.ComponentModel.Name, h.ComponentModel.Services.First())).ToArray();
     }
 }

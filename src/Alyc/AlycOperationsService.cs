@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Data.Query;
-using Peltafen.Compliance.SosModule.Commons;
 using Peltafen.Compliance.SosModule.Operations;
 
 namespace Peltafen.Compliance.SosModule.Alyc

@@ -1,8 +1,6 @@
 using Peltafen.Compliance.Data.Query;
 using Peltafen.Compliance.SosModule.Operations;
 
-using Operation = Peltafen.Compliance.SosModule.Treasury.SosTesoreriaOperacion;
-
 namespace Peltafen.Compliance.SosModule.Banking
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using Peltafen.Compliance.Data.Query;
 using Peltafen.Compliance.SosModule.Cva;
 using Peltafen.Compliance.SosModule.Operations;
-using Peltafen.Compliance.SosModule.Pld;
 
 namespace Peltafen.Compliance.SosModule.Concesionarios
 {

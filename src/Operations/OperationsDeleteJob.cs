@@ -58,7 +58,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                     break;
                 case SosBusinesses.Psp:
                     // Se obtienen los servicios de acumulado desde Windsor Castle Resolver
-                    operationService = this.Resolve<OperationsPspService>();
+                    operationService = this.Resolve<Psp.PspOperationsService>();
                     break;
             }
 

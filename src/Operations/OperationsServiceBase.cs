@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using System.Windows;
 
 using Abp.Dependency;
 using Abp.MultiTenancy;
@@ -28,7 +27,7 @@ namespace Peltafen.Compliance.SosModule.Operations
 
         public abstract SosBusinesses Business { get; }
 
-        public abstract void CopyOperationToDeletionTable(SqlServerApi dbapi, string operationId, long userId, DateTime timestamp);
+        public virtual void CopyOperationToDeletionTable(SqlServerApi dbapi, string operationId, long userId, DateTime timestamp) { }
 
         /// <summary>
         /// Returns an empty string when the filter sets no criterion, so a filter with no criteria
@@ -69,7 +68,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                 filterConditionBuilder.AppendAlways("AND", $"{alias}.{sos_Operation.IncludeTransactionInSurveilance} = 0");
 
             if (filter.KeepDaysBeforeDelete > 0)
-                filterConditionBuilder.AppendAlways("AND", $"{alias}.{sos_Operation.RecordedDate} < {command.AddLongParameter(nameof(filter.KeepDaysBeforeDelete), filter.KeepDaysBeforeDelete.ToString()).ParameterName}");
+                filterConditionBuilder.AppendAlways("AND", $"{alias}.{sos_Operation.RecordedDate} < DATEADD(day, -{command.AddLongParameter(nameof(filter.KeepDaysBeforeDelete), filter.KeepDaysBeforeDelete.ToString()).ParameterName}, GETDATE())");
 
             return filterConditionBuilder.BuildCondition();
         }
@@ -166,7 +165,7 @@ namespace Peltafen.Compliance.SosModule.Operations
             dmlOperation.Select
                 .Columns($"{sos_Operation.Ref}.[{sos_Operation.Id}]")
                 .From.Table(sos_Operation.Ref)
-                .Where.If(BuildFilterCondition(filter, dbapi.CurrentCommand, sos_Operation.Ref) is string filterCondition, c => c.Condition(filterCondition))
+                .Where.If(BuildFilterCondition(filter, dbapi.CurrentCommand, sos_Operation.Ref) is var filterCondition, c => c.Condition(filterCondition))
             ;
             using (var reader = dbapi.ExecuteReader(dmlOperation[nameof(sos_Operation.Select)].Statement))
             {
@@ -266,7 +265,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                     $"(SELECT TOP 1 o.{sos_Alert.Id} FROM {sos_Alert.Ref} o WHERE o.{sos_Alert.RefersToOperationId} = {sos_Operation.Ref}.{sos_Operation.Id}) AS AlertId"
                 )
                 .From.Table(sos_Operation.Ref)
-                .Where.If(BuildFilterCondition(filter, dbapi.CurrentCommand, sos_Operation.Ref) is string filterCondition, c => c.Condition(filterCondition))
+                .Where.If(BuildFilterCondition(filter, dbapi.CurrentCommand, sos_Operation.Ref) is var filterCondition, c => c.Condition(filterCondition))
             ;
             (string SortColumnName, SortDirections SortDirection) sortResult = (filter.Sorting.Left, SortDirections.ASC);
             {

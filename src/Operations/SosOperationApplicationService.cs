@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 
 using Abp.Authorization;
 using Abp.BackgroundJobs;
+using Abp.Configuration;
 using Abp.MultiTenancy;
 
 using Peltafen.Compliance;
@@ -66,7 +67,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                     break;
                 case SosBusinesses.Psp:
                     // Se obtienen los servicios de acumulado desde Winsor Castle Resolver
-                    service = Array.Find(serviceOptions, (s) => s is Operations.OperationsPspService) as OperationsServiceBase;
+                    service = Array.Find(serviceOptions, (s) => s is Psp.PspOperationsService) as OperationsServiceBase;
                     break;
             }
             if (service == null)
@@ -89,7 +90,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                     break;
                 case SosBusinesses.Psp:
                     // Se obtienen los servicios de acumulado desde Winsor Castle Resolver
-                    service = Array.Find(serviceOptions, (s) => s is Operations.OperationsPspService) as OperationsServiceBase;
+                    service = Array.Find(serviceOptions, (s) => s is Psp.PspOperationsService) as OperationsServiceBase;
                     break;
             }
             if (service == null)

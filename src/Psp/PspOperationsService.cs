@@ -1,10 +1,4 @@
-using Peltafen.Compliance.Activity;
-using Peltafen.Compliance.Backup.Queries;
 using Peltafen.Compliance.Data.Query;
-using Peltafen.Compliance.EventsTimeline;
-using Peltafen.Compliance.People.Queries;
-using Peltafen.Compliance.SosModule.Common;
-using Peltafen.Compliance.SosModule.Cumplimiento;
 using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Parametrization;
 

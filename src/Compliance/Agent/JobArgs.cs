@@ -12,6 +12,14 @@ namespace Peltafen.Compliance.Agent
         {
         }
 
+        /// <summary>
+        /// The arguments of the job of that type, whose TaskName it sets.
+        /// </summary>
+        public JobArgs(JobTypeId jobTypeId)
+        {
+            TaskName = jobTypeId.ToString().Replace('_', '.');
+        }
+
         public int TenantId { get; set; }
 
         public long? InvokedByUserId { get; set; }
@@ -29,8 +37,21 @@ namespace Peltafen.Compliance.Agent
         /// </summary>
         public Dictionary<string, string> ArgsDictionary { get; set; } = new Dictionary<string, string>();
 
-        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.All)]
+        [JsonIgnore]
+        [System.Text.Json.Serialization.JsonIgnore]
         public Dictionary<string, object> Parameters { get; set; } = new Dictionary<string, object>();
+
+        /// <summary>
+        /// The parameters with their types, as the job store keeps them (ABP's serializer drops the
+        /// types of Parameters' values).
+        /// </summary>
+        public string TypedParameters
+        {
+            get => JsonConvert.SerializeObject(Parameters, TypedSettings);
+            set => Parameters = JsonConvert.DeserializeObject<Dictionary<string, object>>(value, TypedSettings);
+        }
+
+        private static readonly JsonSerializerSettings TypedSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto };
 
         /// <summary>
         /// The parameter of that name, or null.

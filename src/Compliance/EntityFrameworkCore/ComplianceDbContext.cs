@@ -1,7 +1,11 @@
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
+using Peltafen.Compliance.Agent;
+using Peltafen.Compliance.Alerts.Operational;
+using Peltafen.Compliance.CancelTokens;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Configuration;
+using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
@@ -34,6 +38,18 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         public DbSet<SosAcumulatorConfiguration> SosAcumulatorConfigurations { get; set; }
 
         public DbSet<SosAcumulator> Sos_Acumuladores { get; set; }
+
+        public DbSet<SosSubAcumulator> Sos_SubAcumulator { get; set; }
+
+        public DbSet<Tenant> Tenants { get; set; }
+
+        public DbSet<AgentTaskStatus> AgentTaskStatuses { get; set; }
+
+        public DbSet<CancelToken> CancelTokens { get; set; }
+
+        public DbSet<OperationalAlert> OperationalAlerts { get; set; }
+
+        public DbSet<Alert> Alerts { get; set; }
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {

@@ -4,7 +4,7 @@ namespace Peltafen.Compliance.Data.Query
     /// The platform's SQL Server access. Smallest version, so that IAcumulatorService compiles; the
     /// capture issue writes the whole class.
     /// </summary>
-    public class SqlServerApi
+    public partial class SqlServerApi
     {
     }
 }

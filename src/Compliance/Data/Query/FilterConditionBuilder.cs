@@ -1,0 +1,130 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text;
+
+namespace Peltafen.Compliance.Data.Query
+{
+    /// <summary>
+    /// A period of dates; a bound left null does not limit it.
+    /// </summary>
+    public class DateRangeFilter
+    {
+        public DateTime? Start { get; set; }
+
+        public DateTime? End { get; set; }
+    }
+
+    /// <summary>
+    /// A condition whose values become parameters of the command it is appended to.
+    /// </summary>
+    public class FilterCondition
+    {
+        private readonly Func<Func<object, string>, string> _build;
+
+        public FilterCondition(Func<Func<object, string>, string> build)
+        {
+            _build = build;
+        }
+
+        /// <summary>
+        /// The condition's SQL, each value given to parameter, which returns the parameter's name.
+        /// </summary>
+        public string Build(Func<object, string> parameter) => _build(parameter);
+
+        public static implicit operator FilterCondition(string sql) => new FilterCondition(_ => sql);
+    }
+
+    /// <summary>
+    /// Builds a WHERE condition for the table of an alias, adding its values as parameters of the
+    /// command (@p0, @p1 and on, numbered after those the command has).
+    /// </summary>
+    public class FilterConditionBuilder
+    {
+        private readonly string _alias;
+        private readonly IDbCommand _command;
+        private readonly StringBuilder _condition = new StringBuilder();
+
+        public FilterConditionBuilder(string alias, IDbCommand command)
+        {
+            _alias = alias;
+            _command = command;
+        }
+
+        public bool IsEmpty => _condition.Length == 0;
+
+        public static FilterCondition DateRange(string column, DateTime? start, DateTime? end) => new FilterCondition(p =>
+            start != null && end != null ? $"{column} BETWEEN {p(start)} AND {p(end)}"
+            : start != null ? $"{column} >= {p(start)}"
+            : end != null ? $"{column} <= {p(end)}"
+            : "1 = 1");
+
+        public static FilterCondition NotEqual(string column, object value) => new FilterCondition(p => $"{column} <> {p(value)}");
+
+        public void AlwaysAppend(FilterCondition condition) => AppendAlways("AND", condition);
+
+        /// <summary>
+        /// Appends the condition, after the operator when there is one before it; returns its SQL.
+        /// </summary>
+        public string AppendAlways(string op, FilterCondition condition)
+        {
+            var sql = condition.Build(AddParameter);
+            _condition.Append(IsEmpty ? sql : $" {op} {sql}");
+            return sql;
+        }
+
+        /// <summary>
+        /// Appends the condition when test holds: true, a number other than zero, a text or a list
+        /// that is not empty, or any other value that is not null.
+        /// </summary>
+        public string AppendIfTrue(string op, object test, FilterCondition condition)
+        {
+            return IsTrue(test) ? AppendAlways(op, condition) : null;
+        }
+
+        /// <summary>
+        /// When the value is given, appends the alias's column equal to it (in it, for a list; in
+        /// the period, for a DateRangeFilter) and returns that condition; else returns null. The
+        /// value is converted to the given type when there is one.
+        /// </summary>
+        public string AppendIfTrue(string column, object value, Type type = null)
+        {
+            if (value == null || value is string s && s.Length == 0 || value is ICollection c && c.Count == 0)
+                return null;
+            column = $"{_alias}.{column}";
+            FilterCondition condition = value switch
+            {
+                DateRangeFilter range => DateRange(column, range.Start, range.End),
+                IEnumerable list and not string => new FilterCondition(p => $"{column} IN ({string.Join(", ", list.Cast<object>().Select(p))})"),
+                _ => new FilterCondition(p => $"{column} = {p(type == null ? value : Convert.ChangeType(value, type))}")
+            };
+            return AppendAlways("AND", condition);
+        }
+
+        public string BuildCondition() => _condition.ToString();
+
+        private static bool IsTrue(object test) => test switch
+        {
+            null => false,
+            bool b => b,
+            string s => s.Length > 0,
+            ICollection c => c.Count > 0,
+            int or long or short or byte or decimal or double or float => Convert.ToDecimal(test) != 0,
+            _ => true
+        };
+
+        private string AddParameter(object value)
+        {
+            var parameter = _command.CreateParameter();
+            parameter.ParameterName = "@p" + _command.Parameters.Count;
+            parameter.Value = value ?? DBNull.Value;
+            // SQL Server prepares a command only when its texts have a size.
+            if (value is string s)
+                parameter.Size = Math.Max(s.Length, 1);
+            _command.Parameters.Add(parameter);
+            return parameter.ParameterName;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Peltafen.Compliance.SosModule
+{
+    /// <summary>
+    /// The kinds of SE an operation adds to accumulators.
+    /// </summary>
+    public enum SosSeType
+    {
+        SosOperationalAlertCreated
+    }
+}
