@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Data.SqlClient;
+using Peltafen.Compliance.Data.Query;
+using Peltafen.Compliance.SosModule.Operations;
+using Xunit;
+
+namespace Peltafen.Compliance.SosModule.Tests
+{
+    /// <summary>
+    /// The statements the operations services build for SQL Server, with their parameters.
+    /// </summary>
+    public class SosOperationSqlTests
+    {
+        private readonly SqlServerApi Dbapi = new SqlServerApi(new SqlConnection());
+
+        [Fact]
+        public void The_filter_condition_takes_its_values_as_parameters_and_is_empty_without_criteria()
+        {
+            var command = new SqlCommand();
+            var filter = new SosOperationFilter
+            {
+                OperationDate = new DateRangeFilter { Start = new DateTime(2024, 1, 1), End = new DateTime(2024, 6, 30) },
+                De = "5", DeType = "F", ForSubType = "", AlertCode = new[] { "A1" }, KeepDaysBeforeDelete = 30
+            };
+
+            Assert.Equal("", Probe.Build(new SosOperationFilter { KeepDaysBeforeDelete = 30 }, command));
+            Assert.Equal("Sos_Operation.TransDate BETWEEN @p0 AND @p1 AND Sos_Operation.OriginPersonId <> @p2 AND Sos_Operation.OriginPersonTypeId <> @p3"
+                + " AND (EXISTS (SELECT t.Id FROM Sos_Alert t WHERE t.RefersToOperationId = Sos_Operation.Id AND t.TipoAlertaVigentesCompleto IN (SELECT o.Column1 FROM @PeAlertCode o))) "
+                + " AND Sos_Operation.IncludeTransactionInSurveilance = 0 AND Sos_Operation.RecordedDate < DATEADD(day, -@KeepDaysBeforeDelete, GETDATE())",
+                Probe.Build(filter, command));
+            Assert.Equal(new object[] { new DateTime(2024, 1, 1), new DateTime(2024, 6, 30), "5", "F", 30L },
+                command.Parameters.Cast<SqlParameter>().Select(p => p.Value));
+        }
+
+        [Fact]
+        public void The_preview_page_and_its_count_are_built_with_their_own_parameters()
+        {
+            var dml = Dbapi.DataSetManipulationLanguageBuilder;
+            dml.Select.Columns($"{sos_Operation.Ref}.[{sos_Operation.Id}]").From.Table(sos_Operation.Ref)
+                .Where.If(true, c => c.Condition(Probe.Build(new SosOperationFilter { For = "7" }, Dbapi.CurrentCommand)));
+            dml.Select["Select"].OrderBy.Item(SortDirections.DESC, sos_Operation.Ref, sos_Operation.Amount);
+            dml.Select["Select"].OffsetRows(20, 10);
+            var count = new FilterConditionBuilder(sos_Operation.Ref, new SqlCommand());
+            var conditions = new List<string>
+            {
+                count.AppendIfTrue(sos_Operation.TransDate, new DateRangeFilter { Start = new DateTime(2024, 1, 1) }),
+                count.AppendIfTrue(sos_Operation.OriginPersonId, null),
+                count.AppendIfTrue(sos_Operation.IncludeTransactionInSurveilance, 0, typeof(int))
+            };
+
+            var page = dml[nameof(sos_Operation.Select)].Statement;
+            Assert.Equal("SELECT Sos_Operation.[Id] FROM Sos_Operation WHERE Sos_Operation.BeneficiaryPersonId <> @p0 AND Sos_Operation.IncludeTransactionInSurveilance = 0"
+                + " ORDER BY Sos_Operation.Amount DESC OFFSET @OffsetRows ROWS FETCH NEXT @FetchRows ROWS ONLY", page);
+            Assert.Equal((page, 3), (Dbapi.CurrentCommand.CommandText, Dbapi.CurrentCommand.Parameters.Count));
+            Assert.Equal("SELECT COUNT(*) FROM Sos_Operation WHERE Sos_Operation.TransDate >= @p0 AND Sos_Operation.IncludeTransactionInSurveilance = @p1",
+                Dbapi.QueryBuilders(DbObjectPrefix.Pe).Count.Query(sos_Operation.Ref, conditions.Where(c => c != null)));
+        }
+
+        [Fact]
+        public void An_operations_rows_are_deleted_by_its_id_parameter()
+        {
+            var dml = Dbapi.DataSetManipulationLanguageBuilder;
+            var operationId = Dbapi.BuildInvariantParameter(DbObjectPrefix.Op, "OperationId", true);
+            dml.Delete.From.Table(sos_Alert.Ref).Where.Condition($"{sos_Alert.Ref}.{sos_Alert.RefersToOperationId} = {operationId}");
+
+            Assert.Equal("DELETE FROM Sos_Alert WHERE Sos_Alert.RefersToOperationId = @OpOperationId", dml[nameof(sos_Alert.Delete)].Statement);
+            Assert.Equal(("@OpOperationId", "op-1"), (Dbapi.VariableParameter(operationId, "op-1").ParameterName, Dbapi.VariableParameter(operationId, "op-1").Value));
+        }
+
+        private class Probe : OperationsServiceBase
+        {
+            public override SosBusinesses Business => SosBusinesses.Cambio;
+
+            public static string Build(SosOperationFilter filter, SqlCommand command) => BuildFilterCondition(filter, command, sos_Operation.Ref);
+        }
+    }
+}
