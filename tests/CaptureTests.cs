@@ -158,7 +158,7 @@ namespace Peltafen.Compliance.SosModule.Tests
             // Alyc only updates accumulators, and only when some are pending.
             var alyc = Api();
             _host.Resolve<SosAlycOperacionBusinessProcess0>().ExecuteBusinessRulesForNewOperation(alyc, brpc, "[]", true);
-            Assert.Null(alyc.CurrentCommand);
+            Assert.Empty(alyc.CurrentCommand.CommandText);
 
             brpc.AcumulatorsToProcess.Add(new SosCaptureBusinessRulesProcessControl.AcumulatorToProcess { AcumulatorId = "A1", OperationId = "op1" });
             Assert.ThrowsAny<SqlException>(() => _host.Resolve<SosAlycOperacionBusinessProcess0>().ExecuteBusinessRulesForNewOperation(alyc, brpc, "[]", false));

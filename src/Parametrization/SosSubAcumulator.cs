@@ -4,7 +4,7 @@ namespace Peltafen.Compliance.SosModule.Parametrization
 {
     /// <summary>
     /// A person's operation count for one month, by catalog, case, channel (with), product (through)
-    /// and modality.
+    /// and modality; or what one operation added to an accumulator, as an SE of a type.
     /// </summary>
     public class SosSubAcumulator : Entity<long>, IMustHaveTenant
     {
@@ -32,6 +32,18 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         public int Month { get; set; }
 
         public long ItemCount { get; set; }
+
+        /// <summary>
+        /// For what one operation added to an accumulator: the operation, the accumulator, the SE
+        /// type and the amount.
+        /// </summary>
+        public string OperationId { get; set; }
+
+        public string AcumulatorId { get; set; }
+
+        public SosSeType SeType { get; set; }
+
+        public decimal Amount { get; set; }
     }
 
     /// <summary>

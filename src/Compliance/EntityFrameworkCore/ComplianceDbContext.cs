@@ -9,6 +9,13 @@ using Peltafen.Compliance.Errors;
 
 using Peltafen.Compliance.Data.Responsability;
 using Peltafen.Compliance.Data.Rules;
+
+using Peltafen.Compliance.Agent;
+using Peltafen.Compliance.Alerts.Operational;
+using Peltafen.Compliance.CancelTokens;
+using Peltafen.Compliance.Commons;
+using Peltafen.Compliance.Configuration;
+using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Alyc;
 using Peltafen.Compliance.SosModule.Banking;
@@ -114,6 +121,16 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         public ComplianceDbContext() : this(DefaultOptions)
         {
         }
+
+        public DbSet<Tenant> Tenants { get; set; }
+
+        public DbSet<AgentTaskStatus> AgentTaskStatuses { get; set; }
+
+        public DbSet<CancelToken> CancelTokens { get; set; }
+
+        public DbSet<OperationalAlert> OperationalAlerts { get; set; }
+
+        public DbSet<Alert> Alerts { get; set; }
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
