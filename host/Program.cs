@@ -21,6 +21,7 @@ builder.Services.AddDataProtection()
 builder.Services.AddAuthentication(HeaderSignInHandler.SchemeName)
     .AddScheme<AuthenticationSchemeOptions, HeaderSignInHandler>(HeaderSignInHandler.SchemeName, null);
 builder.Services.AddControllers();
+builder.Logging.ClearProviders();
 var loggerFactory = LoggerFactory.Create(b => b.AddConfiguration(builder.Configuration.GetSection("Logging")).AddConsole());
 builder.Services.AddAbpWithoutCreatingServiceProvider<ComplianceSosApplicationModule>(options =>
     options.IocManager.IocContainer.AddFacility<LoggingFacility>(f => f.LogUsing(new CastleLoggerFactory(loggerFactory))));

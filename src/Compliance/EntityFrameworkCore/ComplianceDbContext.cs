@@ -1,20 +1,16 @@
 using System.Linq;
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
-using Peltafen.Compliance.Authorization.Users;
-using Peltafen.Compliance.Commons;
-using Peltafen.Compliance.Configuration;
-using Peltafen.Compliance.Data.Capture;
-using Peltafen.Compliance.Errors;
-
-using Peltafen.Compliance.Data.Responsability;
-using Peltafen.Compliance.Data.Rules;
-
 using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.Alerts.Operational;
+using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.CancelTokens;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Configuration;
+using Peltafen.Compliance.Data.Capture;
+using Peltafen.Compliance.Data.Responsability;
+using Peltafen.Compliance.Data.Rules;
+using Peltafen.Compliance.Errors;
 using Peltafen.Compliance.MultiTenancy;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Alyc;
