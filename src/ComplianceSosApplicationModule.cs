@@ -10,6 +10,7 @@ using Hangfire;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Peltafen.Compliance.Agent;
+using Peltafen.Compliance.Data;
 using Peltafen.Compliance.EntityFrameworkCore;
 
 namespace Peltafen.Compliance.SosModule
@@ -39,6 +40,8 @@ namespace Peltafen.Compliance.SosModule
             IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<DbContextOptions<ComplianceDbContext>>()
                 .Instance(new DbContextOptionsBuilder<ComplianceDbContext>().UseSqlite(Configuration.DefaultNameOrConnectionString).Options));
             AbpEntityFrameworkCoreModule.RegisterDbContext<ComplianceDbContext>(IocManager);
+            IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<IValueProvider>().ImplementedBy<SosUmbralValueProvider>()
+                .Named(SosUmbralMetadata.ProviderName).LifestyleTransient());
         }
 
         public override void PostInitialize()

@@ -1,13 +1,18 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Abp.Application.Services;
 using Abp.Configuration;
+using Abp.EntityFrameworkCore;
 using Abp.EntityFrameworkCore.Uow;
 using Abp.Runtime.Session;
 using Microsoft.EntityFrameworkCore;
+using Peltafen.Compliance.Agent;
+using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.Data.Query;
+using Peltafen.Compliance.Dto;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.SosModule.Settings;
 
@@ -92,5 +97,37 @@ namespace Peltafen.Compliance.SosModule
             }
             parameters.Content = content;
         }
+
+        /// <summary>
+        /// The compliance database of the current unit of work.
+        /// </summary>
+        public IDbContextProvider<ComplianceDbContext> _dbContextProvider { get; set; }
+
+        public SosAcumulatorBusinessLayer sosAcumulatorBusinessLayer { get; set; }
+
+        public AgentBackgroundJobManager BackgroundJobManager { get; set; }
+
+        /// <summary>
+        /// The columns of the given entities (all when null) as the source knows them; the source
+        /// here is the database ("BaseDatos"): the properties of the entity types of its model.
+        /// </summary>
+        protected IEnumerable<EntityColumnMetadata> GetColumnsMetadata(string source, string[] entityKeys) =>
+            _dbContextProvider.GetDbContext().Model.GetEntityTypes()
+                .Where(e => entityKeys == null || entityKeys.Contains(e.ClrType.Name))
+                .SelectMany(e => e.GetProperties().Select(p => new EntityColumnMetadata { EntityKey = e.ClrType.Name, Name = p.Name, ColumnClass = (Nullable.GetUnderlyingType(p.ClrType) ?? p.ClrType).Name }))
+                .ToList();
+
+        /// <summary>
+        /// The classes (value types) of the columns of the given entities (all when null).
+        /// </summary>
+        protected Task<List<string>> GetColumnsClasses(string source, string[] entityKeys) =>
+            Task.FromResult(GetColumnsMetadata(source, entityKeys).Select(c => c.ColumnClass).Distinct().OrderBy(c => c).ToList());
+
+        /// <summary>
+        /// The parameterizable members of the types: those carrying a StringChoiceValueItemAttribute.
+        /// </summary>
+        protected IEnumerable<ParameterizationInfoBroker> GetParameterizationInfo(Type[] types) =>
+            types.SelectMany(t => t.GetMembers().Where(m => m.IsDefined(typeof(StringChoiceValueItemAttribute), true))
+                .Select(m => new ParameterizationInfoBroker { BaseClassType = t, MemberInfo = m }));
     }
 }

@@ -343,7 +343,7 @@ namespace Peltafen.Compliance.SosModule
                             foreach (var item in existeConfiguracion.AcumuladorColumns.Where(item => item.ApplyFilterByEmpresa).ToList())
                             {
                                 EntityColumnMetadata entityColumnMetadata = new EntityColumnMetadata();
-                                entityColumnMetadata.MapTo(item);
+                                item.MapTo(entityColumnMetadata);
                                 acumuladorConfiguration.ColumnsForFilterByEntity.Add(entityColumnMetadata);
                             }
 
@@ -351,7 +351,7 @@ namespace Peltafen.Compliance.SosModule
                             foreach (var item in existeConfiguracion.AcumuladorColumns.Where(item => item.ApplyFilterByPantalla).ToList())
                             {
                                 EntityColumnMetadata entityColumnMetadata = new EntityColumnMetadata();
-                                entityColumnMetadata.MapTo(item);
+                                item.MapTo(entityColumnMetadata);
                                 acumuladorConfiguration.ColumnsForFilterTable.Add(entityColumnMetadata);
                             }
                         }
@@ -482,7 +482,7 @@ namespace Peltafen.Compliance.SosModule
                 if (captureConfiguration.JobId.IsNotNull() && existedBackJob && !input.UseCaptureWithProcessByJob)
                     await BackgroundJobManager.DeleteAsync(captureConfiguration.JobId);
 
-                await _sosCaptureConfigurationRepository.UpdateAsync(input.MapTo<SosCaptureConfiguration>());
+                await _sosCaptureConfigurationRepository.UpdateAsync(input.MapTo(captureConfiguration));
             }
 
             await CurrentUnitOfWork.SaveChangesAsync();
@@ -497,7 +497,7 @@ namespace Peltafen.Compliance.SosModule
         public async Task DeleteCaptureConfig(EntityDto<long> input)
         {
             var sgcDto = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
-            if (sgcDto.JobId.IsNotNull() && BackgroundJobManager.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(input.Id.ToString()).Result)
+            if (sgcDto.JobId.IsNotNull() && BackgroundJobManager.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(sgcDto.JobId).Result)
                 await BackgroundJobManager.DeleteAsync(sgcDto.JobId);
 
             await _sosCaptureConfigurationRepository.DeleteAsync(sgcDto);
@@ -859,7 +859,7 @@ namespace Peltafen.Compliance.SosModule
                 CotizacionMoneda = datamapper.CotizacionMoneda,
                 IsActive = datamapper.IsActive,
                 Paises = await _countryRepository.GetAllListAsync(),
-                PaisIdentifier = new NameValue(datamapper.CountryId.ToString(), datamapper.Country.CountryIdentification.ToString(), true),
+                PaisIdentifier = new NameValue(datamapper.CountryId.ToString(), datamapper.Country.CountryIdentification.ToString()),
             };
         }
 

@@ -137,8 +137,8 @@ namespace Abp.EntityFrameworkCore
                     case EntityState.Deleted:
                         if (entry.Entity is ISoftDelete softDelete && !IsHardDeleted(entry.Entity))
                         {
-                            entry.Reload();
-                            entry.State = EntityState.Modified;
+                            // Unchanged rather than reloaded: a reload loses JSON (complex) collections.
+                            entry.State = EntityState.Unchanged;
                             softDelete.IsDeleted = true;
                             if (entry.Entity is IHasDeletionTime hasDeletionTime)
                             {

@@ -121,7 +121,7 @@ namespace Peltafen.Compliance.SosModule.Tests
         {
             var tipo = new SosOperacionTipo { TenantId = tenantId, Nombre = "Pago" };
             var peso = new SosMoneda { TenantId = tenantId, Nombre = "Peso" };
-            var empresa = new Commons.Empresa { TenantId = tenantId, Nombre = "Emp" + tenantId };
+            var empresa = new Compliance.Commons.Empresa { TenantId = tenantId, Nombre = "Emp" + tenantId };
             _host.Seed(tipo, peso, empresa, new User { Id = tenantId, Name = "oficial", FullName = "Oficial Uno" }, new HlPerson { TenantId = tenantId, PersonId = 1, Name = "Ana" });
             var dolar = new SosMoneda { TenantId = tenantId, Nombre = "Dolar", MonedaLocalId = peso.Id };
             var cuenta = new Universal.SosCuenta { TenantId = tenantId, Numero = "CT-" + tenantId, EmpresaId = empresa.Id };

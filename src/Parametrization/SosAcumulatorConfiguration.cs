@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities.Auditing;
+using System.Collections.Generic;
+using Peltafen.Compliance.Dto;
 
 namespace Peltafen.Compliance.SosModule.Parametrization
 {
@@ -147,5 +149,20 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         public bool UseBackgroundJobForPostProcessing { get; set; }
 
         public bool UseSosWorkProcessControl { get; set; }
+
+        /// <summary>
+        /// What the client offers when the configuration is edited; built on each edit load.
+        /// </summary>
+        [NotMapped]
+        public PlataformClientFeatures PlataformClientFeatures { get; set; } = new PlataformClientFeatures();
+
+        [NotMapped]
+        public List<PlataformFeatures> ListColumnsRenderersForAcumulatorTable => PlataformClientFeatures.ListColumnsRenderersForAcumulatorTable;
+
+        [NotMapped]
+        public List<EntityColumnMetadata> ColumnsForFilterByEntity { get; set; } = new List<EntityColumnMetadata>();
+
+        [NotMapped]
+        public List<EntityColumnMetadata> ColumnsForFilterTable { get; set; } = new List<EntityColumnMetadata>();
     }
 }

@@ -1,4 +1,5 @@
 using Peltafen.Compliance.Commons;
+using Peltafen.Compliance.Parameterization.Geo;
 
 namespace Peltafen.Compliance.SosModule.Parametrization
 {
@@ -8,5 +9,17 @@ namespace Peltafen.Compliance.SosModule.Parametrization
     public class SosMoneda : Descriptive
     {
         public long MonedaLocalId { get; set; }
+
+        public string CodigoMoneda { get; set; }
+
+        public string NombreMoneda { get; set; }
+
+        public decimal CotizacionMoneda { get; set; }
+
+        public bool IsActive { get; set; }
+
+        public long? CountryId { get; set; }
+
+        public Country Country { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 
@@ -24,5 +25,20 @@ namespace Peltafen.Compliance.Commons
 
         [NotMapped]
         public string Description { get => Nombre; set => Nombre = value; }
+
+        [Required]
+        public Functionality Functionality { get; set; } = new Functionality();
+
+        /// <summary>
+        /// The descriptive table (e.g. ACUMULADORCLIENTE) the value belongs to.
+        /// </summary>
+        public string Computer { get; set; }
+
+        public string Parentkey { get; set; }
+
+        /// <summary>
+        /// The value's code, or its description when it has none.
+        /// </summary>
+        public string GetCodeOrDescription { get; set; }
     }
 }

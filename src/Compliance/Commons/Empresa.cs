@@ -12,5 +12,7 @@ namespace Peltafen.Compliance.Commons
         public string Nombre { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        public bool IEmpresaCanProcessRuleConfigurations { get; set; }
     }
 }

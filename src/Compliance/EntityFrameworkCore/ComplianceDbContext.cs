@@ -1,12 +1,16 @@
 using System.Linq;
+using Abp.Domain.Entities;
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
+using Peltafen.Compliance.Alerts.Parametrization;
 using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.Data.Capture;
 using Peltafen.Compliance.Errors;
+using Peltafen.Compliance.Parameterization.Geo;
 using Peltafen.Compliance.People;
+using Peltafen.Compliance.RiskMatrix.Parametrization;
 using Peltafen.Compliance.SosModule.Alyc;
 using Peltafen.Compliance.SosModule.Banking;
 using Peltafen.Compliance.SosModule.Concesionarios;
@@ -16,6 +20,7 @@ using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Psp;
 using Peltafen.Compliance.SosModule.Sgr;
 using Peltafen.Compliance.SosModule.Universal;
+using Peltafen.Compliance.Workflows;
 
 namespace Peltafen.Compliance.EntityFrameworkCore
 {
@@ -86,6 +91,20 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<ErrorLog> ErrorLogs { get; set; }
 
+        public DbSet<SosUmbral> SosUmbral { get; set; }
+
+        public DbSet<SosAperturacionOperacionCuentaPersonConfig> SosAperturacionOperacionCuentaPersonConfigs { get; set; }
+
+        public DbSet<Country> Countries { get; set; }
+
+        public DbSet<WorkflowDefinition> WorkflowDefinitions { get; set; }
+
+        public DbSet<MatrixConfiguration> MatrixConfigurations { get; set; }
+
+        public DbSet<RuleConfiguration> RuleConfigurations { get; set; }
+
+        public DbSet<ComplianceFrameworkSequenceItem> ComplianceFrameworkSequenceItems { get; set; }
+
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
@@ -95,5 +114,17 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         /// The tenant the context works for (that of the unit of work, else of the session).
         /// </summary>
         public int? TenantId => CurrentTenantId;
+
+        /// <summary>
+        /// A tenant's row updated from a mapped input (that carries no tenant) stays the tenant's.
+        /// </summary>
+        protected override void ApplyAbpConcepts()
+        {
+            foreach (var entry in ChangeTracker.Entries<IMustHaveTenant>().Where(e => e.State == EntityState.Modified && e.Entity.TenantId == 0))
+            {
+                entry.Entity.TenantId = CurrentTenantId ?? 0;
+            }
+            base.ApplyAbpConcepts();
+        }
     }
 }

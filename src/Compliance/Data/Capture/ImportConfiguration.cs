@@ -60,5 +60,7 @@ namespace Peltafen.Compliance.Data.Capture
         /// </summary>
         [NotMapped]
         public List<object> ImportedEntities { get; set; } = new List<object>();
+
+        public bool IsActive { get; set; }
     }
 }
