@@ -12,6 +12,8 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.Alerts.Operational;
+
+using Peltafen.Compliance.Data;
 using Peltafen.Compliance.EntityFrameworkCore;
 
 namespace Peltafen.Compliance.SosModule
@@ -50,6 +52,9 @@ namespace Peltafen.Compliance.SosModule
             AbpEntityFrameworkCoreModule.RegisterDbContext<ComplianceDbContext>(IocManager);
             IocManager.Register<IDbPerTenantConnectionStringResolver, DbPerTenantConnectionStringResolver>(DependencyLifeStyle.Transient);
             AlertService = IocManager.Resolve<IAlertService>();
+
+            IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<IValueProvider>().ImplementedBy<SosUmbralValueProvider>()
+                .Named(SosUmbralMetadata.ProviderName).LifestyleTransient());
         }
 
         public override void PostInitialize()

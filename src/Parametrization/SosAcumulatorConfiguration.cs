@@ -7,6 +7,9 @@ using Abp.Domain.Entities.Auditing;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.EntityFrameworkCore;
 
+using System.Collections.Generic;
+using Peltafen.Compliance.Dto;
+
 namespace Peltafen.Compliance.SosModule.Parametrization
 {
     /// <summary>
@@ -211,5 +214,20 @@ namespace Peltafen.Compliance.SosModule.Parametrization
                 .Select(a => Convert.ToDecimal(Read(a, property), CultureInfo.InvariantCulture))
                 .ToList();
         }
+
+        /// <summary>
+        /// What the client offers when the configuration is edited; built on each edit load.
+        /// </summary>
+        [NotMapped]
+        public PlataformClientFeatures PlataformClientFeatures { get; set; } = new PlataformClientFeatures();
+
+        [NotMapped]
+        public List<PlataformFeatures> ListColumnsRenderersForAcumulatorTable => PlataformClientFeatures.ListColumnsRenderersForAcumulatorTable;
+
+        [NotMapped]
+        public List<EntityColumnMetadata> ColumnsForFilterByEntity { get; set; } = new List<EntityColumnMetadata>();
+
+        [NotMapped]
+        public List<EntityColumnMetadata> ColumnsForFilterTable { get; set; } = new List<EntityColumnMetadata>();
     }
 }

@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 
@@ -29,5 +30,20 @@ namespace Peltafen.Compliance.Commons
         /// The ModuleTypeKey of the operation types.
         /// </summary>
         public const string DscDescriptiveGroupFrOpType = "FrOpType";
+
+        [Required]
+        public Functionality Functionality { get; set; } = new Functionality();
+
+        /// <summary>
+        /// The descriptive table (e.g. ACUMULADORCLIENTE) the value belongs to.
+        /// </summary>
+        public string Computer { get; set; }
+
+        public string Parentkey { get; set; }
+
+        /// <summary>
+        /// The value's code, or its description when it has none.
+        /// </summary>
+        public string GetCodeOrDescription { get; set; }
     }
 }

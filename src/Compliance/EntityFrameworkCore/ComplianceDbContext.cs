@@ -1,8 +1,11 @@
 using System.Linq;
+using Abp.Domain.Entities;
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.Alerts.Operational;
+
+using Peltafen.Compliance.Alerts.Parametrization;
 using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.CancelTokens;
 using Peltafen.Compliance.Commons;
@@ -12,7 +15,10 @@ using Peltafen.Compliance.Data.Responsability;
 using Peltafen.Compliance.Data.Rules;
 using Peltafen.Compliance.Errors;
 using Peltafen.Compliance.MultiTenancy;
+
+using Peltafen.Compliance.Parameterization.Geo;
 using Peltafen.Compliance.People;
+using Peltafen.Compliance.RiskMatrix.Parametrization;
 using Peltafen.Compliance.SosModule.Alyc;
 using Peltafen.Compliance.SosModule.Banking;
 using Peltafen.Compliance.SosModule.Concesionarios;
@@ -22,6 +28,7 @@ using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Psp;
 using Peltafen.Compliance.SosModule.Sgr;
 using Peltafen.Compliance.SosModule.Universal;
+using Peltafen.Compliance.Workflows;
 
 namespace Peltafen.Compliance.EntityFrameworkCore
 {
@@ -128,6 +135,21 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<Alert> Alerts { get; set; }
 
+        public DbSet<SosUmbral> SosUmbral { get; set; }
+
+        public DbSet<SosAperturacionOperacionCuentaPersonConfig> SosAperturacionOperacionCuentaPersonConfigs { get; set; }
+
+        public DbSet<Country> Countries { get; set; }
+
+        public DbSet<WorkflowDefinition> WorkflowDefinitions { get; set; }
+
+        public DbSet<MatrixConfiguration> MatrixConfigurations { get; set; }
+
+        public DbSet<RuleConfiguration> RuleConfigurations { get; set; }
+
+        public DbSet<ComplianceFrameworkSequenceItem> ComplianceFrameworkSequenceItems { get; set; }
+
+
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
         }
@@ -136,5 +158,17 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         /// The tenant the context works for (that of the unit of work, else of the session).
         /// </summary>
         public int? TenantId => CurrentTenantId;
+
+        /// <summary>
+        /// A tenant's row updated from a mapped input (that carries no tenant) stays the tenant's.
+        /// </summary>
+        protected override void ApplyAbpConcepts()
+        {
+            foreach (var entry in ChangeTracker.Entries<IMustHaveTenant>().Where(e => e.State == EntityState.Modified && e.Entity.TenantId == 0))
+            {
+                entry.Entity.TenantId = CurrentTenantId ?? 0;
+            }
+            base.ApplyAbpConcepts();
+        }
     }
 }
