@@ -3,7 +3,10 @@ using Abp.AspNetCore.Configuration;
 using Abp.AutoMapper;
 using Abp.Configuration.Startup;
 using Abp.Dependency;
+using Abp.Domain.Repositories;
 using Abp.EntityFrameworkCore;
+using Abp.Localization.Dictionaries;
+using Abp.Localization.Dictionaries.Json;
 using Abp.Modules;
 using Abp.Reflection.Extensions;
 using Hangfire;
@@ -11,6 +14,9 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.EntityFrameworkCore;
+using Peltafen.Compliance.People;
+using Peltafen.Compliance.Resources;
+using Peltafen.Compliance.SosModule.Universal;
 
 namespace Peltafen.Compliance.SosModule
 {
@@ -31,6 +37,8 @@ namespace Peltafen.Compliance.SosModule
             Configuration.Settings.Providers.Add<SosSettingProvider>();
             Configuration.ReplaceService<Abp.Configuration.ISettingStore, Peltafen.Compliance.Configuration.SettingStore>(DependencyLifeStyle.Transient);
             Configuration.Modules.AbpAspNetCore().CreateControllersForAppServices(typeof(ComplianceSosApplicationModule).GetAssembly());
+            Configuration.Localization.Sources.Add(new DictionaryBasedLocalizationSource(Strings.SourceName,
+                new JsonEmbeddedFileLocalizationDictionaryProvider(typeof(ComplianceSosApplicationModule).GetAssembly(), "Peltafen.Compliance.SosModule.Localization")));
         }
 
         public override void Initialize()
@@ -39,6 +47,9 @@ namespace Peltafen.Compliance.SosModule
             IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<DbContextOptions<ComplianceDbContext>>()
                 .Instance(new DbContextOptionsBuilder<ComplianceDbContext>().UseSqlite(Configuration.DefaultNameOrConnectionString).Options));
             AbpEntityFrameworkCoreModule.RegisterDbContext<ComplianceDbContext>(IocManager);
+            PersonIntegracionService = IocManager.Resolve<PersonIntegracionService>();
+            SosCuentaRepository = IocManager.Resolve<IRepository<SosCuenta, long>>();
+            PersonRepository = IocManager.Resolve<IRepository<Person, long>>();
         }
 
         public override void PostInitialize()
@@ -57,5 +68,11 @@ namespace Peltafen.Compliance.SosModule
         }
 
         private BackgroundJobServer _hangfireServer;
+
+        public static PersonIntegracionService PersonIntegracionService { get; private set; }
+
+        public static IRepository<SosCuenta, long> SosCuentaRepository { get; private set; }
+
+        public static IRepository<Person, long> PersonRepository { get; private set; }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for ABP's EF Core integration (Abp.EntityFrameworkCore, not served here): a repository over
-// the DbSet of the unit of work's DbContext.
+// the DbSet of the unit of work's DbContext; InsertOrUpdate updates only an entity whose id is stored.
 using System.Linq;
 using System.Threading.Tasks;
 using Abp.Domain.Entities;
@@ -37,6 +37,29 @@ namespace Abp.EntityFrameworkCore.Repositories
             }
             Context.Entry(entity).State = EntityState.Modified;
             return entity;
+        }
+
+        /// <summary>
+        /// Inserts the entity unless one with its id is stored, which it updates.
+        /// </summary>
+        public override TEntity InsertOrUpdate(TEntity entity) =>
+            !entity.IsTransient() && Table.AsNoTracking().Any(CreateEqualityExpressionForId(entity.Id)) ? Update(entity) : Insert(entity);
+
+        /// <summary>
+        /// The *AndGetId methods save, so that the id is the stored one.
+        /// </summary>
+        public override TPrimaryKey InsertAndGetId(TEntity entity)
+        {
+            Insert(entity);
+            Context.SaveChanges();
+            return entity.Id;
+        }
+
+        public override TPrimaryKey InsertOrUpdateAndGetId(TEntity entity)
+        {
+            InsertOrUpdate(entity);
+            Context.SaveChanges();
+            return entity.Id;
         }
 
         public override void Delete(TEntity entity)

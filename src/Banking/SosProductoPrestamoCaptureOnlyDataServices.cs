@@ -14,7 +14,6 @@ using Peltafen.Compliance.Authorization.Users;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Data;
 using Peltafen.Compliance.EntityFrameworkCore;
-using Peltafen.Compliance.Features;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Parametrization;
 

@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using Peltafen.Compliance.SosModule.Operations;
+using System;
 
 namespace Peltafen.Compliance.SosModule.Concesionarios
 {
@@ -10,5 +11,46 @@ namespace Peltafen.Compliance.SosModule.Concesionarios
         /// </summary>
         [Timestamp]
         public byte[] TransaccionTs { get; set; }
+
+        public long? UserId { get; set; }
+        public string ExecutionId { get; set; }
+        /// <summary>
+        /// The type of the model the operation was captured with; ProcessInfo is that model and
+        /// OrigenData the row as it came.
+        /// </summary>
+        public string Model { get; set; }
+        public string ProcessInfo { get; set; }
+        public string OrigenData { get; set; }
+        public string DynamicProperties { get; set; }
+        public bool EsManual { get; set; }
+        public int Expansion { get; set; }
+        public string ExpansionFromId { get; set; }
+        public string ExpansionConfig { get; set; }
+        public int? SucursalTransaccionId { get; set; }
+        public int EstadoId { get; set; }
+        public DateTime? EstadoFecha { get; set; }
+        public long? PersonIntervinienteId { get; set; }
+        public string Dominio { get; set; }
+        public DateTime? FechaFactura { get; set; }
+        public string NumeroFactura { get; set; }
+        public string NumeroRecibo { get; set; }
+        public decimal? MontoFactura { get; set; }
+        public decimal? MontoCheque { get; set; }
+        public decimal? MontoDeposito { get; set; }
+        public decimal? MontoEfectivo { get; set; }
+        public decimal? MontoFinanciado { get; set; }
+        public decimal? MontoTomaUsado { get; set; }
+        public decimal? MontoTransferencia { get; set; }
+        public string Comentarios { get; set; }
+        public string BusinessRulesIdentfier { get; set; }
+        public bool SkipBusinessRules0 { get; set; }
+        public bool BusinessRules0 { get; set; }
+        public bool BusinessRules1 { get; set; }
+        public DateTime? LastModificationTime { get; set; }
+        public long? LastModifierUserId { get; set; }
+        public bool HasBeenImported { get; set; }
+        public bool HasBeenCaptured { get; set; }
+        public bool HasBeenUpdated { get; set; }
+        public bool HasBeenDeleted { get; set; }
     }
 }

@@ -14,7 +14,6 @@ using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.Data;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Parametrization;
-using Peltafen.Compliance.TrackingNumbers;
 using Peltafen.Compliance.Universal;
 
 namespace Peltafen.Compliance.SosModule.Concesionarios

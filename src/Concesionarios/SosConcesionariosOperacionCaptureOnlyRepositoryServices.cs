@@ -6,7 +6,6 @@ using Abp.Domain.Repositories;
 using Abp.MultiTenancy;
 
 using Peltafen.Compliance.Commons;
-using Peltafen.Compliance.Configuration.Tenants;
 using Peltafen.Compliance.Data;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.People;

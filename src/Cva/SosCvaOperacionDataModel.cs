@@ -1,8 +1,6 @@
 using System;
 using Peltafen.Compliance.Commons;
-using Peltafen.Compliance.Configuration.Settings;
 using Peltafen.Compliance.Data;
-using Peltafen.Compliance.Data.Graph;
 using Peltafen.Compliance.Data.Query;
 using Peltafen.Compliance.SosModule.Operations;
 using Peltafen.Compliance.SosModule.Parametrization;

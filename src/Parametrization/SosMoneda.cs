@@ -8,5 +8,14 @@ namespace Peltafen.Compliance.SosModule.Parametrization
     public class SosMoneda : Descriptive
     {
         public long MonedaLocalId { get; set; }
+
+        public string Guid { get; set; }
+
+        /// <summary>
+        /// The currency's code number.
+        /// </summary>
+        public int MonedaId { get; set; }
+
+        public string Ratio { get; set; }
     }
 }

@@ -14,5 +14,12 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         public string ClaseSub { get; set; }
 
         public decimal? Monto { get; set; }
+
+        /// <summary>
+        /// Whether it is offered on capture grids.
+        /// </summary>
+        public bool EsCaptura { get; set; }
+
+        public bool IsEnabled { get; set; } = true;
     }
 }

@@ -7,5 +7,11 @@ namespace Peltafen.Compliance.SosModule.Parametrization
     /// </summary>
     public class SosProducto : Descriptive
     {
+        /// <summary>
+        /// Whether it is offered on capture grids.
+        /// </summary>
+        public bool EsCaptura { get; set; }
+
+        public bool IsEnabled { get; set; } = true;
     }
 }

@@ -11,7 +11,6 @@ using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Core.Shared.Configuration;
 using Peltafen.Compliance.Data;
 using Peltafen.Compliance.EntityFrameworkCore;
-using Peltafen.Compliance.Localization;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Parametrization;
 

@@ -1,6 +1,10 @@
 using Peltafen.Compliance.Data.Query;
 using System.Collections.Generic;
 using static Peltafen.Compliance.SosModule.Universal.SosCaptureBusinessRulesProcessControl;
+using Peltafen.Compliance.Data;
+using Peltafen.Compliance.Data.Capture;
+using Peltafen.Compliance.SosModule.Governance;
+using Peltafen.Compliance.SosModule.Operations;
 
 namespace Peltafen.Compliance.SosModule.Universal
 {
@@ -43,5 +47,12 @@ namespace Peltafen.Compliance.SosModule.Universal
                 "INSERT INTO Sos_OperationProcess (TenantId, OperationId, EntityName, Estado, Fecha) VALUES (@TenantId, @OperationId, @EntityName, 'Pending', SYSDATETIME())",
                 "TenantId", brpc.TenantId, "OperationId", brpc.Bri, "EntityName", brpc.Ic.BussinessEntityType);
         }
+
+        /// <summary>
+        /// Queues an operation captured through a data service (on its SQL Server) as an operation of the entity.
+        /// </summary>
+        public virtual void SubmitOperationToProcess(DataServices dataServices, string executionId, string operationId, string entityName, SosBusinesses business,
+            int empresaId, int? sucursalId, long? userId, EstadosDeProceso estado, EstadosDeProceso estadoSiguiente) =>
+            SubmitOperationToProcess(dataServices.DbApi, new SosCaptureBusinessRulesProcessControl { TenantId = dataServices.TenantId, Bri = operationId, Ic = new ImportConfiguration { BussinessEntityType = entityName } });
     }
 }

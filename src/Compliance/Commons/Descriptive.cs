@@ -1,5 +1,12 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
+using Peltafen.Compliance.Data;
+using Peltafen.Compliance.EntityFrameworkCore;
+using System.Text.Json.Serialization;
 
 namespace Peltafen.Compliance.Commons
 {
@@ -24,5 +31,29 @@ namespace Peltafen.Compliance.Commons
 
         [NotMapped]
         public string Description { get => Nombre; set => Nombre = value; }
+
+        /// <summary>
+        /// The interface list (IntFaceKey) the row is an item (IntFaceIsItemType) of, with its value.
+        /// </summary>
+        public string IntFaceKey { get; set; }
+
+        public bool? IntFaceIsItemType { get; set; }
+
+        public string IntFaceValue { get; set; }
+
+        public string BussinesValue { get; set; }
+
+        [NotMapped, JsonIgnore]
+        public long id => Id;
+
+        [NotMapped, JsonIgnore]
+        public string descripcion => Nombre;
+
+        /// <summary>
+        /// The options of a catalog table of the current tenant (codigo: the catalog's version).
+        /// </summary>
+        public static async Task<IEnumerable<ElementOptions>> GetCatálogoDescripciones(string codigo, TablasCatálodo tabla) =>
+            (await ComplianceUnitOfWorkExtensions.CurrentDbContext().Empresas.OrderBy(e => e.Nombre).ToListAsync())
+                .Select(e => new ElementOptions { Key = e.Id.ToString(), Value = e.Nombre });
     }
 }

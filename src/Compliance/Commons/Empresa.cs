@@ -1,4 +1,6 @@
 using Abp.Domain.Entities;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Text.Json.Serialization;
 
 namespace Peltafen.Compliance.Commons
 {
@@ -12,5 +14,17 @@ namespace Peltafen.Compliance.Commons
         public string Nombre { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        [NotMapped]
+        public string Name => Nombre;
+
+        [NotMapped]
+        public string Description => Nombre;
+
+        [NotMapped, JsonIgnore]
+        public int id => Id;
+
+        [NotMapped, JsonIgnore]
+        public string descripcion => Nombre;
     }
 }

@@ -1,3 +1,4 @@
+using System.Data.Common;
 using System.Linq;
 using Abp.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
@@ -9,6 +10,7 @@ using Peltafen.Compliance.Errors;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.SosModule.Alyc;
 using Peltafen.Compliance.SosModule.Banking;
+using Peltafen.Compliance.SosModule.Collaborators;
 using Peltafen.Compliance.SosModule.Concesionarios;
 using Peltafen.Compliance.SosModule.Cva;
 using Peltafen.Compliance.SosModule.Operations;
@@ -86,10 +88,55 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<ErrorLog> ErrorLogs { get; set; }
 
+        public DbSet<Sucursal> Sucursales { get; set; }
+
+        public DbSet<Pais> Pais { get; set; }
+
+        public DbSet<Provincia> Provincias { get; set; }
+
+        public DbSet<IdentificationType> IdentificationTypes { get; set; }
+
+        public DbSet<CollaboratorType> CollaboratorTypes { get; set; }
+
+        public DbSet<ApproxLocation> ApproxLocations { get; set; }
+
+        public DbSet<BicAddressType> BicAddressTypes { get; set; }
+
+        public DbSet<DespachoConcepto> DespachoConceptos { get; set; }
+
+        public DbSet<LiquidacionConcepto> LiquidacionConceptos { get; set; }
+
+        public DbSet<DespachoEgreso> DespachoEgresos { get; set; }
+
+        public DbSet<OrigenFondos> OrigenFondos { get; set; }
+
+        public DbSet<SosOperacionEstado> SosOperacionEstados { get; set; }
+
+        public DbSet<SosAlycBoleto> SosAlycBoletos { get; set; }
+
+        public DbSet<SosProductoTarjeta> SosProductoTarjetas { get; set; }
+
+        public DbSet<SosProductoPrestamo> SosProductoPrestamos { get; set; }
+
+        public IQueryable<User> Users => ComplianceUsers;
+
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
         }
+
+        /// <summary>
+        /// A context of the tenant on the connection (which it disposes with itself when it owns it).
+        /// </summary>
+        public ComplianceDbContext(int? tenantId, DbConnection connection, bool contextOwnsConnection)
+            : base(new DbContextOptionsBuilder<ComplianceDbContext>().UseSqlite(connection, contextOwnsConnection).Options)
+        {
+            _tenantId = tenantId;
+        }
+
+        private readonly int? _tenantId;
+
+        protected override int? CurrentTenantId => _tenantId ?? base.CurrentTenantId;
 
         /// <summary>
         /// The tenant the context works for (that of the unit of work, else of the session).

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Abp.Dependency;
 using Abp.Domain.Uow;
 using Microsoft.EntityFrameworkCore;
 
@@ -10,5 +14,31 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         /// </summary>
         public static TDbContext GetDbContext<TDbContext>(this IActiveUnitOfWork unitOfWork) where TDbContext : DbContext
             => Abp.EntityFrameworkCore.Uow.UnitOfWorkExtensions.GetDbContext<TDbContext>(unitOfWork);
+
+        /// <summary>
+        /// The compliance database of the current unit of work.
+        /// </summary>
+        public static ComplianceDbContext CurrentDbContext()
+            => IocManager.Instance.Resolve<IUnitOfWorkManager>().Current.GetDbContext<ComplianceDbContext>();
+
+        /// <summary>
+        /// The rows of an entity (whatever its key) in the unit of work's compliance database.
+        /// </summary>
+        public static UnitOfWorkRepository<TEntity> GetRepository<TEntity, TKey>(this IActiveUnitOfWork unitOfWork) where TEntity : class
+            => new UnitOfWorkRepository<TEntity>(unitOfWork.GetDbContext<ComplianceDbContext>().Set<TEntity>());
+    }
+
+    public class UnitOfWorkRepository<TEntity> where TEntity : class
+    {
+        private readonly DbSet<TEntity> _table;
+
+        public UnitOfWorkRepository(DbSet<TEntity> table)
+        {
+            _table = table;
+        }
+
+        public IQueryable<TEntity> GetAll() => _table;
+
+        public Task<List<TEntity>> GetAllListAsync() => _table.ToListAsync();
     }
 }

@@ -36,5 +36,10 @@ namespace Peltafen.Compliance.People
 
         [NotMapped]
         public string TipoDocIdentidadNro { get => Number; set => Number = value; }
+
+        public string DescriptiveName { get; set; }
+
+        [NotMapped]
+        public string IdTax { get => Number; set => Number = value; }
     }
 }

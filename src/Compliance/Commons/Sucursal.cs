@@ -1,0 +1,9 @@
+namespace Peltafen.Compliance.Commons
+{
+    /// <summary>
+    /// A branch of the tenant (a descriptive).
+    /// </summary>
+    public class Sucursal : Descriptive
+    {
+    }
+}
