@@ -21,5 +21,14 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         public long? CountryId { get; set; }
 
         public Country Country { get; set; }
+
+        public string Guid { get; set; }
+
+        /// <summary>
+        /// The currency's code number.
+        /// </summary>
+        public int MonedaId { get; set; }
+
+        public string Ratio { get; set; }
     }
 }

@@ -1,4 +1,6 @@
 using Abp.Domain.Entities;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Text.Json.Serialization;
 
 namespace Peltafen.Compliance.Commons
 {
@@ -14,5 +16,11 @@ namespace Peltafen.Compliance.Commons
         public bool IsDeleted { get; set; }
 
         public bool IEmpresaCanProcessRuleConfigurations { get; set; }
+
+        [NotMapped]
+        public string Name => Nombre;
+
+        [NotMapped]
+        public string Description => Nombre;
     }
 }
