@@ -110,7 +110,7 @@ namespace Peltafen.Compliance.SosModule
 
         protected IAbpSession Session => AbpSession;
 
-        protected int TenantId => AbpSession.GetTenantId();
+        protected int TenantId => GetTenantId();
 
         protected long? SosUserId => AbpSession.UserId;
 

@@ -1,6 +1,7 @@
 // Stand-in for ABP's EF Core integration (Abp.EntityFrameworkCore, not served here): a DbContext whose
 // SoftDelete, MustHaveTenant and MayHaveTenant filters follow the current unit of work, that turns a
-// delete of a soft-delete entity into IsDeleted = true (but for a HardDelete) and fills tenant and audit fields on save.
+// delete of a soft-delete entity into IsDeleted = true (but for a HardDelete) and fills tenant and audit fields on save
+// (the tenant also on an update whose entity has none).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -114,10 +115,7 @@ namespace Abp.EntityFrameworkCore
                 switch (entry.State)
                 {
                     case EntityState.Added:
-                        if (entry.Entity is IMustHaveTenant mustHaveTenant && mustHaveTenant.TenantId == 0)
-                        {
-                            mustHaveTenant.TenantId = CurrentTenantId ?? 0;
-                        }
+                        SetMustHaveTenantId(entry.Entity);
                         if (entry.Entity is IMayHaveTenant mayHaveTenant && mayHaveTenant.TenantId == null)
                         {
                             mayHaveTenant.TenantId = CurrentTenantId;
@@ -132,6 +130,8 @@ namespace Abp.EntityFrameworkCore
                         }
                         break;
                     case EntityState.Modified:
+                        // An entity updated from a mapped input comes without its tenant.
+                        SetMustHaveTenantId(entry.Entity);
                         SetModificationAuditProperties(entry.Entity, userId);
                         break;
                     case EntityState.Deleted:
@@ -151,6 +151,14 @@ namespace Abp.EntityFrameworkCore
                         }
                         break;
                 }
+            }
+        }
+
+        private void SetMustHaveTenantId(object entity)
+        {
+            if (entity is IMustHaveTenant mustHaveTenant && mustHaveTenant.TenantId == 0)
+            {
+                mustHaveTenant.TenantId = CurrentTenantId ?? 0;
             }
         }
 

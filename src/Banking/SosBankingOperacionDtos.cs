@@ -8,23 +8,6 @@ using Peltafen.Compliance.People;
 
 namespace Peltafen.Compliance.SosModule.Banking
 {
-    [AutoMapFrom(typeof(SosBankingOperacionListView))]
-    public class SosBankingOperacionDto
-    {
-        public string OperacionId { get; set; }
-        public Person Persona { get; set; }
-        public decimal? Monto { get; set; }
-        public DateTime Fecha { get; set; }
-        public long ConceptoId { get; set; }
-        public long MonedaId { get; set; }
-        public string MonedaCodigo { get; set; }
-        public long? PersonTipoId { get; set; }
-        public string PersonTipoNombre { get; set; }
-        public string OperacionNro { get; set; }
-        public long? ProductoId { get; set; }
-        public string ProductoNombre { get; set; }
-    }
-
     public class SosBankingOperacionListView
     {
         public string OperacionId { get; set; }
@@ -38,6 +21,12 @@ namespace Peltafen.Compliance.SosModule.Banking
         public string OperacionNro { get; set; }
         public long? ProductoId { get; set; }
         public string ProductoNombre { get; set; }
+    }
+
+    [AutoMapFrom(typeof(SosBankingOperacionListView))]
+    public class SosBankingOperacionDto : SosBankingOperacionListView
+    {
+        public string MonedaCodigo { get; set; }
     }
 
     /// <summary>

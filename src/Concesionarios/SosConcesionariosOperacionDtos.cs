@@ -1,5 +1,4 @@
 using System.Linq;
-using Abp.Application.Services.Dto;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.SosModule.Operations;
 
@@ -24,24 +23,11 @@ namespace Peltafen.Compliance.SosModule.Concesionarios
             Query<SosConcesionariosOperacionListView, SosConcesionariosOperacion>(cntx, cntx.SosConcesionariosOperacion, tenantId, filter);
     }
 
-    public class SosConcesionariosOperacionListInput : SosOperacionListInput
+    public class SosConcesionariosOperacionListInput : SosOperacionTextListInput
     {
-        public int TenantId { get; set; }
-
-        /// <summary>
-        /// Text looked for in the operation's number, person and type.
-        /// </summary>
-        public string Filter { get; set; }
-
-        public bool OnlyOwnTransactions { get; set; }
-
-        public int FilterSkipCount { get; set; }
     }
 
-    public class SosConcesionariosOperacionListOutput : PagedResultDto<SosConcesionariosOperacionListView>
+    public class SosConcesionariosOperacionListOutput : SosOperacionPageOutput<SosConcesionariosOperacionListView>
     {
-        public int MaxResultCount { get; set; }
-
-        public int SkipCount { get; set; }
     }
 }

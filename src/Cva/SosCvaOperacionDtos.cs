@@ -1,5 +1,4 @@
 using System.Linq;
-using Abp.Application.Services.Dto;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.SosModule.Operations;
 
@@ -24,24 +23,11 @@ namespace Peltafen.Compliance.SosModule.Cva
             Query<SosCvaOperacionListView, SosCvaOperacion>(cntx, cntx.SosCvaOperacion, tenantId, filter);
     }
 
-    public class SosCvaOperacionListInput : SosOperacionListInput
+    public class SosCvaOperacionListInput : SosOperacionTextListInput
     {
-        public int TenantId { get; set; }
-
-        /// <summary>
-        /// Text looked for in the operation's number, person and type.
-        /// </summary>
-        public string Filter { get; set; }
-
-        public bool OnlyOwnTransactions { get; set; }
-
-        public int FilterSkipCount { get; set; }
     }
 
-    public class SosCvaOperacionListOutput : PagedResultDto<SosCvaOperacionListView>
+    public class SosCvaOperacionListOutput : SosOperacionPageOutput<SosCvaOperacionListView>
     {
-        public int MaxResultCount { get; set; }
-
-        public int SkipCount { get; set; }
     }
 }

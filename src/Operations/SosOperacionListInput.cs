@@ -30,4 +30,32 @@ namespace Peltafen.Compliance.SosModule.Operations
 
         public DateTime? FechaOperacionTo { get; set; }
     }
+
+    /// <summary>
+    /// A list input of the businesses that take the tenant, a text filter and the own-transactions
+    /// choice in the body.
+    /// </summary>
+    public class SosOperacionTextListInput : SosOperacionListInput
+    {
+        public int TenantId { get; set; }
+
+        /// <summary>
+        /// Text looked for in the operation's number, person and type.
+        /// </summary>
+        public string Filter { get; set; }
+
+        public bool OnlyOwnTransactions { get; set; }
+
+        public int FilterSkipCount { get; set; }
+    }
+
+    /// <summary>
+    /// The operations listed and the page they were asked for.
+    /// </summary>
+    public class SosOperacionPageOutput<TView> : PagedResultDto<TView>
+    {
+        public int MaxResultCount { get; set; }
+
+        public int SkipCount { get; set; }
+    }
 }

@@ -91,10 +91,6 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<SosSgrOperacion> SosSgrOperacions { get; set; }
 
-        public IQueryable<Person> People => Persons;
-
-        public IQueryable<SosAlycOperacionListView> SosAlycOperacionListViews => SosOperacionListView.From<SosAlycOperacionListView, SosAlycOperacion>(this, SosAlycOperaciones);
-
         public DbSet<SosCaptureConfiguration> SosCaptureConfigurations { get; set; }
 
         public DbSet<ImportConfiguration> ImportConfigurations { get; set; }
@@ -112,20 +108,6 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         public DbSet<SosAcumulatorCalculo> SosAcumulatorCalculos { get; set; }
 
         public DbSet<RuleMetricComputation> RuleMetricComputations { get; set; }
-
-        /// <summary>
-        /// The accumulators with their configuration.
-        /// </summary>
-        public IQueryable<SosAcumulator> SosAcumulators => Sos_Acumuladores.Include(a => a.SosConfig);
-
-        /// <summary>
-        /// The options of a context made with new ComplianceDbContext() (set by the module at start).
-        /// </summary>
-        public static DbContextOptions<ComplianceDbContext> DefaultOptions { get; set; }
-
-        public ComplianceDbContext() : this(DefaultOptions)
-        {
-        }
 
         public DbSet<Tenant> Tenants { get; set; }
 
@@ -181,8 +163,25 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<SosProductoPrestamo> SosProductoPrestamos { get; set; }
 
+        public IQueryable<Person> People => Persons;
+
+        public IQueryable<SosAlycOperacionListView> SosAlycOperacionListViews => SosOperacionListView.From<SosAlycOperacionListView, SosAlycOperacion>(this, SosAlycOperaciones);
+
+        /// <summary>
+        /// The accumulators with their configuration.
+        /// </summary>
+        public IQueryable<SosAcumulator> SosAcumulators => Sos_Acumuladores.Include(a => a.SosConfig);
+
         public IQueryable<User> Users => ComplianceUsers;
 
+        /// <summary>
+        /// The options of a context made with new ComplianceDbContext() (set by the module at start).
+        /// </summary>
+        public static DbContextOptions<ComplianceDbContext> DefaultOptions { get; set; }
+
+        public ComplianceDbContext() : this(DefaultOptions)
+        {
+        }
 
         public ComplianceDbContext(DbContextOptions<ComplianceDbContext> options) : base(options)
         {
@@ -205,17 +204,5 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         /// The tenant the context works for (that of the unit of work, else of the session).
         /// </summary>
         public int? TenantId => CurrentTenantId;
-
-        /// <summary>
-        /// A tenant's row updated from a mapped input (that carries no tenant) stays the tenant's.
-        /// </summary>
-        protected override void ApplyAbpConcepts()
-        {
-            foreach (var entry in ChangeTracker.Entries<IMustHaveTenant>().Where(e => e.State == EntityState.Modified && e.Entity.TenantId == 0))
-            {
-                entry.Entity.TenantId = CurrentTenantId ?? 0;
-            }
-            base.ApplyAbpConcepts();
-        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -14,6 +15,26 @@ namespace Peltafen.Compliance.EntityFrameworkCore
         /// </summary>
         public static TDbContext GetDbContext<TDbContext>(this IActiveUnitOfWork unitOfWork) where TDbContext : DbContext
             => Abp.EntityFrameworkCore.Uow.UnitOfWorkExtensions.GetDbContext<TDbContext>(unitOfWork);
+
+        /// <summary>
+        /// The unit of work's context, working for the given tenant for the rest of the unit of work.
+        /// </summary>
+        public static Task<TDbContext> GetDbContextAsync<TDbContext>(this IActiveUnitOfWork unitOfWork, int? tenantId) where TDbContext : DbContext
+        {
+            unitOfWork.SetTenantId(tenantId);
+            return Task.FromResult(unitOfWork.GetDbContext<TDbContext>());
+        }
+
+        /// <summary>
+        /// Runs the query on the unit of work's accumulator context, for the given tenant.
+        /// </summary>
+        public static async Task<T> GetAcumulators<T>(this IActiveUnitOfWork unitOfWork, int tenantId, Func<ComplianceDbContext, Task<T>> query)
+        {
+            using (unitOfWork.SetTenantId(tenantId))
+            {
+                return await query(unitOfWork.GetDbContext<ComplianceDbContext>());
+            }
+        }
 
         /// <summary>
         /// The compliance database of the current unit of work.
