@@ -130,8 +130,12 @@ namespace Peltafen.Compliance.SosModule.Tests
             var dataServices = _host.Resolve<SosCvaOperacionCaptureOnlyDataServices>();
             var process = (SosOperacionBusinessProcess0)dataServices.GetBusinessProcess(true);
             Assert.IsType<SosCvaOperacionBusinessProcess0>(process);
-            Assert.ThrowsAny<Exception>(() => process.SubmitOperationToProcess(dataServices, "x", "OP1", "Sos.SosCvaOperacion", SosBusinesses.CVA, 1, null, 1, EstadosDeProceso.Completed, EstadosDeProceso.None));
-            Assert.Equal(new object[] { 517, "OP1", "Sos.SosCvaOperacion" }, dataServices.DbApi.CurrentCommand.Parameters.Cast<SqlParameter>().Select(p => p.Value));
+            Assert.ThrowsAny<Exception>(() => process.SubmitOperationToProcess(dataServices, "x", "OP1", "Sos.SosCvaOperacion", SosBusinesses.CVA, 3, null, 1, EstadosDeProceso.Completed, EstadosDeProceso.None));
+            var command = dataServices.DbApi.CurrentCommand;
+            var parameters = command.Parameters.Cast<SqlParameter>().ToDictionary(p => p.ParameterName, p => p.Value);
+            Assert.Equal(new object[] { 517, "OP1", "Sos.SosCvaOperacion", "CVA", 3, "Completed", "None" },
+                new[] { "@TenantId", "@OperationId", "@EntityName", "@Business", "@EmpresaId", "@Estado", "@EstadoSiguiente" }.Select(n => parameters[n]));
+            Assert.All(parameters.Keys, n => Assert.Contains(n, command.CommandText));
         }
 
         [Fact]

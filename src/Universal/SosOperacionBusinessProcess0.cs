@@ -2,7 +2,6 @@ using Peltafen.Compliance.Data.Query;
 using System.Collections.Generic;
 using static Peltafen.Compliance.SosModule.Universal.SosCaptureBusinessRulesProcessControl;
 using Peltafen.Compliance.Data;
-using Peltafen.Compliance.Data.Capture;
 using Peltafen.Compliance.SosModule.Governance;
 using Peltafen.Compliance.SosModule.Operations;
 
@@ -49,10 +48,14 @@ namespace Peltafen.Compliance.SosModule.Universal
         }
 
         /// <summary>
-        /// Queues an operation captured through a data service (on its SQL Server) as an operation of the entity.
+        /// Queues an operation captured through a data service (on its SQL Server) as an operation of the entity,
+        /// with its business, company, branch, user, execution and states.
         /// </summary>
         public virtual void SubmitOperationToProcess(DataServices dataServices, string executionId, string operationId, string entityName, SosBusinesses business,
             int empresaId, int? sucursalId, long? userId, EstadosDeProceso estado, EstadosDeProceso estadoSiguiente) =>
-            SubmitOperationToProcess(dataServices.DbApi, new SosCaptureBusinessRulesProcessControl { TenantId = dataServices.TenantId, Bri = operationId, Ic = new ImportConfiguration { BussinessEntityType = entityName } });
+            dataServices.DbApi.NQueryExecuteScalar(
+                "INSERT INTO Sos_OperationProcess (TenantId, OperationId, EntityName, ExecutionId, Business, EmpresaId, SucursalId, UserId, Estado, EstadoSiguiente, Fecha) VALUES (@TenantId, @OperationId, @EntityName, @ExecutionId, @Business, @EmpresaId, @SucursalId, @UserId, @Estado, @EstadoSiguiente, SYSDATETIME())",
+                "TenantId", dataServices.TenantId, "OperationId", operationId, "EntityName", entityName, "ExecutionId", executionId, "Business", business.ToString(),
+                "EmpresaId", empresaId, "SucursalId", sucursalId, "UserId", userId, "Estado", estado.ToString(), "EstadoSiguiente", estadoSiguiente.ToString());
     }
 }

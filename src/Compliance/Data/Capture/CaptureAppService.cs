@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Text.Json.Nodes;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Abp.Application.Services;
 using Abp.Authorization;
@@ -31,7 +31,7 @@ namespace Peltafen.Compliance.Data.Capture
         {
             var repositoryServices = await FindRepositoryServicesAsync(input.RepositoryName);
             var dataServices = (DataServices)IocResolver.Resolve(repositoryServices.GetRepositoryDataServiceType(input.RepositoryName));
-            var row = JObject.Parse(input.Row.ToJsonString());
+            var row = input.Row;
             dataServices.Upsert(AbpSession.TenantId, AbpSession.UserId, (IDataModel)row.ToObject(dataServices.ModelType), Guid.NewGuid().ToString("N"), row.ToString(Formatting.None));
         }
 
@@ -51,6 +51,19 @@ namespace Peltafen.Compliance.Data.Capture
     {
         public string RepositoryName { get; set; }
 
-        public JsonObject Row { get; set; }
+        [System.Text.Json.Serialization.JsonConverter(typeof(JObjectJsonConverter))]
+        public JObject Row { get; set; }
+    }
+
+    /// <summary>
+    /// Reads a JObject from the web API's JSON (System.Text.Json) and writes it back as it is.
+    /// </summary>
+    public class JObjectJsonConverter : System.Text.Json.Serialization.JsonConverter<JObject>
+    {
+        public override JObject Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) =>
+            JObject.Parse(JsonElement.ParseValue(ref reader).GetRawText());
+
+        public override void Write(Utf8JsonWriter writer, JObject value, JsonSerializerOptions options) =>
+            writer.WriteRawValue(value.ToString(Formatting.None));
     }
 }
