@@ -109,6 +109,72 @@ namespace Peltafen.Compliance.SosModule.Tests
         }
 
         [Fact]
+        public async Task Alyc_Concesionarios_and_Cva_rows_carry_the_operations_joins_and_take_product_and_company_filters()
+        {
+            await Joined<SosAlycOperacion>(613, "SosAlyc");
+            await Joined<SosConcesionariosOperacion>(615, "SosConcesionarios");
+            await Joined<SosCvaOperacion>(617, "SosCva");
+
+            var one = (await _host.Call(615, "SosConcesionarios", "GetOperacion", query: "?operacionId=J1-615"))["result"];
+            Assert.Equal(("AB123", "F-0001", 500.25m), ((string)one["dominio"], (string)one["numeroFactura"], (decimal)one["montoFactura"]));
+        }
+
+        /// <summary>
+        /// Two operations (Bono on an account of Norte, Accion on one of Sur; newest first) list with their super
+        /// fields, currencies, product, account, company and creation date. The Concesionarios/Cva input narrows
+        /// by product, company ids, company name, account and origin; Alyc's by the product.
+        /// </summary>
+        private async Task Joined<T>(int tenantId, string service) where T : SosOperacion, new()
+        {
+            var tipo = new SosOperacionTipo { TenantId = tenantId, Nombre = "Venta", Alias = "VT", Monto = 10 };
+            var peso = new SosMoneda { TenantId = tenantId, Nombre = "Peso" };
+            var bono = new SosProducto { TenantId = tenantId, Nombre = "Bono" };
+            var accion = new SosProducto { TenantId = tenantId, Nombre = "Accion" };
+            var norte = new Compliance.Commons.Empresa { TenantId = tenantId, Nombre = "Norte" };
+            var sur = new Compliance.Commons.Empresa { TenantId = tenantId, Nombre = "Sur" };
+            _host.Seed(tipo, peso, bono, accion, norte, sur);
+            var dolar = new SosMoneda { TenantId = tenantId, Nombre = "Dolar", MonedaLocalId = peso.Id };
+            var c1 = new Universal.SosCuenta { TenantId = tenantId, Numero = "N-1", EmpresaId = norte.Id };
+            var c2 = new Universal.SosCuenta { TenantId = tenantId, Numero = "S-2", EmpresaId = sur.Id };
+            _host.Seed(dolar, c1, c2);
+            T Venta(int n, SosProducto producto, Universal.SosCuenta cuenta)
+            {
+                var op = Op<T>($"J{n}-{tenantId}", tenantId, tipo.Id, $"2024-06-0{n} 10:30", producto: producto.Id);
+                (op.CuentaId, op.MonedaOperacionId, op.Field1Id, op.Field1Value, op.FieldSubtype, op.CreationApp) = (cuenta.Id, dolar.Id, n, "F" + n, "S" + n, "App" + n);
+                if (op is SosConcesionariosOperacion co)
+                    (co.Dominio, co.NumeroFactura, co.MontoFactura) = ("AB123", "F-0001", 500.25m);
+                return op;
+            }
+            _host.Seed(Venta(1, bono, c1), Venta(2, accion, c2));
+
+            async Task<Newtonsoft.Json.Linq.JToken> List(object filters)
+            {
+                var body = Newtonsoft.Json.Linq.JObject.FromObject(filters);
+                body["tenantId"] = tenantId;
+                return (await _host.Call(tenantId, service, "GetOperacionesForList", body))["result"];
+            }
+            string[] Ids(Newtonsoft.Json.Linq.JToken page) => page["items"].Select(i => ((string)i["operacionId"]).Split('-')[0]).ToArray();
+
+            var all = await List(new { maxResultCount = 10 });
+            Assert.Equal(new[] { "J2", "J1" }, Ids(all));
+            var row = all["items"][0];
+            Assert.Equal((2L, "F2", "S2", "VT", 10m, "Dolar", "Peso"), ((long)row["field1Id"], (string)row["field1Value"], (string)row["fieldSubtype"],
+                (string)row["operacionTipoAlias"], (decimal)row["operacionTipoMonto"], (string)row["monedaOperacionName"], (string)row["localMonedaOperacionName"]));
+            Assert.Equal(("Accion", "S-2", "Sur", new DateTime(2024, 6, 2, 10, 30, 0)), ((string)row["productoName"], (string)row["cuentaName"],
+                (string)row["cuentaEmpresaName"], (DateTime)row["createdDateTime"]));
+
+            var alyc = service == "SosAlyc";
+            Assert.Equal(new[] { "J1" }, Ids(await List(alyc ? new { productoId = bono.Id, maxResultCount = 10 } : (object)new { productIdsForFilter = new[] { new { id = bono.Id } } })));
+            if (!alyc)
+            {
+                Assert.Equal(new[] { "J2" }, Ids(await List(new { empresaIdsForFilter = new[] { new { id = sur.Id } } })));
+                Assert.Equal(new[] { "J1" }, Ids(await List(new { empresa = new { name = "Norte" } })));
+                Assert.Equal(new[] { "J2" }, Ids(await List(new { cuentaIdsForFilter = new[] { new { id = c2.Id } }, originsForFilter = new[] { new { name = "App2" } } })));
+                Assert.Empty(Ids(await List(new { cuentaIdsForFilter = new[] { new { id = c1.Id } }, originsForFilter = new[] { new { name = "App2" } } })));
+            }
+        }
+
+        [Fact]
         public Task Psp_gets_the_tenants_operation_and_pages_the_joined_list() => PspOrSgr<SosPspOperacion>(609, "SosPsp");
 
         [Fact]

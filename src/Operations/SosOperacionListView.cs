@@ -64,8 +64,8 @@ namespace Peltafen.Compliance.SosModule.Operations
         public string TargetId { get; set; }
 
         /// <summary>
-        /// The operations as list rows, with their type and person names (left joins: a row is kept
-        /// without them).
+        /// The operations as list rows, with the names of their type, person, currencies, product,
+        /// account, account's company and creator user (left joins: a row is kept without them).
         /// </summary>
         public static IQueryable<T> From<T, TOperacion>(ComplianceDbContext cntx, IQueryable<TOperacion> operaciones)
             where T : SosOperacionListView, new()
@@ -73,6 +73,12 @@ namespace Peltafen.Compliance.SosModule.Operations
             from o in operaciones
             from ot in cntx.SosOperacionTipos.Where(ot => ot.Id == o.OperacionTipoId).DefaultIfEmpty()
             from p in cntx.HlPeople.Where(p => p.PersonId == o.PersonId).DefaultIfEmpty()
+            from c in cntx.SosCuentas.Where(c => c.Id == o.CuentaId).DefaultIfEmpty()
+            from pd in cntx.SosProductos.Where(pd => pd.Id == o.ProductoId).DefaultIfEmpty()
+            from me in cntx.SosMonedas.Where(me => me.Id == o.MonedaOperacionId).DefaultIfEmpty()
+            from local in cntx.SosMonedas.Where(local => local.Id == me.MonedaLocalId).DefaultIfEmpty()
+            from cuentaEmpresa in cntx.Empresas.Where(cuentaEmpresa => cuentaEmpresa.Id == c.EmpresaId).DefaultIfEmpty()
+            from oficial in cntx.ComplianceUsers.Where(oficial => oficial.Id == o.CreatorUserId).DefaultIfEmpty()
             select new T
             {
                 OperacionId = o.Id,
@@ -80,19 +86,54 @@ namespace Peltafen.Compliance.SosModule.Operations
                 OperacionNro = o.OperacionNro,
                 OperacionTipoId = o.OperacionTipoId,
                 OperacionTipoName = ot.Nombre,
+                OperacionTipoAlias = ot.Alias,
+                OperacionClase = ot.Clase,
+                OperacionSubClase = ot.ClaseSub,
+                OperacionTipoMonto = ot.Monto.HasValue ? ot.Monto.Value : 0,
                 PersonId = o.PersonId,
                 PersonName = p.Name,
+                PersonSecondName = p.SecondName,
                 PersonSurName = p.SurName,
+                PersonLastName = p.LastName,
+                PersonType = p.PersonTypeId,
+                MonedaOperacionName = me.Nombre,
+                MonedaOperacionCoeficiente = o.Coeficiente,
                 MontoMonedaOperacion = o.MontoMonedaOperacion,
+                LocalMonedaOperacionName = local.Nombre,
                 MontoMonedaLocal = o.MontoMonedaLocal,
                 FechaOperacion = o.FechaOperacion,
                 FechaInformacion = o.FechaInformacion,
                 ProductoId = o.ProductoId,
+                ProductoName = pd.Nombre,
                 CuentaId = o.CuentaId,
+                CuentaName = c.Numero,
+                CuentaEmpresaName = cuentaEmpresa.Nombre,
+                CuentaFechaInicio = c.Apertura,
                 CreationApp = o.CreationApp,
                 CreationTime = o.CreationTime,
                 CreatorUserId = o.CreatorUserId,
+                OficialName = oficial.Name,
+                CreatedDateTime = o.CreationTime,
+                CreatedByFullName = oficial.FullName,
+                Field1Id = o.Field1Id,
+                Field2Id = o.Field2Id,
+                Field3Id = o.Field3Id,
+                Field4Id = o.Field4Id,
+                Field5Id = o.Field5Id,
+                Field6Id = o.Field6Id,
+                Field7Id = o.Field7Id,
+                Field8Id = o.Field8Id,
+                Field1Value = o.Field1Value,
+                Field2Value = o.Field2Value,
+                Field3Value = o.Field3Value,
+                Field4Value = o.Field4Value,
+                Field5Value = o.Field5Value,
+                Field6Value = o.Field6Value,
+                Field7Value = o.Field7Value,
+                Field8Value = o.Field8Value,
+                FieldSubtype = o.FieldSubtype,
                 SourceId = o.Id,
+                TargetId = "",
             };
 
         /// <summary>
@@ -112,17 +153,28 @@ namespace Peltafen.Compliance.SosModule.Operations
             onlyOwnTransactions ? results.Where(x => x.CreatorUserId == userId) : results;
 
         /// <summary>
-        /// The request's own filters: types and persons (a null list filters nothing) and the
+        /// The request's own filters: types, products, companies (of the account), accounts, persons
+        /// and origins (a null list filters nothing), the account's company by name and the
         /// operation dates, both bounds inclusive.
         /// </summary>
         public static IQueryable<T> LocalFilters<T>(ComplianceDbContext cntx, IQueryable<T> results, SosOperacionListInput input)
             where T : SosOperacionListView
         {
             var optypeids = input.OpTypeIdsForFilter?.Select(t => t.Id).ToArray();
+            var productids = input.ProductIdsForFilter?.Select(t => t.Id).ToArray();
+            var empresaids = input.EmpresaIdsForFilter?.Select(t => t.Id).ToArray();
+            var cuentaids = input.CuentaIdsForFilter?.Select(t => t.Id).ToArray();
             var personids = input.PersonIdsForFilter?.Select(t => t.Id).ToArray();
+            var origins = input.OriginsForFilter?.Select(t => t.Name).ToArray();
+            var empresa = input.Empresa?.Name;
             return results.Where(x =>
                 (optypeids == null || optypeids.Contains(x.OperacionTipoId)) &&
+                (productids == null || productids.Contains(x.ProductoId)) &&
+                (empresaids == null || cntx.SosCuentas.Any(c => c.Id == x.CuentaId && empresaids.Contains(c.EmpresaId))) &&
+                (cuentaids == null || cuentaids.Contains(x.CuentaId)) &&
                 (personids == null || personids.Contains(x.PersonId)) &&
+                (origins == null || origins.Contains(x.CreationApp)) &&
+                (input.Empresa == null || x.CuentaEmpresaName == empresa) &&
                 (input.FechaOperacionFrom == null || x.FechaOperacion >= input.FechaOperacionFrom) &&
                 (input.FechaOperacionTo == null || x.FechaOperacion <= input.FechaOperacionTo));
         }
