@@ -11,6 +11,7 @@ using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.Agent.Storages;
+using Peltafen.Compliance.Configuration;
 using Peltafen.Compliance.Data.Capture;
 using Peltafen.Compliance.Data.Query;
 using Peltafen.Compliance.EntityFrameworkCore;
@@ -89,6 +90,32 @@ namespace Peltafen.Compliance.SosModule.Tests
             Assert.Equal(100.5m, ops[0].MontoMonedaOperacion);
             Assert.Equal(32, ops[0].Id.Length);
             await Until(() => File.Exists(Path.Combine(Folder(config, "Backup"), "ops.txt")));
+        }
+
+        [Fact]
+        public async Task An_operation_capture_launched_from_the_api_imports_the_file_of_each_business()
+        {
+            if (Directory.Exists(Path.Combine(LocalFileStorage.DefaultRootPath, "309")))
+                Directory.Delete(Path.Combine(LocalFileStorage.DefaultRootPath, "309"), true);
+            var config = new SosCaptureConfiguration { TenantId = 309, CaptureName = "Operaciones", EsArchivoLocal = true, ContextTypeId = (int)FroappContextTypes.Operation };
+            config.ImportConfigurationList.Add(new ImportConfiguration { TenantId = 309, IdentificationCode = "ALY", BussinessEntityType = "SosAlycOperacion", TableName = "SosAlycOperaciones", ColumnNames = "OperacionNro,AcumulatorInfo", Separator = ";" });
+            config.ImportConfigurationList.Add(new ImportConfiguration { TenantId = 309, IdentificationCode = "PSP", BussinessEntityType = "SosPspOperacion", TableName = "SosPspOperacions", ColumnNames = "OperacionNro,AlertConfigurations", Separator = "|" });
+            _host.Seed(config);
+            File.WriteAllText(Path.Combine(Folder(config, "Source"), "ALY.txt"), "A-1;acc1\nA-2;acc2\nA-3;x;y\n");
+            File.WriteAllText(Path.Combine(Folder(config, "Source"), "PSP.txt"), "P-1|[]\nP-2|[]\nP-3\n");
+
+            Assert.True((bool)(await _host.Call(309, "SosParametrization", "LaunchCaptureBackgroundJob", new { id = config.Id }))["success"]);
+
+            string[] Errors() => Query(db => db.ErrorLogs.IgnoreQueryFilters().Where(x => x.TenantId == 309).Select(x => x.Message).ToArray());
+            await Until(() => Errors().Length == 6);
+            Assert.Equal(new[] { "A-1", "A-2" }, Query(db => db.SosAlycOperaciones.Where(x => x.TenantId == 309).Select(x => x.OperacionNro).OrderBy(x => x).ToList()));
+            Assert.Equal(new[] { "P-1", "P-2" }, Query(db => db.SosPspOperacions.Where(x => x.TenantId == 309).Select(x => x.OperacionNro).OrderBy(x => x).ToList()));
+            Assert.True(File.Exists(Path.Combine(Folder(config, "Backup"), "ALY.txt")) && File.Exists(Path.Combine(Folder(config, "Backup"), "PSP.txt")));
+            Assert.Contains(Errors(), e => e.StartsWith("ALY.txt, línea 3:"));
+            Assert.Contains(Errors(), e => e.StartsWith("PSP.txt, línea 3:"));
+            // Business process 0 ran for each stored operation and stopped at SQL Server.
+            Assert.Equal(2, Errors().Count(e => e.StartsWith("Reglas de negocio de SosAlycOperacion ")));
+            Assert.Equal(2, Errors().Count(e => e.StartsWith("Reglas de negocio de SosPspOperacion ")));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ using Abp.Domain.Entities;
 using Abp.Domain.Uow;
 using Microsoft.EntityFrameworkCore;
 using Peltafen.Compliance.EntityFrameworkCore;
+using Peltafen.Compliance.Errors;
 
 namespace Peltafen.Compliance.Data.Capture.Services
 {
@@ -19,7 +20,20 @@ namespace Peltafen.Compliance.Data.Capture.Services
     {
         public ImportConfiguration Configuration { get; set; }
 
-        public IEnumerable<ImportConfiguration> GetExternalCaptureConfigurations() => Configuration.ExternalCaptureConfigurations;
+        /// <summary>
+        /// Imports the files (see ImportPlainTextFile), records each rejected line in ErrorLogs and
+        /// gives the external capture configurations, each with the entities it stored.
+        /// </summary>
+        public IEnumerable<ImportConfiguration> GetExternalCaptureConfigurations()
+        {
+            var db = IocManager.Instance.Resolve<ICurrentUnitOfWorkProvider>().Current.GetDbContext<ComplianceDbContext>();
+
+            foreach (var exceptions in ImportPlainTextFile())
+                foreach (var exception in exceptions)
+                    db.Add(new ErrorLog { TenantId = Configuration.TenantId, Source = $"{nameof(ImportPlainTextFileWithSeparatorsService)} {Configuration.Name}/{Configuration.FileName}", Severity = "Error", Message = exception.Message });
+
+            return Configuration.ExternalCaptureConfigurations;
+        }
 
         /// <summary>
         /// Imports the files one by one, yielding each file's errors (one per rejected line) once
