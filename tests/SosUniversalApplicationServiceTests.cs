@@ -49,6 +49,22 @@ namespace Peltafen.Compliance.SosModule.Tests
         }
 
         [Fact]
+        public async Task An_account_form_posted_back_unchanged_keeps_its_suppression_and_credit_limit()
+        {
+            await _host.Call(108, Service, "CreateOrUpdateCuenta", new { numero = "F-1", supression = "Baja", limiteCredito = 5000m });
+            var id = (long)(await _host.Call(108, Service, "GetCuentasForList", new { }))["result"]["items"][0]["id"];
+
+            var form = (await _host.Call(108, Service, "GetCuentaForEdit", query: $"?Id={id}"))["result"]["sosCuenta"];
+            Assert.Equal("Baja", (string)form["supression"]);
+            Assert.Equal(5000m, (decimal)form["limiteCredito"]);
+            Assert.True((bool)(await _host.Call(108, Service, "CreateOrUpdateCuenta", form))["success"]);
+
+            var stored = (await _host.Call(108, Service, "GetCuentaForEdit", query: $"?Id={id}"))["result"]["sosCuenta"];
+            Assert.Equal("Baja", (string)stored["supression"]);
+            Assert.Equal(5000m, (decimal)stored["limiteCredito"]);
+        }
+
+        [Fact]
         public async Task A_deleted_account_is_hidden_until_recovered()
         {
             await _host.Call(104, Service, "CreateOrUpdateCuenta", new { numero = "D-1" });
@@ -83,6 +99,12 @@ namespace Peltafen.Compliance.SosModule.Tests
             Assert.Equal("Ana Perez", (string)ofPerson.Single()["personFullName"]);
 
             var linkId = (long)links["items"][0]["id"];
+            var form = (await _host.Call(105, Service, "GetCuentaPersonForEdit", query: $"?Id={linkId}"))["result"]["sosCuentaPerson"];
+            Assert.Equal((cuenta.Id, "H-1", ana.Id, "Ana Perez"), ((long)form["sosCuenta"]["id"], (string)form["sosCuenta"]["numero"], (long)form["person"]["id"], (string)form["person"]["fullName"]));
+            form["porcentajePropiedad"] = 50m;
+            Assert.True((bool)(await _host.Call(105, Service, "CreateOrUpdateCuentaPerson", form))["success"]);
+            var edited = (await _host.Call(105, Service, "GetCuentaPersonForEdit", query: $"?Id={linkId}"))["result"]["sosCuentaPerson"];
+            Assert.Equal(50m, (decimal)edited["porcentajePropiedad"]);
             await _host.Call(105, Service, "DeleteCuentaPerson", new { id = linkId });
             Assert.Equal(0, (int)(await _host.Call(105, Service, "GetCuentaPersonForList", new { sosCuentaId = cuenta.Id }))["result"]["totalCount"]);
             await _host.Call(105, Service, "RecoverCuentaPerson", new { id = linkId });

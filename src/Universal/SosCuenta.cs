@@ -56,5 +56,11 @@ namespace Peltafen.Compliance.SosModule.Universal
 
         [NotMapped]
         public DateTime? ContratoFechaInicio { get => Apertura; set => Apertura = value; }
+
+        [NotMapped]
+        public string Supression { get => Suppression; set => Suppression = value; }
+
+        [NotMapped]
+        public decimal? LimiteCredito { get => Limite; set => Limite = value; }
     }
 }

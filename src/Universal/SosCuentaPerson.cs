@@ -1,13 +1,16 @@
 using System;
 using Abp.Domain.Entities;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Peltafen.Compliance.People;
 
 namespace Peltafen.Compliance.SosModule.Universal
 {
     /// <summary>
     /// A person's link to an account (holder, additional, beneficiary); RelationTypeKey is the id of
-    /// a TipoRelacion descriptive.
+    /// a TipoRelacion descriptive. The link is loaded with its account and person.
     /// </summary>
+    [EntityTypeConfiguration(typeof(SosCuentaPersonTypeConfiguration))]
     public class SosCuentaPerson : Entity<long>, IMustHaveTenant, ISoftDelete
     {
         public int TenantId { get; set; }
@@ -15,6 +18,8 @@ namespace Peltafen.Compliance.SosModule.Universal
         public bool IsDeleted { get; set; }
 
         public long SosCuentaId { get; set; }
+
+        public SosCuenta SosCuenta { get; set; }
 
         public long PersonId { get; set; }
 
@@ -111,5 +116,16 @@ namespace Peltafen.Compliance.SosModule.Universal
         public int? PeriodCacValYear { get; set; }
 
         public decimal? PeriodCacVal { get; set; }
+    }
+
+    public class SosCuentaPersonTypeConfiguration : IEntityTypeConfiguration<SosCuentaPerson>
+    {
+        public void Configure(EntityTypeBuilder<SosCuentaPerson> builder)
+        {
+            builder.HasOne(cp => cp.SosCuenta).WithMany().HasForeignKey(cp => cp.SosCuentaId);
+            builder.HasOne(cp => cp.Person).WithMany().HasForeignKey(cp => cp.PersonId);
+            builder.Navigation(cp => cp.SosCuenta).AutoInclude();
+            builder.Navigation(cp => cp.Person).AutoInclude();
+        }
     }
 }
