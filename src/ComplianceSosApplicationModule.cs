@@ -16,7 +16,6 @@ using Microsoft.Extensions.Configuration;
 using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.Alerts.Operational;
 
-using Peltafen.Compliance.Data;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.People;
 using Peltafen.Compliance.Resources;
@@ -60,9 +59,6 @@ namespace Peltafen.Compliance.SosModule
             AbpEntityFrameworkCoreModule.RegisterDbContext<ComplianceDbContext>(IocManager);
             IocManager.Register<IDbPerTenantConnectionStringResolver, DbPerTenantConnectionStringResolver>(DependencyLifeStyle.Transient);
             AlertService = IocManager.Resolve<IAlertService>();
-
-            IocManager.IocContainer.Register(Castle.MicroKernel.Registration.Component.For<IValueProvider>().ImplementedBy<SosUmbralValueProvider>()
-                .Named(SosUmbralMetadata.ProviderName).LifestyleTransient());
 
             PersonIntegracionService = IocManager.Resolve<PersonIntegracionService>();
             SosCuentaRepository = IocManager.Resolve<IRepository<SosCuenta, long>>();

@@ -95,7 +95,7 @@ namespace Peltafen.Compliance.SosModule.Tests
 
             await initializer.InitializeTenantAsync(903, 904);
 
-            var baseAcum = new SosAcumulatorConfiguration { TenId = 905, AclNombre = "Base 'A'", AclCalculo = "SUM", AclPeriodo = "MM" };
+            var baseAcum = new SosAcumulatorConfiguration { TenId = 905, AclNombre = "Base 'A'", AclDescripcion = "D", AclCalculo = "SUM", AclPeriodo = "MM" };
             _host.Seed(baseAcum, new ResponsabilityBase { TenId = 905, AccessorKindId = 1, ProductId = 1 });
             var commands = new List<object>();
             using var listener = DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(l =>
@@ -111,6 +111,10 @@ namespace Peltafen.Compliance.SosModule.Tests
             var command = Assert.IsType<Microsoft.Data.SqlClient.SqlCommand>(commands.First());
             Assert.StartsWith("insert into SosAcumulatorConfigurations\n(TEN_ID,ACLNOMBRE,", command.CommandText.Replace("\r", ""));
             Assert.Equal((906, "Base 'A'", (object)DBNull.Value), (command.Parameters["TEN_ID"].Value, command.Parameters["ACLNOMBRE"].Value, command.Parameters["TBC_ID"].Value));
+            // The schema takes that insert, and the row is tenant 906's.
+            db.Database.ExecuteSqlRaw(command.CommandText, command.Parameters.Cast<Microsoft.Data.SqlClient.SqlParameter>().Select(p => new Microsoft.Data.Sqlite.SqliteParameter("@" + p.ParameterName, p.Value)));
+            var copied = db.SosAcumulatorConfigurations.Single(c => c.TenId == 906);
+            Assert.Equal((906, "SUM", false), (copied.TenantId, copied.AclCalculo, copied.IsActive));
 
             _host.Seed(new SosAcumulatorConfiguration { TenId = 907, BaseConceptId = "ACUM" + baseAcum.Id });
             commands.Clear();

@@ -80,6 +80,12 @@ namespace Peltafen.Compliance.SosModule.Tests
 
             Assert.StartsWith("El acumulador que intenta activar", (string)refused["error"]["details"]);
             Assert.Equal(new[] { "Acum402-activo" }, await Names(402, "GetAcumuladoresForList", "name", new { name = "Acum402" }));
+
+            // Another tenant sees none of them and activates its own.
+            Assert.Empty(await Names(412, "GetAcumuladoresForList", "name", new { showDeletedItems = true }));
+            Assert.False((bool)(await _host.Call(412, "SosParametrization", "GetAcumuladorForEdit", query: $"?Id={id}"))["success"]);
+            await Ok(412, "CreateOrUpdateAcumulador", new { name = "Acum412-activo", isActive = true });
+            Assert.Equal(new[] { "Acum412-activo" }, await Names(412, "GetAcumuladoresForList", "name", new { }));
         }
 
         [Fact]
@@ -178,6 +184,7 @@ namespace Peltafen.Compliance.SosModule.Tests
         {
             var umbral = await Ok(409, "CreateOrUpdateUmbral", new { concep = "Cheques", concepValue = "5000" });
             var provider = Abp.Dependency.IocManager.Instance.IocContainer.Resolve<IValueProvider>("SosUmbral");
+            Assert.Single(Abp.Dependency.IocManager.Instance.IocContainer.ResolveAll<IValueProvider>(), p => p.ProviderName == "SosUmbral");
 
             var option = (await provider.GetOptionsAsync(409)).Single();
 
@@ -191,16 +198,19 @@ namespace Peltafen.Compliance.SosModule.Tests
         {
             var banco = new Empresa { TenantId = 410, Nombre = "Banco", IEmpresaCanProcessRuleConfigurations = true };
             var financiera = new Empresa { TenantId = 410, Nombre = "Financiera", IEmpresaCanProcessRuleConfigurations = true };
-            _host.Seed(banco, financiera);
+            var cerrada = new Empresa { TenantId = 410, Nombre = "Cerrada", IEmpresaCanProcessRuleConfigurations = true, IsDeleted = true };
+            _host.Seed(banco, financiera, cerrada);
             object Company(Empresa e, string parameter) => new { empresaid = e.Id, listPersonConfigParameters = new[] { new { name = parameter, codigoTipoBase = "NUM" } } };
             var first = await Ok(410, "CreateOrUpdateAperturacionOperacionCuentaPerson", new { aperturaAlertConfigKeyIdentifier = "ALERTA", companyCongigs = new[] { Company(banco, "Edad") } });
-            await Ok(410, "CreateOrUpdateAperturacionOperacionCuentaPerson", new { aperturaMatrixConfigKeyIdentifier = "MATRIZ", companyCongigs = new[] { Company(banco, "Ingresos") } });
+            await Ok(410, "CreateOrUpdateAperturacionOperacionCuentaPerson", new { aperturaMatrixConfigKeyIdentifier = "MATRIZ", companyCongigs = new[] { Company(cerrada, "Ingresos") } });
             await Ok(410, "CreateOrUpdateAperturacionOperacionCuentaPerson", new { id = (long)first["id"], aperturaAlertConfigKeyIdentifier = "ALERTA", companyCongigs = new[] { Company(banco, "Edad"), Company(financiera, "Antiguedad") } });
 
             var edit = await Ok(410, "GetAperturacionOperacionCuentaPersonForEdit", query: $"?Id={first["id"]}");
             Assert.Equal(("ALERTA", "OperacionCuentaPerson"), ((string)edit["aperturaAlertConfigKeyIdentifier"], (string)edit["aperturaMatrixConfigKeyIdentifier"]));
             Assert.Equal(new[] { "Banco", "Financiera" }, edit["companyCongigs"].Select(c => (string)c["empresa"]["nombre"]));
             Assert.Equal(new[] { "ALERTA" }, await Names(410, "GetAperturacionOperacionCuentaPersonForList", "aperturaAlertConfigKeyIdentifier", new { name = "Antiguedad" }));
+            // A deleted company still shows its name in the list.
+            Assert.Equal("Cerrada", (string)(await Ok(410, "GetAperturacionOperacionCuentaPersonForList", new { name = "Ingresos" }))["items"][0]["companyCongigs"][0]["empresa"]["nombre"]);
 
             await DeleteAndRecover(410, "AperturacionOperacionCuentaPerson", "GetAperturacionOperacionCuentaPersonForList", "aperturaAlertConfigKeyIdentifier", (long)first["id"], "ALERTA");
             Assert.Equal("Antiguedad", (string)(await Ok(410, "GetAperturacionOperacionCuentaPersonForList", new { name = "Antiguedad" }))["items"][0]["companyCongigs"][1]["listPersonConfigParameters"][0]["name"]);

@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Globalization;
 using System.Linq;
+using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.EntityFrameworkCore;
 
@@ -14,8 +17,10 @@ namespace Peltafen.Compliance.SosModule.Parametrization
 {
     /// <summary>
     /// The configuration of an accumulator: which operations it counts and over which period.
+    /// Stored under the columns the tenant initializer's insert writes.
     /// </summary>
-    public class SosAcumulatorConfiguration : FullAuditedEntity<long>
+    [EntityTypeConfiguration(typeof(SosAcumulatorConfigurationTypeConfiguration))]
+    public class SosAcumulatorConfiguration : FullAuditedEntity<long>, IMustHaveTenant
     {
         /// <summary>
         /// The configuration id as the accumulator keys carry it.
@@ -23,7 +28,13 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         [NotMapped]
         public long AclId { get => Id; set => Id = value; }
 
+        [Column("TEN_ID")]
         public int TenId { get; set; }
+
+        /// <summary>
+        /// TenId, as ABP's tenant filter reads it (a column computed from TEN_ID).
+        /// </summary>
+        public int TenantId { get => TenId; set => TenId = value; }
 
         public string BaseConceptId { get; set; }
 
@@ -64,14 +75,18 @@ namespace Peltafen.Compliance.SosModule.Parametrization
         /// </summary>
         public string AclPeriodo { get; set; }
 
+        [Column("FNC_ID")]
         public long FncId { get; set; }
 
+        [Column("TBC_ID")]
         public long? TbcId { get; set; }
 
+        [Column("NPR_ID")]
         public long? NprId { get; set; }
 
         public string AclFiltroProductoSujeto { get; set; }
 
+        [Column("ORE_ID")]
         public long? OreId { get; set; }
 
         public string AclFiltroOrigenSujeto { get; set; }
@@ -106,6 +121,7 @@ namespace Peltafen.Compliance.SosModule.Parametrization
 
         public DateTime AclModificado { get; set; }
 
+        [Column("CFI_ID")]
         public long? CfiId { get; set; }
 
         public string AclAcumutter { get; set; }
@@ -229,5 +245,23 @@ namespace Peltafen.Compliance.SosModule.Parametrization
 
         [NotMapped]
         public List<EntityColumnMetadata> ColumnsForFilterTable { get; set; } = new List<EntityColumnMetadata>();
+    }
+
+    public class SosAcumulatorConfigurationTypeConfiguration : IEntityTypeConfiguration<SosAcumulatorConfiguration>
+    {
+        public void Configure(EntityTypeBuilder<SosAcumulatorConfiguration> builder)
+        {
+            builder.Property(c => c.TenantId).HasComputedColumnSql("TEN_ID");
+            // Defaults for the columns the tenant initializer's insert leaves out.
+            builder.Property(c => c.CreationTime).HasDefaultValueSql("CURRENT_TIMESTAMP");
+            builder.Property(c => c.AceID).HasDefaultValue(0L);
+            builder.Property(c => c.AceIDSos).HasDefaultValue(0L);
+            foreach (var flag in new[] { "IsDeleted", "IsActive", "PublicarEnPortalUsuario", "UseCongruenceSchemaForOurApplicationEngine",
+                "NotifyUpdatesByEmail", "UseInDataCapture", "UseInDataImport", "UsePostProcessButton", "UseDataViewResult",
+                "UseMasterWithOutDetail", "UseBackgroundJobForPostProcessing", "UseSosWorkProcessControl" })
+            {
+                builder.Property(flag).HasDefaultValue(false);
+            }
+        }
     }
 }

@@ -7,7 +7,7 @@ namespace Peltafen.Compliance.Commons
     /// <summary>
     /// A company of the tenant.
     /// </summary>
-    public class Empresa : Entity, IMustHaveTenant, ISoftDelete
+    public class Empresa : Entity, IMustHaveTenant
     {
         public int TenantId { get; set; }
 
