@@ -8,6 +8,7 @@ using Abp.Events.Bus;
 using Castle.Core.Logging;
 using Microsoft.Data.SqlClient;
 using Microsoft.EntityFrameworkCore;
+using Newtonsoft.Json.Linq;
 using Peltafen.Compliance.Agent;
 using Peltafen.Compliance.Alerts.Operational;
 using Peltafen.Compliance.CancelTokens;
@@ -90,9 +91,11 @@ namespace Peltafen.Compliance.SosModule.Tests
         }
 
         [Fact]
-        public async Task Marking_an_alert_unusual_authorizes_it_and_its_job_takes_the_operation_out_of_statistics()
+        public async Task Marking_an_alert_unusual_authorizes_it_and_its_job_takes_the_operation_out_of_statistics_keeping_the_alerts_data()
         {
-            _host.Seed(new OperationalAlert { Id = "oa-805", TenantId = 801, OperationId = "op-805", SeFileCode = "SE-1", InvolveInWarning = "SI" });
+            _host.Seed(new OperationalAlert { Id = "oa-805", TenantId = 801, OperationId = "op-805", SeFileCode = "SE-1", InvolveInWarning = "SI" },
+                new Alert { Id = "al-805", TenantId = 801, Clob = "{\"SeFileCode\":\"SE-0\",\"SeInformationResultId\":9}",
+                    ViolatedRuleInfo = new ViolatedRuleInfo { RuleCode = "R-9", AlertType = "T-1", OperationHierarchy = new OperationHierarchy { Operation = new AlertOperation { Id = "op-805" } } } });
             var events = new List<CarrierEventArgs>();
             using var handler = _host.Resolve<IEventBus>().Register<CarrierEventArgs>(e => events.Add(e));
 
@@ -103,13 +106,19 @@ namespace Peltafen.Compliance.SosModule.Tests
             {
                 var operational = db.Object.OperationalAlerts.IgnoreQueryFilters().Single(a => a.Id == "oa-805");
                 Assert.Equal(("Inusual", true, false, "NO"), (operational.Opinion, operational.Authorized, operational.InvolveInStatistics, operational.InvolveInWarning));
-                var alert = db.Object.Alerts.IgnoreQueryFilters().Single(a => a.ViolatedRuleInfo.OperationHierarchy.Operation.Id == "op-805");
-                Assert.Equal(alert.Id, db.Object.AgentTaskStatuses.IgnoreQueryFilters().Single(s => s.TaskName == RemoveOperationsFromStatistictsJob.TaskName && s.TenantId == 801).Key);
+                Assert.Equal("al-805", db.Object.AgentTaskStatuses.IgnoreQueryFilters().Single(s => s.TaskName == RemoveOperationsFromStatistictsJob.TaskName && s.TenantId == 801).Key);
             }
             for (var i = 0; i < 40 && !events.Any(e => e.Key == "op-805"); i++)
                 await Task.Delay(500);
             var done = events.Single(e => e.Key == "op-805");
             Assert.Equal((JobTypeId.Sos_RemoveOperationsFromStatistictsJob, "Id", 0), (done.JobTypeId, done.KeyName, done.Index));
+            using (var db = IocManager.Instance.ResolveAsDisposable<ComplianceDbContext>())
+            {
+                var alert = db.Object.Alerts.IgnoreQueryFilters().Single(a => a.ViolatedRuleInfo.OperationHierarchy.Operation.Id == "op-805");
+                var clob = JObject.Parse(alert.Clob);
+                Assert.Equal(("R-9", "T-1", "SE-1", 9L, "Inusual", false), (alert.ViolatedRuleInfo.RuleCode, alert.ViolatedRuleInfo.AlertType,
+                    (string)clob["SeFileCode"], (long)clob["SeInformationResultId"], (string)clob["Opinion"], (bool)clob["InvolveInStatistics"]));
+            }
         }
 
         [Fact]

@@ -58,6 +58,7 @@ namespace Peltafen.Compliance.SosModule.Operations
             // alerts with EXISTS.
             if (filter.AlertCode != null)
                 filterConditionBuilder.AppendIfTrue("AND", filter.AlertCode.Length, $"(EXISTS (SELECT t.{sos_Alert.Id} FROM {sos_Alert.Ref} t WHERE t.{sos_Alert.RefersToOperationId} = {alias}.{sos_Operation.Id} AND t.{sos_Alert.TipoAlertaVigentesCompleto} IN (SELECT o.Column1 FROM {DbApi.SqlSetParamName(DbObjectPrefix.Pe, "AlertCode", null, ".", true)} o))) ");
+            filterConditionBuilder.AppendIfTrue(DbApi.SqlSetParamName(DbObjectPrefix.Pe, "AlertCode", null, ".", false), filter.AlertCode);
 
             if (filterConditionBuilder.IsEmpty)
                 return "";

@@ -1,9 +1,11 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Abp.Dependency;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Peltafen.Compliance.Alerts.Operational
 {
@@ -33,6 +35,7 @@ namespace Peltafen.Compliance.Alerts.Operational
         /// <summary>
         /// Authorizes the operational alerts of the origin operation as it says and returns the
         /// operation's alert (made the first time), which keeps the authorization as its Clob.
+        /// An existing alert keeps its rule code, type and Clob values where the call gives none.
         /// </summary>
         public async Task<Alert> AuthorizeOperationalAlertAsync(AlertOriginOperation originOperation)
         {
@@ -43,15 +46,32 @@ namespace Peltafen.Compliance.Alerts.Operational
                 operational.InvolveInStatistics = originOperation.InvolveInStatistics;
                 operational.InvolveInWarning = originOperation.InvolveInWarning;
             }
-            var alert = await _alertRepository.FirstOrDefaultAsync(a => a.ViolatedRuleInfo.OperationHierarchy.Operation.Id == originOperation.OriginOperationId)
-                ?? await _alertRepository.InsertAsync(new Alert
+            var alert = await _alertRepository.FirstOrDefaultAsync(a => a.ViolatedRuleInfo.OperationHierarchy.Operation.Id == originOperation.OriginOperationId);
+            if (alert == null)
+            {
+                alert = await _alertRepository.InsertAsync(new Alert
                 {
                     Id = Guid.NewGuid().ToString("N"),
-                    ViolatedRuleInfo = new ViolatedRuleInfo { OperationHierarchy = new OperationHierarchy { Operation = new AlertOperation { Id = originOperation.OriginOperationId } } }
+                    ViolatedRuleInfo = new ViolatedRuleInfo
+                    {
+                        RuleCode = originOperation.RuleCode,
+                        AlertType = originOperation.AlertType,
+                        OperationHierarchy = new OperationHierarchy { Operation = new AlertOperation { Id = originOperation.OriginOperationId } }
+                    },
+                    Clob = JsonConvert.SerializeObject(originOperation)
                 });
-            alert.ViolatedRuleInfo.RuleCode = originOperation.RuleCode;
-            alert.ViolatedRuleInfo.AlertType = originOperation.AlertType;
-            alert.Clob = JsonConvert.SerializeObject(originOperation);
+            }
+            else
+            {
+                if (!String.IsNullOrEmpty(originOperation.RuleCode))
+                    alert.ViolatedRuleInfo.RuleCode = originOperation.RuleCode;
+                if (!String.IsNullOrEmpty(originOperation.AlertType))
+                    alert.ViolatedRuleInfo.AlertType = originOperation.AlertType;
+                var clob = alert.Clob?.TrimStart().StartsWith("{") == true ? JObject.Parse(alert.Clob) : new JObject();
+                foreach (var given in JObject.FromObject(originOperation).Properties().Where(p => p.Value.Type != JTokenType.Null && p.Value.ToString() != ""))
+                    clob[given.Name] = given.Value;
+                alert.Clob = clob.ToString(Formatting.None);
+            }
             await _unitOfWorkManager.Current.SaveChangesAsync();
             return alert;
         }

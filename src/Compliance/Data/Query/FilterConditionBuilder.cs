@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using System.Text;
+using Microsoft.Data.SqlClient;
 
 namespace Peltafen.Compliance.Data.Query
 {
@@ -47,6 +47,11 @@ namespace Peltafen.Compliance.Data.Query
         private readonly IDbCommand _command;
         private readonly StringBuilder _condition = new StringBuilder();
 
+        /// <summary>
+        /// The table type of a set parameter: one text column, Column1.
+        /// </summary>
+        public const string SetTypeName = "dbo.StringSet";
+
         public FilterConditionBuilder(string alias, IDbCommand command)
         {
             _alias = alias;
@@ -85,19 +90,21 @@ namespace Peltafen.Compliance.Data.Query
         }
 
         /// <summary>
-        /// When the value is given, appends the alias's column equal to it (in it, for a list; in
-        /// the period, for a DateRangeFilter) and returns that condition; else returns null. The
+        /// When the value is given, appends the alias's column equal to it (in the period, for a
+        /// DateRangeFilter) and returns that condition; a list instead becomes the set parameter
+        /// the column names (a SqlSetParamName), whose name it returns; else returns null. The
         /// value is converted to the given type when there is one.
         /// </summary>
         public string AppendIfTrue(string column, object value, Type type = null)
         {
             if (value == null || value is string s && s.Length == 0 || value is ICollection c && c.Count == 0)
                 return null;
+            if (value is IEnumerable list and not string)
+                return AddSetParameter(column, list);
             column = $"{_alias}.{column}";
             FilterCondition condition = value switch
             {
                 DateRangeFilter range => DateRange(column, range.Start, range.End),
-                IEnumerable list and not string => new FilterCondition(p => $"{column} IN ({string.Join(", ", list.Cast<object>().Select(p))})"),
                 _ => new FilterCondition(p => $"{column} = {p(type == null ? value : Convert.ChangeType(value, type))}")
             };
             return AppendAlways("AND", condition);
@@ -114,6 +121,25 @@ namespace Peltafen.Compliance.Data.Query
             int or long or short or byte or decimal or double or float => Convert.ToDecimal(test) != 0,
             _ => true
         };
+
+        /// <summary>
+        /// Adds @name with the values as the rows of its one column, Column1, of the SQL Server
+        /// table type SetTypeName; returns the name.
+        /// </summary>
+        private string AddSetParameter(string name, IEnumerable values)
+        {
+            var rows = new DataTable();
+            rows.Columns.Add("Column1");
+            foreach (var value in values)
+                rows.Rows.Add(value);
+            var parameter = (SqlParameter)_command.CreateParameter();
+            parameter.ParameterName = "@" + name;
+            parameter.SqlDbType = SqlDbType.Structured;
+            parameter.TypeName = SetTypeName;
+            parameter.Value = rows;
+            _command.Parameters.Add(parameter);
+            return name;
+        }
 
         private string AddParameter(object value)
         {
