@@ -35,8 +35,22 @@ namespace Peltafen.Compliance.SosModule.Tests
         private async Task<JObject> Store(int tenantId, string repository, object row) =>
             await _host.Call(tenantId, "Capture", "StoreRow", new { repositoryName = repository, row });
 
-        private static object Op(string id, int tenantId, decimal monto = 10) =>
-            new { id, operacionNro = id, operacionTipoId = 1, fechaOperacion = "2024-05-01", personId = 1, monedaOperacionId = 1, montoMonedaOperacion = monto, empresaTransaccionId = 1, tenantId };
+        private static JObject Op(string id, int tenantId, decimal monto = 10, object columns = null)
+        {
+            var row = JObject.FromObject(new { id, operacionNro = id, operacionTipoId = 1, fechaOperacion = "2024-05-01", personId = 1, monedaOperacionId = 1, montoMonedaOperacion = monto, empresaTransaccionId = 1, tenantId });
+            row.Merge(JObject.FromObject(columns ?? new { }));
+            return row;
+        }
+
+        /// <summary>
+        /// Stores {prefix}1 (manual) and {prefix}2 with their business columns, then {prefix}1 again with amount 0, not manual.
+        /// </summary>
+        private async Task StoreTwoThenZero(int tenantId, string repository, string prefix, object columns1, object columns2)
+        {
+            Assert.True((bool)(await Store(tenantId, repository, Op(prefix + "1", tenantId, 100, columns1)))["success"]);
+            await Store(tenantId, repository, Op(prefix + "2", tenantId, 200, columns2));
+            await Store(tenantId, repository, Op(prefix + "1", tenantId, 0, new { esManual = false }));
+        }
 
         private ComplianceDbContext Db() => _host.Resolve<ComplianceDbContext>();
 
@@ -57,9 +71,11 @@ namespace Peltafen.Compliance.SosModule.Tests
             Assert.Equal(new[] { "", "Empresa 501" }, options.Single(o => (string)o["columnId"] == "empresaTransaccionId")["foreignKey"].Values().Select(v => (string)v));
             Assert.Equal(new[] { "Predeterminado", "Peso" }, options.Single(o => (string)o["columnId"] == "monedaOperacionId")["foreignKey"].Values().Select(v => (string)v));
 
-            Assert.True((bool)(await Store(501, "SosAlycAddOrEditOperacionCaptureOnly", Op("AC1", 0)))["success"]);
-            await Store(501, "SosAlycAddOrEditOperacionCaptureOnly", Op("AC2", 0));
+            await StoreTwoThenZero(501, "SosAlycAddOrEditOperacionCaptureOnly", "AC", new { esManual = true, sucursalTransaccionId = 3, paisTransaccionId = 32, beneficiarioIdentificationTypeId = 2 }, new { oficialCuentaUserId = 7 });
             Assert.Equal("AC2", (string)(await _host.Call(501, "SosAlyc", "GetOperacion", query: "?operacionId=AC2"))["result"]["id"]);
+            var rows = Db().SosAlycOperaciones.Where(o => o.TenantId == 501).OrderBy(o => o.Id).ToList();
+            Assert.Equal((0m, false, 3, 32L, 2L), (rows[0].MontoMonedaOperacion, rows[0].EsManual, rows[0].SucursalTransaccionId.Value, rows[0].PaisTransaccionId.Value, rows[0].BeneficiarioIdentificationTypeId.Value));
+            Assert.Equal((200m, 7L), (rows[1].MontoMonedaOperacion, rows[1].OficialCuentaUserId.Value));
         }
 
         [Fact]
@@ -83,14 +99,17 @@ namespace Peltafen.Compliance.SosModule.Tests
             var monedas = (await Options(505, name)).Last(o => (string)o["columnName"] == "MonedaOperacionId")["dynamicCaptionOptions"]["options"];
             Assert.Contains("ARS", monedas.Select(m => (string)m["value"]));
 
-            await Store(505, name, Op("BC1", 505, 100));
-            await Store(505, name, Op("BC2", 505, 200));
+            await StoreTwoThenZero(505, name, "BC", new { esManual = true, paisOrigenId = 32, cbuOrigen = "0110" }, new { beneficiarioDenominacion = "ACME", capital = 5 });
             var list = (await _host.Call(505, "SosBanking", "GetOperacionesForList", new { }))["result"]["items"];
             Assert.Equal(new[] { "BC1", "BC2" }, list.Select(o => (string)o["operacionId"]).OrderBy(i => i));
+            var rows = Db().SosBankingOperaciones.Where(o => o.TenantId == 505).OrderBy(o => o.Id).ToList();
+            Assert.Equal((0m, false, 32L, "0110"), (rows[0].MontoMonedaOperacion, rows[0].EsManual, rows[0].PaisOrigenId.Value, rows[0].CbuOrigen));
+            Assert.Equal(("ACME", 5m), (rows[1].BeneficiarioDenominacion, rows[1].Capital.Value));
 
-            await Store(505, "SosProductoTarjetaCaptureOnlyDataServices.SosProductoTarjetaCaptureOnly", new { tarjetaNro = "4111", empresaId = 1 });
+            await Store(505, "SosProductoTarjetaCaptureOnlyDataServices.SosProductoTarjetaCaptureOnly", new { tarjetaNro = "4111", empresaTransId = 3, sucursalTransId = 9 });
             await Store(505, "SosProductoPrestamoCaptureOnlyDataServices.SosProductoPrestamoCaptureOnly", new { prestamoNro = "P1", monto = 1000, plazoMeses = 12 });
-            Assert.Equal("4111", Db().SosProductoTarjetas.Single(t => t.TenantId == 505).TarjetaNro);
+            var tarjeta = Db().SosProductoTarjetas.Single(t => t.TenantId == 505);
+            Assert.Equal(("4111", 3, 9), (tarjeta.TarjetaNro, tarjeta.EmpresaId, tarjeta.SucursalId.Value));
             Assert.Equal(1000, Db().SosProductoPrestamos.Single(t => t.TenantId == 505).Monto);
         }
 
@@ -117,8 +136,11 @@ namespace Peltafen.Compliance.SosModule.Tests
             Lookups(509);
             Assert.Equal("Empresa 509", (string)(await Options(509, "Sos.SosCvaOperacion"))[0]["options"].Single()["value"]);
             await Store(509, "Sos.SosCvaOperacion", Op(null, 509));
-            await Store(509, "Sos.SosCvaOperacion", Op("CV2", 509));
-            Assert.Equal(32, Db().SosCvaOperacion.Where(o => o.TenantId == 509).Select(o => o.Id).ToList().Single(i => i != "CV2").Length);
+            await StoreTwoThenZero(509, "Sos.SosCvaOperacion", "CV", new { esManual = true, provinciaConcesionarioId = 5, vehiculoModelo = "Gol" }, new { vehiculoVersion = "1.6" });
+            var rows = Db().SosCvaOperacion.Where(o => o.TenantId == 509).OrderBy(o => o.Id.Length).ThenBy(o => o.Id).ToList();
+            Assert.Equal(new[] { 3, 3, 32 }, rows.Select(o => o.Id.Length));
+            Assert.Equal((0m, false, 5L, "Gol"), (rows[0].MontoMonedaOperacion, rows[0].EsManual, rows[0].ProvinciaConcesionarioId.Value, rows[0].VehiculoModelo));
+            Assert.Equal("1.6", rows[1].VehiculoVersion);
         }
 
         [Fact]
@@ -140,30 +162,35 @@ namespace Peltafen.Compliance.SosModule.Tests
             Lookups(511);
             var psp = await Options(511, "Operations");
             Assert.Equal("Peso", (string)psp.First(o => (string)o["columnName"] == "MonedaOperacionId")["valueItems"].Single()["label"]);
-            await Store(511, "Operations", Op("PS1", 511));
-            await Store(511, "Operations", Op("PS2", 511));
+            await StoreTwoThenZero(511, "Operations", "PS", new { esManual = true, sucursalTransaccionId = 2, paisDestinoId = 32 }, new { idTributariaOrigen = "20-1", cbuOrigen = "0330" });
             await Store(511, "tenant%operations.operations_sgr%captureonly", Op("SG1", 511));
             await Store(511, "tenant%operations_operations_sgr%capture-only", Op("SG2", 511));
-            Assert.Equal(2, Db().SosPspOperacions.Count(o => o.TenantId == 511));
+            var rows = Db().SosPspOperacions.Where(o => o.TenantId == 511).OrderBy(o => o.Id).ToList();
+            Assert.Equal((0m, false, 2, 32L), (rows[0].MontoMonedaOperacion, rows[0].EsManual, rows[0].SucursalTransaccionId.Value, rows[0].PaisDestinoId.Value));
+            Assert.Equal(("20-1", "0330"), (rows[1].IdTributariaOrigen, rows[1].CbuOrigen));
             Assert.Equal(2, Db().SosSgrOperacions.Count(o => o.TenantId == 511));
         }
 
         [Fact]
-        public async Task An_account_capture_upserts_its_person_the_account_and_the_holder_links()
+        public async Task An_account_capture_upserts_its_persons_the_account_and_the_links_and_monitoring_results_are_stored()
         {
             _host.Seed(new IdentificationType { TenantId = 513, Nombre = "DNI" });
-            var cuenta = new { numero = "CT-1", tipoCuenta = "CA", persona = new { fullName = "Juan Gómez", idTax = "20-1" }, beneficiario = new { fullName = "Ana" } };
+            var cuenta = new { numero = "CT-1", tipoCuenta = "CA", persona = new { fullName = "Juan Gómez", idTax = "20-1" }, beneficiario = new { fullName = "Ana", idTax = "27-2" } };
             await Store(513, "SosCuenta", cuenta);
             await Store(513, "SosCuenta", cuenta);
             await Store(513, "SosCuenta", new { numero = "CT-2", persona = new { fullName = "Juan Gómez", idTax = "20-1" } });
 
             var db = Db();
-            var person = db.Persons.Single(p => p.TenantId == 513);
+            var persons = db.Persons.Where(p => p.TenantId == 513).ToDictionary(p => p.Id, p => p.FullName + " " + p.Number);
             Assert.Equal(new[] { "CT-1", "CT-2" }, db.SosCuentas.Where(c => c.TenantId == 513).Select(c => c.Numero).OrderBy(n => n));
             var links = db.SosCuentaPersons.Where(l => l.TenantId == 513).OrderBy(l => l.Id).ToList();
-            Assert.Equal(new[] { "Owner", "Beneficiario", "Owner" }, links.Select(l => l.Relationship));
-            Assert.All(links, l => Assert.Equal(person.Id, l.PersonId));
+            Assert.Equal(new[] { "Owner Juan Gómez 20-1", "Beneficiario Ana 27-2", "Owner Juan Gómez 20-1" }, links.Select(l => l.Relationship + " " + persons[l.PersonId]));
+            Assert.Equal(2, persons.Count);
             Assert.Equal(new[] { "SinClasificacion" }, (await Options(513, "SosCuenta")).Single(o => (string)o["name"] == "Clasificacion")["domain"].Values().Select(v => (string)v));
+
+            Assert.True((bool)(await Store(513, "Monitoreo", new { id = "M1", resultType = "SosUniversalMonitoringResultType.Retenido" }))["success"]);
+            await Store(513, "Monitoreo", new { id = "M2", resultType = "SosUniversalMonitoringResultType.Evento" });
+            Assert.Equal(new[] { "M1 Retenido", "M2 Evento" }, Db().SosUniversalMonitoreos.Where(m => m.TenantId == 513).OrderBy(m => m.Id).ToList().Select(m => m.Id + " " + m.ResultType.Split('.')[1]));
         }
 
         [Fact]

@@ -22,11 +22,6 @@ namespace Peltafen.Compliance.SosModule.Concesionarios
         public string ProcessInfo { get; set; }
         public string OrigenData { get; set; }
         public string DynamicProperties { get; set; }
-        public bool EsManual { get; set; }
-        public int Expansion { get; set; }
-        public string ExpansionFromId { get; set; }
-        public string ExpansionConfig { get; set; }
-        public int? SucursalTransaccionId { get; set; }
         public int EstadoId { get; set; }
         public DateTime? EstadoFecha { get; set; }
         public long? PersonIntervinienteId { get; set; }
@@ -42,10 +37,6 @@ namespace Peltafen.Compliance.SosModule.Concesionarios
         public decimal? MontoTomaUsado { get; set; }
         public decimal? MontoTransferencia { get; set; }
         public string Comentarios { get; set; }
-        public string BusinessRulesIdentfier { get; set; }
-        public bool SkipBusinessRules0 { get; set; }
-        public bool BusinessRules0 { get; set; }
-        public bool BusinessRules1 { get; set; }
         public DateTime? LastModificationTime { get; set; }
         public long? LastModifierUserId { get; set; }
         public bool HasBeenImported { get; set; }

@@ -10,5 +10,15 @@ namespace Peltafen.Compliance.SosModule.Cva
         /// </summary>
         [Timestamp]
         public byte[] TransaccionTs { get; set; }
+
+        public long? OrigenFondosId { get; set; }
+        public long ModalidadPagoId { get; set; }
+        public long? CanalOperacionId { get; set; }
+        public long? IdentificacionConcesionarioId { get; set; }
+        public long? ProvinciaConcesionarioId { get; set; }
+        public long? VehiculoTipoId { get; set; }
+        public string VehiculoModelo { get; set; }
+        public string VehiculoVersion { get; set; }
+        public string Comentarios { get; set; }
     }
 }

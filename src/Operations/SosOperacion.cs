@@ -36,6 +36,20 @@ namespace Peltafen.Compliance.SosModule.Operations
 
         public int EmpresaTransaccionId { get; set; }
 
+        public int? SucursalTransaccionId { get; set; }
+
+        /// <summary>
+        /// The capture's control columns, as every business's capture model has them.
+        /// </summary>
+        public bool EsManual { get; set; }
+        public int Expansion { get; set; }
+        public string ExpansionFromId { get; set; }
+        public string ExpansionConfig { get; set; }
+        public string BusinessRulesIdentfier { get; set; }
+        public bool SkipBusinessRules0 { get; set; }
+        public bool BusinessRules0 { get; set; }
+        public bool BusinessRules1 { get; set; }
+
         public string CreationApp { get; set; }
 
         /// <summary>

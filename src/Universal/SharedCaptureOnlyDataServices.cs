@@ -30,9 +30,10 @@ namespace Peltafen.Compliance.SosModule.Universal
     }
 
     /// <summary>
-    /// Monitoring results; they have no table of their own.
+    /// Monitoring results.
     /// </summary>
     public class SosUniversalMonitoreoCaptureOnlyDataServices : DataServices
     {
+        protected override Type EntityType => typeof(SosUniversalMonitoreo);
     }
 }

@@ -54,10 +54,12 @@ namespace Peltafen.Compliance.SosModule.Universal
                 return;
             }
 
-            // The beneficiary link is built from Persona and the owner's personId; Beneficiario is
-            // used only to decide whether the link is written.
-            PersonDataModel beneficiarioPersonModel = (PersonDataModel)cuentaDataModel.Persona;
-            SosCuentaPersonDataModel beneficiarioModel = this.GetSosCuentaPerson("Beneficiario", 0M, beneficiarioPersonModel, cuenta.Id, personId);
+            // The beneficiary link names the person of Beneficiario, stored as a person the way
+            // the holder is.
+            PersonDataModel beneficiarioPersonModel = (PersonDataModel)cuentaDataModel.Beneficiario;
+            var beneficiarioId = (int)ComplianceSosApplicationModule.PersonIntegracionService.UpsertPersona(
+                MapToPerson(beneficiarioPersonModel), tenantId!.Value, true, userId: userId, descriptivos: this.Descripciones);
+            SosCuentaPersonDataModel beneficiarioModel = this.GetSosCuentaPerson("Beneficiario", 0M, beneficiarioPersonModel, cuenta.Id, beneficiarioId);
             Upsert(tenantId, userId, beneficiarioModel);
         }
     }

@@ -74,9 +74,16 @@ namespace Peltafen.Compliance.Data
         /// </summary>
         public SqlServerApi DbApi => _dbApi ??= new SqlServerApi(new SqlConnection(IocResolver.Resolve<IConfiguration>().GetConnectionString("SqlServer")));
 
-        public virtual void Upsert(int? tenantId, long? userId, IDataModel model, string executionId, string data) =>
-            Store(tenantId, EntityType ?? EntityTypeNamed(model.GetType().Name.Replace("DataModel", "")),
-                JObject.FromObject(model, JsonSerializer.Create(new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore })));
+        /// <summary>
+        /// Stores the row as sent (its zeros and falses too), with what the service set on the model (e.g. a new id).
+        /// </summary>
+        public virtual void Upsert(int? tenantId, long? userId, IDataModel model, string executionId, string data)
+        {
+            var values = data == null ? new JObject() : JObject.Parse(data);
+            values.Merge(JObject.FromObject(model, JsonSerializer.Create(new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Ignore })),
+                new JsonMergeSettings { PropertyNameComparison = StringComparison.OrdinalIgnoreCase });
+            Store(tenantId, EntityType ?? EntityTypeNamed(model.GetType().Name.Replace("DataModel", "")), values);
+        }
 
         /// <summary>
         /// Stores the row given as JSON in the entity the repository name names (Sos{Business}AddOrEdit{Entity}CaptureOnly).

@@ -49,6 +49,8 @@ namespace Peltafen.Compliance.EntityFrameworkCore
 
         public DbSet<SosCuentaPerson> SosCuentaPersons { get; set; }
 
+        public DbSet<SosUniversalMonitoreo> SosUniversalMonitoreos { get; set; }
+
         public DbSet<SosAlertSnapshotStore> SosAlertSnapshotStores { get; set; }
 
         public DbSet<Setting> Settings { get; set; }
