@@ -136,7 +136,7 @@ namespace Peltafen.Compliance.SosModule.Tests
             Lookups(509);
             Assert.Equal("Empresa 509", (string)(await Options(509, "Sos.SosCvaOperacion"))[0]["options"].Single()["value"]);
             await Store(509, "Sos.SosCvaOperacion", Op(null, 509));
-            await StoreTwoThenZero(509, "Sos.SosCvaOperacion", "CV", new { esManual = true, provinciaConcesionarioId = 5, vehiculoModelo = "Gol" }, new { vehiculoVersion = "1.6" });
+            await StoreTwoThenZero(509, "Sos.SosCvaOperacion", "CC", new { esManual = true, provinciaConcesionarioId = 5, vehiculoModelo = "Gol" }, new { vehiculoVersion = "1.6" });
             var rows = Db().SosCvaOperacion.Where(o => o.TenantId == 509).OrderBy(o => o.Id.Length).ThenBy(o => o.Id).ToList();
             Assert.Equal(new[] { 3, 3, 32 }, rows.Select(o => o.Id.Length));
             Assert.Equal((0m, false, 5L, "Gol"), (rows[0].MontoMonedaOperacion, rows[0].EsManual, rows[0].ProvinciaConcesionarioId.Value, rows[0].VehiculoModelo));
