@@ -167,12 +167,12 @@ namespace Peltafen.Compliance.SosModule.Tests
             var psp = await Options(511, "Operations");
             Assert.Equal("Peso", (string)psp.First(o => (string)o["columnName"] == "MonedaOperacionId")["valueItems"].Single()["label"]);
             await StoreTwoThenZero(511, "Operations", "PS", new { esManual = true, sucursalTransaccionId = 2, paisDestinoId = 32 }, new { idTributariaOrigen = "20-1", cbuOrigen = "0330" });
-            await Store(511, "tenant%operations.operations_sgr%captureonly", Op("SG1", 511));
+            await Store(511, "tenant%operations.operations_sgr%captureonly", Op("SG1", 511, columns: new { oficialCuentaUserId = 7 }));
             await Store(511, "tenant%operations_operations_sgr%capture-only", Op("SG2", 511));
             var rows = Db().SosPspOperacions.Where(o => o.TenantId == 511).OrderBy(o => o.Id).ToList();
             Assert.Equal((0m, false, 2, 32L), (rows[0].MontoMonedaOperacion, rows[0].EsManual, rows[0].SucursalTransaccionId.Value, rows[0].PaisDestinoId.Value));
             Assert.Equal(("20-1", "0330"), (rows[1].IdTributariaOrigen, rows[1].CbuOrigen));
-            Assert.Equal(2, Db().SosSgrOperacions.Count(o => o.TenantId == 511));
+            Assert.Equal(new long?[] { 7, null }, Db().SosSgrOperacions.Where(o => o.TenantId == 511).OrderBy(o => o.Id).Select(o => o.OficialCuentaUserId));
         }
 
         [Fact]

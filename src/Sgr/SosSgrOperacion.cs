@@ -4,5 +4,6 @@ namespace Peltafen.Compliance.SosModule.Sgr
 {
     public class SosSgrOperacion : SosOperacion
     {
+        public long? OficialCuentaUserId { get; set; }
     }
 }
