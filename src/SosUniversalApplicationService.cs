@@ -335,7 +335,7 @@ namespace Peltafen.Compliance.SosModule
                         SolicitaFirma = input.SolicitaFirma,
                         Importancia = input.Importancia,
                         EsUsuario = input.EsUsuario,
-                        IsSuplente = input.IsOwner,
+                        IsSuplente = input.IsSuplente,
                         Cargo = input.Cargo,
                         Tratamiento = input.Tratamiento,
                         SigueCriteriosReporte = input.SigueCriteriosReporte,
@@ -391,7 +391,7 @@ namespace Peltafen.Compliance.SosModule
                     existingCuentaPerson.SolicitaFirma = input.SolicitaFirma;
                     existingCuentaPerson.Importancia = input.Importancia;
                     existingCuentaPerson.EsUsuario = input.EsUsuario;
-                    existingCuentaPerson.IsSuplente = input.IsOwner;
+                    existingCuentaPerson.IsSuplente = input.IsSuplente;
                     existingCuentaPerson.Cargo = input.Cargo;
                     existingCuentaPerson.Tratamiento = input.Tratamiento;
                     existingCuentaPerson.SigueCriteriosReporte = input.SigueCriteriosReporte;
@@ -548,8 +548,8 @@ namespace Peltafen.Compliance.SosModule
                 // extra queries. The array is in the same order as the result, so index i pairs
                 // each link with its person.
                 var persons = result.Select(p => _personReposiory.FirstOrDefault(p.PersonId)).ToArray();
-                // The dictionary lookup below throws KeyNotFoundException if a link's
-                // RelationTypeKey has no TipoRelacion descriptive.
+                // A link whose RelationTypeKey has no TipoRelacion descriptive is listed without
+                // a relation.
                 var relations = _descriptiveRepository.GetAll()
                     .Where(d => d.ModuleTypeKey == GlobalDescriptives.TipoRelacion)
                     .ToDictionary(p => p.Id, p => p.Nombre);
@@ -560,14 +560,14 @@ namespace Peltafen.Compliance.SosModule
                 {
                     var cuentaPerson = result[i];
                     var person = persons[i];
-                    var relation = relations[cuentaPerson.RelationTypeKey];
+                    var relation = relations.GetValueOrDefault(cuentaPerson.RelationTypeKey);
                     var dto = new SosCuentaPersonDto()
                     {
                         Id = cuentaPerson.Id,
                         SosCuentaId = cuentaPerson.SosCuentaId,
                         PersonId = cuentaPerson.PersonId,
-                        PersonFullName = person.FullName,
-                        PersonNumber = person.Number,
+                        PersonFullName = person?.FullName,
+                        PersonNumber = person?.Number,
                         IsOwner = cuentaPerson.IsOwner,
                         IsAdicional = cuentaPerson.IsAdicional,
                         Rucci = cuentaPerson.Rucci,

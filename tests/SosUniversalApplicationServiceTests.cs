@@ -114,6 +114,25 @@ namespace Peltafen.Compliance.SosModule.Tests
         }
 
         [Fact]
+        public async Task A_link_keeps_its_substitute_flag_and_is_listed_without_a_known_relation_type()
+        {
+            var ana = new Person { TenantId = 2800, FullName = "Ana Ruiz", Number = "i28-1" };
+            var cuenta = new SosCuenta { TenantId = 2800, Numero = "i28-C1" };
+            _host.Seed(ana, cuenta);
+            await _host.Call(2800, Service, "CreateOrUpdateCuentaPerson", new { sosCuenta = new { id = cuenta.Id }, person = new { id = ana.Id }, isOwner = true, relationTypeKey = 280099 });
+
+            var link = (await _host.Call(2800, Service, "GetCuentaPersonForList", new { sosCuentaId = cuenta.Id }))["result"]["items"].Single();
+            Assert.Equal(("Ana Ruiz", null), ((string)link["personFullName"], (string)link["relation"]));
+            var form = (await _host.Call(2800, Service, "GetCuentaPersonForEdit", query: $"?Id={link["id"]}"))["result"]["sosCuentaPerson"];
+            Assert.Equal((true, false), ((bool)form["isOwner"], (bool)form["isSuplente"]));
+            form["isOwner"] = false;
+            form["isSuplente"] = true;
+            await _host.Call(2800, Service, "CreateOrUpdateCuentaPerson", form);
+            var edited = (await _host.Call(2800, Service, "GetCuentaPersonForEdit", query: $"?Id={link["id"]}"))["result"]["sosCuentaPerson"];
+            Assert.Equal((false, true), ((bool)edited["isOwner"], (bool)edited["isSuplente"]));
+        }
+
+        [Fact]
         public async Task The_alert_snapshot_is_the_stored_one()
         {
             _host.Seed(new SosAlertSnapshotStore { TenantId = 106, AlertId = 7, Snapshot = "{\"AlertId\":7,\"Values\":{\"Monto\":\"1500\"}}" });

@@ -71,6 +71,8 @@ namespace Peltafen.Compliance.SosModule.Universal
 
         public bool? EsUsuario { get; set; }
 
+        public bool IsSuplente { get; set; }
+
         public string Cargo { get; set; }
 
         public string Tratamiento { get; set; }
