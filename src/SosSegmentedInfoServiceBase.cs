@@ -142,6 +142,10 @@ namespace Peltafen.Compliance.SosModule
                     .Replace("{dec_id}", dec_idFind);
             }
 
+            // An operation that does not meet the filter criteria gets no accumulator key (NULL).
+            if (filterCriteria != "")
+                idTerm = "(CASE WHEN 1 = 1" + filterCriteria + "THEN " + idTerm + " END)";
+
             // Yields the period start date as yyyyMMdd, shifted by the offset; for 'MM' on 15
             // March with offset 0 the start is 1 March minus one day, i.e. 28 or 29 February.
             var queryPeriodo = @"
@@ -157,12 +161,13 @@ convert(varchar(8),
     END)),
     112)";
 
-            // note that we cannot use named parameters here!
+            // note that we cannot use named parameters here! A week runs from its first day, as
+            // ComputeRangeStartAndEndOfPeriod puts it (its range with offset 1 starts there), to today.
             return idTerm
                 .Replace("{acuId}", acum.AclId.ToString())
                 .Replace("{idAcumulable}", idAcumulable)
-                .Replace("{fechaDesde}", queryPeriodo.Replace("{sufijo}", (offset - 1).ToString()).Replace("{freeze}", "'MM'"))
-                .Replace("{fechaHasta}", queryPeriodo.Replace("{sufijo}", offset.ToString()).Replace("{freeze}", "'DD'"))
+                .Replace("{fechaDesde}", queryPeriodo.Replace("{sufijo}", (offset - 1).ToString()).Replace("{freeze}", $"'{ComputeRangeStartAndEndOfPeriod(today, "WW", 1).Item1:yyyyMMdd}'"))
+                .Replace("{fechaHasta}", queryPeriodo.Replace("{sufijo}", offset.ToString()).Replace("{freeze}", "GETDATE()"))
                 .Replace("{per}", periodKind);
         }
 
@@ -202,7 +207,7 @@ convert(varchar(8),
                     break;
                 case "WW":
                     // The setting decides where the week starts: on Sunday when true, otherwise on
-                    // the Friday before the next Saturday.
+                    // the Friday before the last Saturday.
                     bool weekSplittedInSaturdayAndSunday = Settings.GetSettingValue<bool>(SosSettingNames.FinDeSemanaP, 1);
                     DateTime sundayOfCurrentWeek = new DateTime(today.Year, today.Month, today.Day);
                     if (weekSplittedInSaturdayAndSunday)
@@ -213,10 +218,10 @@ convert(varchar(8),
                     }
                     else
                     {
-                        // go forward all the way to the last Saturday
+                        // go backwards all the way to the last Saturday
                         while (sundayOfCurrentWeek.DayOfWeek != DayOfWeek.Saturday)
-                            sundayOfCurrentWeek = sundayOfCurrentWeek.AddDays(+1);
-                        // One day back from the coming Saturday; if today is Saturday this gives
+                            sundayOfCurrentWeek = sundayOfCurrentWeek.AddDays(-1);
+                        // One day back from the last Saturday; if today is Saturday this gives
                         // yesterday.
                         sundayOfCurrentWeek = sundayOfCurrentWeek.AddDays(-1);
                     }

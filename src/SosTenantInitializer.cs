@@ -61,14 +61,14 @@ namespace Peltafen.Compliance.SosModule
                     // The entity is loaded AsNoTracking, so these changes stay in memory and the
                     // SQL parameters below carry the values.
                     acum.TenId = toTenantId;
-                    acum.BaseConceptId = null;
+                    acum.BaseConceptId = baseId;
                     acum.AceID = 0;
                     acum.AceIDSos = 0;
 
                     var insertSql = $@"insert into {dbContext.GetTableName<SosAcumulatorConfiguration>()}
-(TEN_ID,ACLNOMBRE,ACLDESCRIPCION,FNC_ID,TBC_ID,ACLIDACUMULABLEFORMATO,ACLFILTERCRITERIA,NPR_ID,ACLFILTROPRODUCTOSUJETO,ORE_ID,ACLFILTROORIGENSUJETO,ACLCALCULO,ACLPERIODO,ACLSEVERITY,ACLSCORE,ACLMAXOFFSET,ACLTOLERANCEOFFSET,ACLDIVISOR,ACLFLAGS,ACLMONITOR,ACLFACTOR,ACLMONEDA,ACLINSTRUMENTOBURO,ACLWHPARTIDADOBLE,ACLSISTEMA,ACLCREADO,ACLMODIFICADO,CFI_ID,ACLMONEDAVALOR,ACLACUMUTTER,ACLESTADO,ACLWHVERIFICACION)
+(TEN_ID,ACLNOMBRE,ACLDESCRIPCION,FNC_ID,TBC_ID,ACLIDACUMULABLEFORMATO,ACLFILTERCRITERIA,NPR_ID,ACLFILTROPRODUCTOSUJETO,ORE_ID,ACLFILTROORIGENSUJETO,ACLCALCULO,ACLPERIODO,ACLSEVERITY,ACLSCORE,ACLMAXOFFSET,ACLTOLERANCEOFFSET,ACLDIVISOR,ACLFLAGS,ACLMONITOR,ACLFACTOR,ACLMONEDA,ACLINSTRUMENTOBURO,ACLWHPARTIDADOBLE,ACLSISTEMA,ACLCREADO,ACLMODIFICADO,CFI_ID,ACLMONEDAVALOR,ACLACUMUTTER,ACLESTADO,ACLWHVERIFICACION,BASECONCEPTID)
 values
-(@TEN_ID,@ACLNOMBRE,@ACLDESCRIPCION,@FNC_ID,@TBC_ID,@ACLIDACUMULABLEFORMATO,@ACLFILTERCRITERIA,@NPR_ID,@ACLFILTROPRODUCTOSUJETO,@ORE_ID,@ACLFILTROORIGENSUJETO,@ACLCALCULO,@ACLPERIODO,@ACLSEVERITY,@ACLSCORE,@ACLMAXOFFSET,@ACLTOLERANCEOFFSET,@ACLDIVISOR,@ACLFLAGS,@ACLMONITOR,@ACLFACTOR,@ACLMONEDA,@ACLINSTRUMENTOBURO,@ACLWHPARTIDADOBLE,@ACLSISTEMA,@ACLCREADO,@ACLMODIFICADO,@CFI_ID,@ACLMONEDAVALOR,@ACLACUMUTTER,@ACLESTADO,@ACLWHVERIFICACION)";
+(@TEN_ID,@ACLNOMBRE,@ACLDESCRIPCION,@FNC_ID,@TBC_ID,@ACLIDACUMULABLEFORMATO,@ACLFILTERCRITERIA,@NPR_ID,@ACLFILTROPRODUCTOSUJETO,@ORE_ID,@ACLFILTROORIGENSUJETO,@ACLCALCULO,@ACLPERIODO,@ACLSEVERITY,@ACLSCORE,@ACLMAXOFFSET,@ACLTOLERANCEOFFSET,@ACLDIVISOR,@ACLFLAGS,@ACLMONITOR,@ACLFACTOR,@ACLMONEDA,@ACLINSTRUMENTOBURO,@ACLWHPARTIDADOBLE,@ACLSISTEMA,@ACLCREADO,@ACLMODIFICADO,@CFI_ID,@ACLMONEDAVALOR,@ACLACUMUTTER,@ACLESTADO,@ACLWHVERIFICACION,@BASECONCEPTID)";
 
                     // The raw SqlCommand must be enlisted in the EF transaction, or it is rejected
                     // on a connection that has an open transaction.
@@ -112,6 +112,7 @@ values
                             cmd.Parameters.Add(new SqlParameter("ACLACUMUTTER", acum.AclAcumutter ?? (object)DBNull.Value));
                             cmd.Parameters.Add(new SqlParameter("ACLESTADO", acum.AclEstado));
                             cmd.Parameters.Add(new SqlParameter("ACLWHVERIFICACION", acum.AclWhVerificacion ?? (object)DBNull.Value));
+                            cmd.Parameters.Add(new SqlParameter("BASECONCEPTID", acum.BaseConceptId));
 
                             cmd.ExecuteScalar();
                         }
@@ -122,7 +123,7 @@ values
 
                     // insert exitoso
                     var newAcumInDb = await Context.SosAcumulatorConfigurations
-                        .Where(c => c.TenId == toTenantId && c.AclFlags == 1 && c.AclNombre == acum.AclNombre)
+                        .Where(c => c.TenId == toTenantId && c.BaseConceptId == baseId)
                         .FirstOrDefaultAsync();
 
                     // copiar responsibilities que dependen de cada acumulador y adicionar nuevos para cada operacion...
@@ -139,6 +140,7 @@ values
                         // Resetting Id to default lets the database assign a new key when the
                         // untracked copy is added.
                         report.TenId = toTenantId;
+                        report.ProductId = newAcumInDb.Id;
                         report.BaseModelResponsabilityBasisId = report.BaseModelResponsabilityBasisId != null ? report.BaseModelResponsabilityBasisId + "-" + newAcumInDb.Id : null;
 
                         Context.ResponsabilityBases.Add(report);

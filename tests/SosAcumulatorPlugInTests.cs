@@ -50,7 +50,7 @@ namespace Peltafen.Compliance.SosModule.Tests
             var service = _host.Resolve<IPersonInformationService>();
             var result = await service.GetPersonInformationAsync(901, 9011);
             var none = await service.GetPersonInformationAsync(901, 9012);
-            // No movement in any month: the average divides by zero, and what was built is returned.
+            // No movement in any month: the average is 0.
             var withoutMovement = await service.GetPersonInformationAsync(901, 9013);
 
             string Fields(int i) => string.Join(",", result.Sections[i].BasicFields.Select(f => $"{f.Name}={f.Value}"));
@@ -58,13 +58,30 @@ namespace Peltafen.Compliance.SosModule.Tests
             Assert.Equal("Catalogo=Minorista,CreditSum=2,DebitSum=3,CreditMountSum=100.5,DebitMountSum=40", Fields(0));
             Assert.Equal("CatalogId=CA,Actividad=,Canal=Caja,Product=Efectivo,Modality=False", Fields(2));
             Assert.Equal("Product=CA,Debit=40,Credit=100.5", Fields(3));
-            Assert.StartsWith("Nombre=CA,Enero=10,EneroFecha=2019/1/1,Febrero=0,Marzo=20,MarzoFecha=2019/3/1,Abril=0", Fields(4));
+            Assert.StartsWith("Nombre=CA,Enero=10,EneroFecha=2024/1/1,Febrero=0,Marzo=20,MarzoFecha=2024/3/1,Abril=0", Fields(4));
             Assert.EndsWith("Diciembre=0,Promedio=15", Fields(4));
             Assert.Equal(16, result.Sections[4].MainColumnModel.Columns.Count);
             Assert.Equal("Personalizado/AcumulatorsPersonInformationService", result.Appearance);
             Assert.Empty(none.Sections);
-            Assert.Equal(new[] { "1", "2" }, withoutMovement.Sections.Select(s => s.Id));
+            Assert.Equal(new[] { "1", "2", "3" }, withoutMovement.Sections.Select(s => s.Id));
             Assert.Equal(result.Appearance, withoutMovement.Appearance);
+        }
+
+        [Fact]
+        public async Task Person_information_month_dates_take_the_year_of_the_twelve_months_to_the_last_and_no_movement_averages_zero()
+        {
+            var behavior = new SosPersonBehavior { Id = 260101, TenantId = 2601, PersonId = 260101, CatalogId = "Minorista" };
+            _host.Seed(behavior);
+            SosSubAcumulator Sub(string catalog, int year, int month, long count) => new SosSubAcumulator
+            { TenantId = 2601, PersonBehaviorId = behavior.Id, CatalogId = catalog, CalcStatistic = true, Year = year, Month = month, ItemCount = count };
+            _host.Seed(Sub("A", 2024, 5, 0), Sub("B", 2023, 11, 4), Sub("B", 2024, 2, 6));
+
+            var result = await _host.Resolve<IPersonInformationService>().GetPersonInformationAsync(2601, 260101);
+
+            string Field(int i, string name) => result.Sections[i].BasicFields.SingleOrDefault(f => f.Name == name)?.Value;
+            Assert.Equal(new[] { "1", "2", "3", "4" }, result.Sections.Select(s => s.Id));
+            Assert.Equal(("A", "0"), (Field(2, "Nombre"), Field(2, "Promedio")));
+            Assert.Equal(("2023/11/1", "2024/2/1", "5"), (Field(3, "NoviembreFecha"), Field(3, "FebreroFecha"), Field(3, "Promedio")));
         }
 
         [Fact]
@@ -120,6 +137,32 @@ namespace Peltafen.Compliance.SosModule.Tests
             commands.Clear();
             await initializer.InitializeTenantAsync(905, 907);
             Assert.Empty(commands);
+        }
+
+        [Fact]
+        public async Task Tenant_initializer_inserts_the_copy_under_its_base_id_so_a_second_run_skips_it()
+        {
+            var baseAcum = new SosAcumulatorConfiguration { Id = 260002, TenId = 2602, AclNombre = "Base", AclDescripcion = "D", AclCalculo = "SUM", AclPeriodo = "MM", AclFlags = 2 };
+            _host.Seed(baseAcum);
+            var initializer = IocManager.Instance.ResolveAll<ITenantInitializer>().Single(i => i.Order == (int)ITenantInitializerOrder.Sos);
+            var commands = new List<object>();
+            using var listener = DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(l =>
+            {
+                if (l.Name == "SqlClientDiagnosticListener")
+                    l.Subscribe(new Observer<KeyValuePair<string, object>>(e => commands.Add(e.Value.GetType().GetProperty("Command")?.GetValue(e.Value))));
+            }));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => initializer.InitializeTenantAsync(2602, 2603));
+
+            // What SQL Server would have inserted, run on SQLite.
+            var command = Assert.IsType<Microsoft.Data.SqlClient.SqlCommand>(commands.First());
+            using var db = new ComplianceDbContext();
+            db.Database.ExecuteSqlRaw(command.CommandText, command.Parameters.Cast<Microsoft.Data.SqlClient.SqlParameter>().Select(p => new Microsoft.Data.Sqlite.SqliteParameter("@" + p.ParameterName, p.Value)));
+            Assert.Equal("ACUM" + baseAcum.Id, db.SosAcumulatorConfigurations.Single(c => c.TenId == 2603).BaseConceptId);
+
+            commands.Clear();
+            await initializer.InitializeTenantAsync(2602, 2603);
+            Assert.Empty(commands);
+            Assert.Equal(1, db.SosAcumulatorConfigurations.Count(c => c.TenId == 2603));
         }
 
         private class Observer<T> : IObserver<T>

@@ -25,6 +25,8 @@ namespace Peltafen.Compliance.SosModule.Tests
                 ProcessAcumulatorRulePredicate(tenantId, 9876, operation, rulePredicate, segment);
 
             public static (DateTime, DateTime) Range(DateTime today, string periodKind, int offset) => ComputeRangeStartAndEndOfPeriod(today, periodKind, offset);
+
+            public static string Term(SosAcumulatorConfiguration acum, DateTime today, string periodKind) => BuildAcumulatorIdTerm(acum, new DatabaseObject { Alias = "a" }, today, periodKind, null, 0);
         }
 
         /// <summary>
@@ -79,6 +81,18 @@ namespace Peltafen.Compliance.SosModule.Tests
         }
 
         [Fact]
+        public void The_accumulator_key_takes_the_filter_criteria_and_a_week_from_its_first_day_to_today()
+        {
+            var term = InfoService.Term(new SosAcumulatorConfiguration { Id = 260001, AclFilterCriteria = "{a}.Monto > 0 OR {Metadata} = 1" }, new DateTime(2024, 3, 13), "WW");
+
+            Assert.StartsWith("(CASE WHEN 1 = 1 AND (a.Monto > 0 OR a.Metadata = 1) THEN CONCAT('acc',\n    CONVERT(varchar(12), 260001),", term.Replace("\r", ""));
+            Assert.Contains("WHEN 'WW' = 'WW' THEN '20240310'", term);
+            Assert.Contains("WHEN 'WW' = 'WW' THEN GETDATE()", term);
+            Assert.EndsWith("'.WW') END)", term);
+            Assert.StartsWith("CONCAT('acc',", InfoService.Term(new SosAcumulatorConfiguration(), new DateTime(2024, 3, 13), "WW"));
+        }
+
+        [Fact]
         public void Period_ranges_start_a_day_before_the_period_plus_the_offset_and_the_week_start_follows_the_setting()
         {
             var wednesday = new DateTime(2024, 3, 13);
@@ -92,7 +106,8 @@ namespace Peltafen.Compliance.SosModule.Tests
             settings.ChangeSettingForTenant(1, SosSettingNames.FinDeSemanaP, "false");
             try
             {
-                Assert.Equal((new DateTime(2024, 3, 14), wednesday), InfoService.Range(wednesday, "WW", 0));
+                Assert.Equal((new DateTime(2024, 3, 7), wednesday), InfoService.Range(wednesday, "WW", 0));
+                Assert.Equal(new DateTime(2024, 3, 7), InfoService.Range(new DateTime(2024, 3, 11), "WW", 0).Item1);
                 Assert.Equal(new DateTime(2024, 3, 14), InfoService.Range(new DateTime(2024, 3, 16), "WW", 0).Item1);
             }
             finally

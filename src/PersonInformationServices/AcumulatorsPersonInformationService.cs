@@ -168,36 +168,39 @@ namespace Peltafen.Compliance.SosModule.PersonInformationServices
 
                     var production = new[] { Enero, Febrero, Marzo, Abril, Mayo, Junio, Julio, Agosto, Septiembre, Octubre, Noviembre, Diciembre };
 
+                    // A month's date falls in the twelve months up to the last accumulator's: a month
+                    // after its month is of the year before, e.g. with the last in 2024/3 November is 2023/11/1.
+                    string Fecha(int mes) => $"{(mes > lastAccumulator.Month ? lastAccumulator.Year - 1 : lastAccumulator.Year)}/{mes}/1";
+
                     section.BasicFields.Add(new DataModelField() { Name = "Nombre", Value = group.Key.CatalogId });
                     section.BasicFields.Add(new DataModelField() { Name = "Enero", Value = Enero.ToString() });
                     // A date field is added only for months that have movement.
-                    if (Enero > 0) section.BasicFields.Add(new DataModelField() { Name = "EneroFecha", Value = "2019/1/1" });
+                    if (Enero > 0) section.BasicFields.Add(new DataModelField() { Name = "EneroFecha", Value = Fecha(1) });
                     section.BasicFields.Add(new DataModelField() { Name = "Febrero", Value = Febrero.ToString() });
-                    if (Febrero > 0) section.BasicFields.Add(new DataModelField() { Name = "FebreroFecha", Value = "2019/2/1" });
+                    if (Febrero > 0) section.BasicFields.Add(new DataModelField() { Name = "FebreroFecha", Value = Fecha(2) });
                     section.BasicFields.Add(new DataModelField() { Name = "Marzo", Value = Marzo.ToString() });
-                    if (Marzo > 0) section.BasicFields.Add(new DataModelField() { Name = "MarzoFecha", Value = "2019/3/1" });
+                    if (Marzo > 0) section.BasicFields.Add(new DataModelField() { Name = "MarzoFecha", Value = Fecha(3) });
                     section.BasicFields.Add(new DataModelField() { Name = "Abril", Value = Abril.ToString() });
-                    if (Abril > 0) section.BasicFields.Add(new DataModelField() { Name = "AbrilFecha", Value = "2019/4/1" });
+                    if (Abril > 0) section.BasicFields.Add(new DataModelField() { Name = "AbrilFecha", Value = Fecha(4) });
                     section.BasicFields.Add(new DataModelField() { Name = "Mayo", Value = Mayo.ToString() });
-                    if (Mayo > 0) section.BasicFields.Add(new DataModelField() { Name = "MayoFecha", Value = "2019/5/1" });
+                    if (Mayo > 0) section.BasicFields.Add(new DataModelField() { Name = "MayoFecha", Value = Fecha(5) });
                     section.BasicFields.Add(new DataModelField() { Name = "Junio", Value = Junio.ToString() });
-                    if (Junio > 0) section.BasicFields.Add(new DataModelField() { Name = "JunioFecha", Value = "2019/6/1" });
+                    if (Junio > 0) section.BasicFields.Add(new DataModelField() { Name = "JunioFecha", Value = Fecha(6) });
                     section.BasicFields.Add(new DataModelField() { Name = "Julio", Value = Julio.ToString() });
-                    if (Julio > 0) section.BasicFields.Add(new DataModelField() { Name = "JulioFecha", Value = "2019/7/1" });
+                    if (Julio > 0) section.BasicFields.Add(new DataModelField() { Name = "JulioFecha", Value = Fecha(7) });
                     section.BasicFields.Add(new DataModelField() { Name = "Agosto", Value = Agosto.ToString() });
-                    if (Agosto > 0) section.BasicFields.Add(new DataModelField() { Name = "AgostoFecha", Value = "2019/8/1" });
+                    if (Agosto > 0) section.BasicFields.Add(new DataModelField() { Name = "AgostoFecha", Value = Fecha(8) });
                     section.BasicFields.Add(new DataModelField() { Name = "Septiembre", Value = Septiembre.ToString() });
-                    if (Septiembre > 0) section.BasicFields.Add(new DataModelField() { Name = "SeptiembreFecha", Value = "2019/9/1" });
+                    if (Septiembre > 0) section.BasicFields.Add(new DataModelField() { Name = "SeptiembreFecha", Value = Fecha(9) });
                     section.BasicFields.Add(new DataModelField() { Name = "Octubre", Value = Octubre.ToString() });
-                    if (Octubre > 0) section.BasicFields.Add(new DataModelField() { Name = "OctubreFecha", Value = "2019/10/1" });
+                    if (Octubre > 0) section.BasicFields.Add(new DataModelField() { Name = "OctubreFecha", Value = Fecha(10) });
                     section.BasicFields.Add(new DataModelField() { Name = "Noviembre", Value = Noviembre.ToString() });
-                    if (Noviembre > 0) section.BasicFields.Add(new DataModelField() { Name = "NoviembreFecha", Value = "2019/11/1" });
+                    if (Noviembre > 0) section.BasicFields.Add(new DataModelField() { Name = "NoviembreFecha", Value = Fecha(11) });
                     section.BasicFields.Add(new DataModelField() { Name = "Diciembre", Value = Diciembre.ToString() });
-                    if (Diciembre > 0) section.BasicFields.Add(new DataModelField() { Name = "DiciembreFecha", Value = "2019/12/1" });
+                    if (Diciembre > 0) section.BasicFields.Add(new DataModelField() { Name = "DiciembreFecha", Value = Fecha(12) });
                     // The average divides by the number of non-zero months only, for example
-                    // (10+0+20)/2 = 15. With no movement at all it divides by zero, which goes to
-                    // the catch.
-                    section.BasicFields.Add(new DataModelField() { Name = "Promedio", Value = ((decimal)production.Sum() / (decimal)production.Count(o => o > 0)).ToString("0.##") });
+                    // (10+0+20)/2 = 15. With no movement at all the average is 0.
+                    section.BasicFields.Add(new DataModelField() { Name = "Promedio", Value = ((decimal)production.Sum() / (decimal)Math.Max(1, production.Count(o => o > 0))).ToString("0.##") });
 
                     // Sixteen columns: three for the key and the name, twelve months, and the
                     // average.
