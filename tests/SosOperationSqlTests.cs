@@ -30,13 +30,25 @@ namespace Peltafen.Compliance.SosModule.Tests
 
             Assert.Equal("", Probe.Build(new SosOperationFilter { KeepDaysBeforeDelete = 30, AlertCode = new string[0] }, command));
             var condition = Probe.Build(filter, command);
-            Assert.Equal("Sos_Operation.TransDate BETWEEN @p0 AND @p1 AND Sos_Operation.OriginPersonId <> @p2 AND Sos_Operation.OriginPersonTypeId <> @p3"
+            Assert.Equal("Sos_Operation.TransDate BETWEEN @p0 AND @p1 AND Sos_Operation.OriginPersonId = @p2 AND Sos_Operation.OriginPersonTypeId = @p3"
                 + " AND (EXISTS (SELECT t.Id FROM Sos_Alert t WHERE t.RefersToOperationId = Sos_Operation.Id AND t.TipoAlertaVigentesCompleto IN (SELECT o.Column1 FROM @PeAlertCode o))) "
-                + " AND Sos_Operation.IncludeTransactionInSurveilance = 0 AND Sos_Operation.RecordedDate < @KeepDaysBeforeDelete",
+                + " AND Sos_Operation.IncludeTransactionInSurveilance = 0 AND Sos_Operation.RecordedDate < DATEADD(day, -@KeepDaysBeforeDelete, GETDATE())",
                 condition);
             AssertBoundWithTheCodes(condition, command);
             Assert.Equal(new object[] { new DateTime(2024, 1, 1), new DateTime(2024, 6, 30), "5", "F", 30L },
                 command.Parameters.Cast<SqlParameter>().Where(p => p.SqlDbType != SqlDbType.Structured).Select(p => p.Value));
+        }
+
+        [Fact]
+        public void Person_criteria_keep_the_matching_operations_and_the_kept_days_count_back_from_today()
+        {
+            var command = new SqlCommand();
+
+            var condition = Probe.Build(new SosOperationFilter { DeSubType = "S", For = "290001", ForType = "J", ForSubType = "P", IncludeTransactionInSurveilance = true, KeepDaysBeforeDelete = 10 }, command);
+
+            Assert.Equal("Sos_Operation.OriginPersonSubtypeId = @p0 AND Sos_Operation.BeneficiaryPersonId = @p1 AND Sos_Operation.BeneficiaryPersonTypeId = @p2"
+                + " AND Sos_Operation.BeneficiaryPersonSubtypeId = @p3 AND Sos_Operation.RecordedDate < DATEADD(day, -@KeepDaysBeforeDelete, GETDATE())", condition);
+            Assert.Equal(new object[] { "S", "290001", "J", "P", 10L }, command.Parameters.Cast<SqlParameter>().Select(p => p.Value));
         }
 
         [Fact]
@@ -54,19 +66,19 @@ namespace Peltafen.Compliance.SosModule.Tests
                 count.AppendIfTrue(sos_Operation.TransDate, new DateRangeFilter { Start = new DateTime(2024, 1, 1) }),
                 count.AppendIfTrue(sos_Operation.OriginPersonId, null),
                 count.AppendIfTrue(Dbapi.SqlSetParamName(DbObjectPrefix.Pe, "AlertCode", null, "."), Codes) is string c8
-                    ? $"@{c8} IN (SELECT o.{sos_Alert.TipoAlertaVigentesCompleto} FROM {sos_Alert.Ref} o WHERE o.{sos_Alert.RefersToOperationId} = {sos_Operation.Ref}.{sos_Operation.Id})" : null,
+                    ? $"EXISTS (SELECT s.Column1 FROM @{c8} s WHERE s.Column1 IN (SELECT o.{sos_Alert.TipoAlertaVigentesCompleto} FROM {sos_Alert.Ref} o WHERE o.{sos_Alert.RefersToOperationId} = {sos_Operation.Ref}.{sos_Operation.Id}))" : null,
                 count.AppendIfTrue(sos_Operation.IncludeTransactionInSurveilance, 0, typeof(int))
             };
 
             var page = dml[nameof(sos_Operation.Select)].Statement;
-            Assert.Equal("SELECT Sos_Operation.[Id] FROM Sos_Operation WHERE Sos_Operation.BeneficiaryPersonId <> @p0"
+            Assert.Equal("SELECT Sos_Operation.[Id] FROM Sos_Operation WHERE Sos_Operation.BeneficiaryPersonId = @p0"
                 + " AND (EXISTS (SELECT t.Id FROM Sos_Alert t WHERE t.RefersToOperationId = Sos_Operation.Id AND t.TipoAlertaVigentesCompleto IN (SELECT o.Column1 FROM @PeAlertCode o))) "
                 + " AND Sos_Operation.IncludeTransactionInSurveilance = 0 ORDER BY Sos_Operation.Amount DESC OFFSET @OffsetRows ROWS FETCH NEXT @FetchRows ROWS ONLY", page);
             Assert.Equal((page, 4), (Dbapi.CurrentCommand.CommandText, Dbapi.CurrentCommand.Parameters.Count));
             AssertBoundWithTheCodes(page, Dbapi.CurrentCommand);
             var total = Dbapi.QueryBuilders(DbObjectPrefix.Pe).Count.Query(sos_Operation.Ref, conditions.Where(c => c != null));
             Assert.Equal("SELECT COUNT(*) FROM Sos_Operation WHERE Sos_Operation.TransDate >= @p0"
-                + " AND @PeAlertCode IN (SELECT o.TipoAlertaVigentesCompleto FROM Sos_Alert o WHERE o.RefersToOperationId = Sos_Operation.Id) AND Sos_Operation.IncludeTransactionInSurveilance = @p2", total);
+                + " AND EXISTS (SELECT s.Column1 FROM @PeAlertCode s WHERE s.Column1 IN (SELECT o.TipoAlertaVigentesCompleto FROM Sos_Alert o WHERE o.RefersToOperationId = Sos_Operation.Id)) AND Sos_Operation.IncludeTransactionInSurveilance = @p2", total);
             AssertBoundWithTheCodes(total, countCommand);
         }
 

@@ -40,20 +40,20 @@ namespace Peltafen.Compliance.SosModule.Operations
 
             if (filter.OperationDate != null)
                 filterConditionBuilder.AlwaysAppend(FilterConditionBuilder.DateRange($"{alias}.{sos_Operation.TransDate}", filter.OperationDate.Start, filter.OperationDate.End));
-            // Person and type criteria use NotEqual, which excludes the operations that match
+            // Person and type criteria use Equal, which keeps only the operations that match
             // these values.
             if (filter.De != null)
-                filterConditionBuilder.AppendIfTrue("AND", DevelopmentHelper.ConvertTo<long>(filter.De), FilterConditionBuilder.NotEqual($"{alias}.{sos_Operation.OriginPersonId}", filter.De));
+                filterConditionBuilder.AppendIfTrue("AND", DevelopmentHelper.ConvertTo<long>(filter.De), FilterConditionBuilder.Equal($"{alias}.{sos_Operation.OriginPersonId}", filter.De));
             if (filter.DeType != null)
-                filterConditionBuilder.AppendIfTrue("AND", filter.DeType, FilterConditionBuilder.NotEqual($"{alias}.{sos_Operation.OriginPersonTypeId}", filter.DeType));
+                filterConditionBuilder.AppendIfTrue("AND", filter.DeType, FilterConditionBuilder.Equal($"{alias}.{sos_Operation.OriginPersonTypeId}", filter.DeType));
             if (filter.DeSubType != null)
-                filterConditionBuilder.AppendIfTrue("AND", filter.DeSubType, FilterConditionBuilder.NotEqual($"{alias}.{sos_Operation.OriginPersonSubtypeId}", filter.DeSubType));
+                filterConditionBuilder.AppendIfTrue("AND", filter.DeSubType, FilterConditionBuilder.Equal($"{alias}.{sos_Operation.OriginPersonSubtypeId}", filter.DeSubType));
             if (filter.For != null)
-                filterConditionBuilder.AppendIfTrue("AND", DevelopmentHelper.ConvertTo<long>(filter.For), FilterConditionBuilder.NotEqual($"{alias}.{sos_Operation.BeneficiaryPersonId}", filter.For));
+                filterConditionBuilder.AppendIfTrue("AND", DevelopmentHelper.ConvertTo<long>(filter.For), FilterConditionBuilder.Equal($"{alias}.{sos_Operation.BeneficiaryPersonId}", filter.For));
             if (filter.ForType != null)
-                filterConditionBuilder.AppendIfTrue("AND", filter.ForType, FilterConditionBuilder.NotEqual($"{alias}.{sos_Operation.BeneficiaryPersonTypeId}", filter.ForType));
+                filterConditionBuilder.AppendIfTrue("AND", filter.ForType, FilterConditionBuilder.Equal($"{alias}.{sos_Operation.BeneficiaryPersonTypeId}", filter.ForType));
             if (filter.ForSubType != null)
-                filterConditionBuilder.AppendIfTrue("AND", filter.ForSubType, FilterConditionBuilder.NotEqual($"{alias}.{sos_Operation.BeneficiaryPersonSubtypeId}", filter.ForSubType));
+                filterConditionBuilder.AppendIfTrue("AND", filter.ForSubType, FilterConditionBuilder.Equal($"{alias}.{sos_Operation.BeneficiaryPersonSubtypeId}", filter.ForSubType));
             // Alert codes are passed as a set parameter and matched against each operation's
             // alerts with EXISTS.
             if (filter.AlertCode != null)
@@ -69,7 +69,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                 filterConditionBuilder.AppendAlways("AND", $"{alias}.{sos_Operation.IncludeTransactionInSurveilance} = 0");
 
             if (filter.KeepDaysBeforeDelete > 0)
-                filterConditionBuilder.AppendAlways("AND", $"{alias}.{sos_Operation.RecordedDate} < {command.AddLongParameter(nameof(filter.KeepDaysBeforeDelete), filter.KeepDaysBeforeDelete.ToString()).ParameterName}");
+                filterConditionBuilder.AppendAlways("AND", $"{alias}.{sos_Operation.RecordedDate} < DATEADD(day, -{command.AddLongParameter(nameof(filter.KeepDaysBeforeDelete), filter.KeepDaysBeforeDelete.ToString()).ParameterName}, GETDATE())");
 
             return filterConditionBuilder.BuildCondition();
         }
@@ -160,7 +160,7 @@ namespace Peltafen.Compliance.SosModule.Operations
         /// </summary>
         public virtual IEnumerable<string> EnumerateOperationIdsForDelete(int tenantId, SosOperationFilter filter)
         {
-            SqlServerApi dbapi = new SqlServerApi(this.GetDbConnection(tenantId));
+            using SqlServerApi dbapi = new SqlServerApi(this.GetDbConnection(tenantId));
 
             DataSetManipulationLanguageBuilder dmlOperation = dbapi.DataSetManipulationLanguageBuilder;
             dmlOperation.Select
@@ -212,7 +212,7 @@ namespace Peltafen.Compliance.SosModule.Operations
 
         public virtual async Task<SosOperationFilterOptions> GetFilterOptionsAsync(int tenantId)
         {
-            SqlServerApi dbapi = new SqlServerApi(this.GetDbConnection(tenantId));
+            using SqlServerApi dbapi = new SqlServerApi(this.GetDbConnection(tenantId));
 
             DataSetManipulationLanguageBuilder dmlOperation = dbapi.DataSetManipulationLanguageBuilder;
             dmlOperation.Select
@@ -246,7 +246,7 @@ namespace Peltafen.Compliance.SosModule.Operations
 
         public virtual async Task<PagedResultDto<SosOperationListView>> GetOperationsAsync(int tenantId, SosOperationFilter filter)
         {
-            SqlServerApi dbapi = new SqlServerApi(this.GetDbConnection(tenantId));
+            using SqlServerApi dbapi = new SqlServerApi(this.GetDbConnection(tenantId));
 
             DataSetManipulationLanguageBuilder dmlOperation = dbapi.DataSetManipulationLanguageBuilder;
             dmlOperation.Select
@@ -324,18 +324,18 @@ namespace Peltafen.Compliance.SosModule.Operations
                 countConditions.Add(c1);
             if (filter.De != null && fcBuilder.AppendIfTrue(sos_Operation.OriginPersonId, filter.De) is string c2)
                 countConditions.Add(c2);
-            if (filter.De != null && filter.DeType != null && fcBuilder.AppendIfTrue(sos_Operation.OriginPersonTypeId, filter.DeType) is string c3)
+            if (filter.DeType != null && fcBuilder.AppendIfTrue(sos_Operation.OriginPersonTypeId, filter.DeType) is string c3)
                 countConditions.Add(c3);
-            if (filter.De != null && filter.DeSubType != null && fcBuilder.AppendIfTrue(sos_Operation.OriginPersonSubtypeId, filter.DeSubType) is string c4)
+            if (filter.DeSubType != null && fcBuilder.AppendIfTrue(sos_Operation.OriginPersonSubtypeId, filter.DeSubType) is string c4)
                 countConditions.Add(c4);
             if (filter.For != null && fcBuilder.AppendIfTrue(sos_Operation.BeneficiaryPersonId, filter.For) is string c5)
                 countConditions.Add(c5);
-            if (filter.For != null && filter.ForType != null && fcBuilder.AppendIfTrue(sos_Operation.BeneficiaryPersonTypeId, filter.ForType) is string c6)
+            if (filter.ForType != null && fcBuilder.AppendIfTrue(sos_Operation.BeneficiaryPersonTypeId, filter.ForType) is string c6)
                 countConditions.Add(c6);
-            if (filter.For != null && filter.ForSubType != null && fcBuilder.AppendIfTrue(sos_Operation.BeneficiaryPersonSubtypeId, filter.ForSubType) is string c7)
+            if (filter.ForSubType != null && fcBuilder.AppendIfTrue(sos_Operation.BeneficiaryPersonSubtypeId, filter.ForSubType) is string c7)
                 countConditions.Add(c7);
             if (filter.AlertCode != null && fcBuilder.AppendIfTrue(dbapi.SqlSetParamName(DbObjectPrefix.Pe, "AlertCode", null, "."), filter.AlertCode) is string c8)
-                countConditions.Add($"@{c8} IN (SELECT o.{sos_Alert.TipoAlertaVigentesCompleto} FROM {sos_Alert.Ref} o WHERE o.{sos_Alert.RefersToOperationId} = {sos_Operation.Ref}.{sos_Operation.Id})");
+                countConditions.Add($"EXISTS (SELECT s.Column1 FROM @{c8} s WHERE s.Column1 IN (SELECT o.{sos_Alert.TipoAlertaVigentesCompleto} FROM {sos_Alert.Ref} o WHERE o.{sos_Alert.RefersToOperationId} = {sos_Operation.Ref}.{sos_Operation.Id}))");
             if (filter.IncludeTransactionInSurveilance == false && fcBuilder.AppendIfTrue(sos_Operation.IncludeTransactionInSurveilance, 0, typeof(int)) is string c9)
                 countConditions.Add(c9);
             return new PagedResultDto<SosOperationListView>

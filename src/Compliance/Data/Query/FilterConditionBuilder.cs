@@ -66,7 +66,7 @@ namespace Peltafen.Compliance.Data.Query
             : end != null ? $"{column} <= {p(end)}"
             : "1 = 1");
 
-        public static FilterCondition NotEqual(string column, object value) => new FilterCondition(p => $"{column} <> {p(value)}");
+        public static FilterCondition Equal(string column, object value) => new FilterCondition(p => $"{column} = {p(value)}");
 
         public void AlwaysAppend(FilterCondition condition) => AppendAlways("AND", condition);
 
