@@ -109,6 +109,22 @@ namespace Peltafen.Compliance.SosModule.Tests
         }
 
         [Fact]
+        public async Task Banking_Concesionarios_and_Cva_answer_an_unknown_operation_as_not_found_and_page_their_lists()
+        {
+            foreach (var (service, tenantId) in new[] { ("SosBanking", 2501), ("SosConcesionarios", 2502), ("SosCva", 2503) })
+                Assert.Equal("No se encontró una operación asociada al identificador i25-X", (string)(await _host.Call(tenantId, service, "GetOperacion", query: "?operacionId=i25-X"))["error"]["message"]);
+
+            _host.Seed(Op<SosConcesionariosOperacion>("i25-C1", 2502, 1, "2024-03-01"), Op<SosConcesionariosOperacion>("i25-C2", 2502, 1, "2024-03-02"), Op<SosConcesionariosOperacion>("i25-C3", 2502, 1, "2024-03-03"),
+                Op<SosCvaOperacion>("i25-V1", 2503, 1, "2024-04-01"), Op<SosCvaOperacion>("i25-V2", 2503, 1, "2024-04-02"), Op<SosCvaOperacion>("i25-V3", 2503, 1, "2024-04-03"));
+            foreach (var (service, tenantId, prefix) in new[] { ("SosConcesionarios", 2502, "i25-C"), ("SosCva", 2503, "i25-V") })
+            {
+                var page = (await _host.Call(tenantId, service, "GetOperacionesForList", new { tenantId, filterSkipCount = 1, maxResultCount = 1 }))["result"];
+                Assert.Equal(3, (int)page["totalCount"]);
+                Assert.Equal(new[] { prefix + "2" }, page["items"].Select(i => (string)i["operacionId"]));
+            }
+        }
+
+        [Fact]
         public async Task Alyc_Concesionarios_and_Cva_rows_carry_the_operations_joins_and_take_product_and_company_filters()
         {
             await Joined<SosAlycOperacion>(613, "SosAlyc");

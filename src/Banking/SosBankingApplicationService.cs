@@ -2,6 +2,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Abp.Authorization;
 using Abp.MultiTenancy;
+using Abp.UI;
 
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
@@ -33,8 +34,10 @@ namespace Peltafen.Compliance.SosModule.Banking
 
             ComplianceDbContext cntx = await GetDbContextAsync();
 
-            // An unknown id gives null, and dbop.GetType() on the next line then throws.
+            // An unknown id gives null, which is answered as an operation not found.
             var dbop = await cntx.SosBankingOperaciones.Where(x => x.TenantId == tenantId && x.Id == operacionId).SingleOrDefaultAsync();
+            if (dbop == null)
+                throw new UserFriendlyException($"No se encontró una operación asociada al identificador {operacionId}");
 
             // The module's mapper is used when it knows this runtime type; any other type gets a
             // mapper built for that type.

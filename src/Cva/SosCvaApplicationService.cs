@@ -1,5 +1,6 @@
 using Abp.Authorization;
 using Abp.MultiTenancy;
+using Abp.UI;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using System;
@@ -25,6 +26,9 @@ namespace Peltafen.Compliance.SosModule.Cva
             // Matching on tenant as well as Id keeps a caller from reading another tenant's
             // operation by guessing its id.
             var operacion = await cntx.SosCvaOperacion.FirstOrDefaultAsync(x => x.Id == operacionId && x.TenantId == this.OpTenantId);
+            // An unknown id, or one of another tenant, is answered as an operation not found.
+            if (operacion == null)
+                throw new UserFriendlyException($"No se encontró una operación asociada al identificador {operacionId}");
             // The transaction timestamp is cleared before the DTO is built, so the output never
             // carries it.
             operacion.TransaccionTs = null;
@@ -48,7 +52,7 @@ namespace Peltafen.Compliance.SosModule.Cva
             // Counted after all filters, so TotalCount matches the set whose items are returned.
             int totalCount = await results.CountAsync();
 
-            var entities = await results.OrderByDescending(x => x.CreationTime).ToListAsync();
+            var entities = await results.OrderByDescending(x => x.CreationTime).Skip(input.FilterSkipCount).Take(input.MaxResultCount).ToListAsync();
 
             var output = new SosCvaOperacionListOutput
             {

@@ -56,7 +56,7 @@ namespace Peltafen.Compliance.SosModule.Psp
             // every currency column, so all of them show the currencies in the same order.
             List<Descriptive> descriptives = await GetRepositoryDataService<SosModule.Parametrization.SosMoneda>().GetAllAsync(tenantId, async (ws, list) =>
             {
-                return await ws.GetAll().OrderBy((o) => o.BussinesValue + o.Ratio).ToListAsync();
+                return await ws.GetAll().OrderBy((o) => o.BussinesValue).ThenBy((o) => o.Ratio).ToListAsync();
             });
             foreach (var descriptive in descriptives)
             {
