@@ -475,7 +475,11 @@ namespace Peltafen.Compliance.SosModule
                 // A job is launched when job processing is requested and either no job id is
                 // stored or the stored id is no longer registered.
                 if (((captureConfiguration.JobId.IsNotNull() && existedBackJob == false) || captureConfiguration.JobId.IsNullOrWhiteSpace()) && input.UseCaptureWithProcessByJob)
+                {
                     await LaunchCaptureBackgroundJob(input);
+                    // The job id the launch stored on the row is kept through the mapping below.
+                    input.JobId = captureConfiguration.JobId;
+                }
 
                 // A registered job is removed when job processing has been turned off for this
                 // configuration.
@@ -633,10 +637,10 @@ namespace Peltafen.Compliance.SosModule
             var query = _sosCaptureConfigurationRepository.CreateQuery(input.ShowDeletedItems);
 
             if (!input.Name.IsNullOrWhiteSpace())
-                query = query.Where(item => item.CaptureName.Contains(input.Name));
+                query = query.Where(item => item.CaptureName.Contains(input.Name) || item.CaptureIdentifierDescription.Contains(input.Name));
 
-            // This filter is ANDed with the one above. A row must therefore contain the text in
-            // CaptureName, and the description alternative adds nothing on its own.
+            // This filter is ANDed with the one above, which takes the same alternatives. A row
+            // must contain the text in CaptureName or in CaptureIdentifierDescription.
             Expression<Func<SosCaptureConfiguration, bool>> expCampo = (col => col.CaptureName.Contains(input.Name) ||
                 col.CaptureIdentifierDescription.Contains(input.Name));
 
@@ -682,9 +686,9 @@ namespace Peltafen.Compliance.SosModule
 
             var sghDto = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
             // The post-processing sequence value is matched against descriptive detail rows whose
-            // parent key is this configuration's id.
+            // parent key is this configuration's id. Without a sequence item nothing matches.
             var result = await context.ComplianceFrameworkSequenceItems.FirstOrDefaultAsync(item => item.SequenceKey == sghDto.PostProcessingIdentifier);
-            var descriptive = await (from valor in context.Descriptives
+            var descriptive = result == null ? null : await (from valor in context.Descriptives
                                      join detalle in context.Descriptives
                                      on new { valor.Functionality.EntityKey, valor.Functionality.FilterOrder }
                                      equals new { detalle.Functionality.EntityKey, detalle.Functionality.FilterOrder }
@@ -734,6 +738,11 @@ namespace Peltafen.Compliance.SosModule
                     SosPostBackUrlFileCopy = SosConstants.ApiNameControllerPath,
                     UseSosWorkProcessControl = true
                 });
+
+                // Only a configuration that asks for job processing keeps the id; for another, a
+                // second launch would remove the pending one below.
+                if (resultsdata.UseCaptureWithProcessByJob)
+                    _sosCaptureConfigurationRepository.Update(input.Id, x => x.JobId = jobId);
             }
 
             // A registered job is removed when the configuration no longer asks for job

@@ -9,6 +9,7 @@ using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.Data;
 using Peltafen.Compliance.Parameterization.Geo;
 using Peltafen.Compliance.SosModule.Capture;
+using Peltafen.Compliance.SosModule.Parametrization;
 using Xunit;
 
 namespace Peltafen.Compliance.SosModule.Tests
@@ -147,6 +148,37 @@ namespace Peltafen.Compliance.SosModule.Tests
 
             Assert.False(await jobs.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(jobId));
             Assert.Equal("Job405", (string)(await Ok(405, "GetCaptureConfigForEdit", query: $"?Id={id}"))["captureName"]);
+        }
+
+        [Fact]
+        public async Task Deleting_a_capture_configuration_removes_its_registered_job()
+        {
+            var jobs = _host.Resolve<IBackgroundJobManager>();
+            var jobId = await jobs.EnqueueAsync<SosWorkFlowCaptureJob, SosCaptureLaunchInfo>(new SosCaptureLaunchInfo(), delay: TimeSpan.FromHours(1));
+            _host.Seed(new SosCaptureConfiguration { Id = 270201, TenantId = 2702, CaptureName = "Job2702", JobId = jobId });
+
+            await Ok(2702, "DeleteCaptureConfig", new { id = 270201 });
+
+            Assert.False(await jobs.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(jobId));
+        }
+
+        [Fact]
+        public async Task Launching_a_capture_stores_the_job_id_and_its_dialog_shows_a_process_without_sequence_item()
+        {
+            await Ok(2703, "CreateOrUpdateCaptureConfig", new { captureName = "Editar2703", esArchivoLocal = true, useCaptureWithProcessByJob = true });
+            await Ok(2703, "CreateOrUpdateCaptureConfig", new { captureName = "Lanzar2703", esArchivoLocal = true, useCaptureWithProcessByJob = true, postProcessingIdentifier = "PP2703" });
+            var ids = (await Ok(2703, "GetCaptureConfigForList", new { sorting = "CaptureName" }))["items"].Select(i => (long)i["id"]).ToArray();
+
+            await Ok(2703, "CreateOrUpdateCaptureConfig", new { id = ids[0], captureName = "Editar2703", esArchivoLocal = true, useCaptureWithProcessByJob = true });
+            await Ok(2703, "LaunchCaptureBackgroundJob", new { id = ids[1] });
+
+            var editado = (string)(await Ok(2703, "GetCaptureConfigForEdit", query: $"?Id={ids[0]}"))["jobId"];
+            var lanzado = (string)(await Ok(2703, "GetCaptureConfigForEdit", query: $"?Id={ids[1]}"))["jobId"];
+            Assert.False(string.IsNullOrEmpty(editado) || string.IsNullOrEmpty(lanzado));
+            Assert.NotEqual(editado, lanzado);
+
+            var dialog = await Ok(2703, "GetLaunchBusinessProcessWithoutCaptureDialogInfo", new { id = ids[1] });
+            Assert.Equal(("PP2703", "PP2703"), ((string)dialog["businessProcess"], (string)dialog["businessProcessValue"]));
         }
 
         [Fact]

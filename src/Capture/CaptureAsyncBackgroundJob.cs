@@ -60,8 +60,16 @@ namespace Peltafen.Compliance.SosModule.Capture
                 using (CurrentUnitOfWork.SetTenantId(args.TenantId))
                 {
                     // ConfigurationId must be present and numeric, or int.Parse throws; an unknown
-                    // id gives null and the next line throws.
+                    // or deleted id gives null, which is logged and the unit of work completes.
                     var captureConfiguration = SosCaptureConfigurationsRepository.GetAll().Where(x => x.Id == int.Parse(args.ArgsDictionary[ConfigurationIdArgName])).FirstOrDefault();
+
+                    if (captureConfiguration == null)
+                    {
+                        Logger.Warn($"La configuración de captura {args.ArgsDictionary[ConfigurationIdArgName]} no existe.");
+                        uow.Complete();
+
+                        return;
+                    }
 
                     var isTheOperationCaptureConfig = captureConfiguration.ContextTypeId == (int)FroappContextTypes.Operation;
 
