@@ -23,7 +23,6 @@ using Peltafen.Compliance.Data.Capture;
 using Peltafen.Compliance.Data.Capture.Services;
 using Peltafen.Compliance.EntityFrameworkCore;
 using Peltafen.Compliance.Errors;
-using Peltafen.Compliance.Extensions;
 using Peltafen.Compliance.SosModule.Captura;
 using Peltafen.Compliance.SosModule.Parametrization;
 using Peltafen.Compliance.SosModule.Universal;
@@ -85,7 +84,7 @@ namespace Peltafen.Compliance.SosModule.Capture
                         return;
                     }
 
-                    // Lazy iterator: no import or rule work runs until the HashSet2 below
+                    // Lazy iterator: no import or rule work runs until the HashSet below
                     // enumerates it.
                     IEnumerable<SosCaptureBusinessRulesProcessControl> brpcs()
                     {
@@ -153,7 +152,7 @@ namespace Peltafen.Compliance.SosModule.Capture
 
                     // Enumerating here runs the import and the rules while the tenant scope is
                     // still open; the set keeps one entry per distinct control.
-                    var brpc_hashset = new HashSet2<SosCaptureBusinessRulesProcessControl>(brpcs());
+                    var brpc_hashset = new HashSet<SosCaptureBusinessRulesProcessControl>(brpcs());
 
                     // Timing is logged only for operation configurations that really started.
                     if (isTheOperationCaptureConfig && sw != null)
