@@ -41,9 +41,7 @@ namespace Peltafen.Compliance.SosModule.Alyc
             if (operacion == null)
                 throw new UserFriendlyException($"No se encontró una operación asociada al identificador {operacionId}");
 
-            SosAlycOperacionDto dto = ObjectMapper.Map<SosAlycOperacionDto>(operacion);
-
-            return dto;
+            return ObjectMapper.Map<SosAlycOperacionDto>(operacion);
         }
 
         [HttpPost]

@@ -41,11 +41,11 @@ namespace Peltafen.Compliance.SosModule.Banking
 
             // The module's mapper is used when it knows this runtime type; any other type gets a
             // mapper built for that type.
-            var get = SosBankingOperacionAndDto.Mapper.Configuration.IsMapped(dbop.GetType(), typeof(SosBankingOperacionDto))
+            var mapper = SosBankingOperacionAndDto.Mapper.Configuration.IsMapped(dbop.GetType(), typeof(SosBankingOperacionDto))
                 ? SosBankingOperacionAndDto.Mapper
                 : Compliance4LessCoreMapper.GetMapper(dbop.GetType(), typeof(SosBankingOperacionDto));
 
-            return get.Map<SosBankingOperacionDto>(dbop);
+            return mapper.Map<SosBankingOperacionDto>(dbop);
         }
 
         /// <summary>
@@ -64,15 +64,15 @@ namespace Peltafen.Compliance.SosModule.Banking
 
             // Every join is a left join, so an operation with no product, person, person type or
             // detail still appears with null fields.
-            var div = from op in cntx.SosBankingOperaciones
+            var query = from op in cntx.SosBankingOperaciones
                       from pr in cntx.SosCanalVentaProductos.Where(pr => op.ProductoId == pr.ProductoId).DefaultIfEmpty()
                       from pi in cntx.People.Where(p => op.PersonId == p.Id).DefaultIfEmpty()
                       from ni in cntx.NaturalPeople.Where(ni => pi.NaturalPersonId == ni.Id).DefaultIfEmpty()
                       from li in cntx.LegalPeople.Where(pj => pi.LegalPersonId == pj.Id).DefaultIfEmpty()
                       from pt in cntx.PersonTypes.Where(p => op.PersonTypeId == p.Id).DefaultIfEmpty()
                       from sd in cntx.SosBankingOperacionDetalles.Where(x => x.TenantId == tenantId && x.Id == op.Id).DefaultIfEmpty()
-                      where optypeids == null ? true == true : optypeids.Contains(op.OperacionTipoId) == true
-                      where productids == null ? true == true : productids.Contains(op.ProductoId) == true
+                      where optypeids == null || optypeids.Contains(op.OperacionTipoId)
+                      where productids == null || productids.Contains(op.ProductoId)
                       orderby op.Id ascending
                       select new SosBankingOperacionListView
                       {
@@ -101,7 +101,7 @@ namespace Peltafen.Compliance.SosModule.Banking
 
             // All matching rows are loaded before the limit is applied, so the count is the full
             // total; for example 250 matches with size 100 return 100 items and WasLimited true.
-            var result = await div.ToListAsync();
+            var result = await query.ToListAsync();
             var totalCount = result.Count;
 
             var dtoresult = ObjectMapper.Map<System.Collections.Generic.List<SosBankingOperacionDto>>(result);

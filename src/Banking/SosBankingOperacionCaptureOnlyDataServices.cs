@@ -829,10 +829,10 @@ namespace Peltafen.Compliance.SosModule.Banking
                     // repositories below run with this scope.
                     this.UnitOfWorkManager.Current.SetTenantId(tenantId);
                     // Soft delete stays filtered, so deleted rows never reach the lookup lists.
-                    this.UnitOfWorkManager.Current.EnableFilter("SoftDelete");
+                    this.UnitOfWorkManager.Current.EnableFilter(AbpDataFilters.SoftDelete);
                     // MustHaveTenant is switched off, so these lookups can also return rows of
                     // other tenants or host rows.
-                    this.UnitOfWorkManager.Current.DisableFilter("MustHaveTenant");
+                    this.UnitOfWorkManager.Current.DisableFilter(AbpDataFilters.MustHaveTenant);
                     // All descriptive rows are loaded once and then filtered in memory by
                     // IntFaceKey for each lookup.
                     var descriptiveType = await this._unitOfWorkManager.Current.GetRepository<Descriptive, int>().GetAll().ToListAsync();

@@ -318,10 +318,10 @@ namespace Peltafen.Compliance.SosModule.Banking
                 using (var unitOfWork = this.UnitOfWorkManager.Begin(options))
                 {
                     this.UnitOfWorkManager.Current.SetTenantId(tenantId);
-                    this.UnitOfWorkManager.Current.EnableFilter("SoftDelete");
+                    this.UnitOfWorkManager.Current.EnableFilter(AbpDataFilters.SoftDelete);
                     // With MustHaveTenant disabled, other tenants' rows can appear in these
                     // lookups.
-                    this.UnitOfWorkManager.Current.DisableFilter("MustHaveTenant");
+                    this.UnitOfWorkManager.Current.DisableFilter(AbpDataFilters.MustHaveTenant);
                     // Only the SOS_PRESTAMO_TIPOS descriptive items are used, and only those
                     // flagged as item types.
                     var descriptiveType = await this._unitOfWorkManager.Current.GetRepository<Descriptive, int>().GetAll().ToListAsync();

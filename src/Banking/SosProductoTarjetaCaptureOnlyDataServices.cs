@@ -142,10 +142,10 @@ namespace Peltafen.Compliance.SosModule.Banking
                 using (var unitOfWork = this.UnitOfWorkManager.Begin(options))
                 {
                     this.UnitOfWorkManager.Current.SetTenantId(tenantId);
-                    this.UnitOfWorkManager.Current.EnableFilter("SoftDelete");
+                    this.UnitOfWorkManager.Current.EnableFilter(AbpDataFilters.SoftDelete);
                     // Turning off MustHaveTenant widens these reads beyond the tenant, although
                     // their results are not used.
-                    this.UnitOfWorkManager.Current.DisableFilter("MustHaveTenant");
+                    this.UnitOfWorkManager.Current.DisableFilter(AbpDataFilters.MustHaveTenant);
                     var descriptiveType = await this._unitOfWorkManager.Current.GetRepository<Descriptive, int>().GetAll().ToListAsync();
                     empresas = await this._unitOfWorkManager.Current.GetRepository<Empresa, int>().GetAllListAsync();
                     sucursales = await this._unitOfWorkManager.Current.GetRepository<Sucursal, int>().GetAllListAsync();

@@ -160,7 +160,7 @@ namespace Peltafen.Compliance.SosModule.Capture
                 }
 
                 uow.Complete();
-            };
+            }
         }
     }
 

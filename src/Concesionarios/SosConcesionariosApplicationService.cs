@@ -31,9 +31,7 @@ namespace Peltafen.Compliance.SosModule.Concesionarios
             // The transaction timestamp is cleared before the DTO is built, so the output never
             // carries it.
             operacion.TransaccionTs = null;
-            var output = new SosConcesionariosOperacionDto(operacion);
-
-            return output;
+            return new SosConcesionariosOperacionDto(operacion);
         }
 
         [HttpPost]

@@ -32,9 +32,7 @@ namespace Peltafen.Compliance.SosModule.Cva
             // The transaction timestamp is cleared before the DTO is built, so the output never
             // carries it.
             operacion.TransaccionTs = null;
-            var output = new SosCvaOperacionDto(operacion);
-
-            return output;
+            return new SosCvaOperacionDto(operacion);
         }
 
         [HttpPost]
@@ -44,8 +42,7 @@ namespace Peltafen.Compliance.SosModule.Cva
 
             // Order matters: the base query comes first, then visibility rules for the calling
             // user, then the request's local filters.
-            var
-            results = SosCvaOperacionListView.BaseQuery(cntx, input.TenantId, input.Filter, input.OnlyOwnTransactions, this.OpUserId);
+            var results = SosCvaOperacionListView.BaseQuery(cntx, input.TenantId, input.Filter, input.OnlyOwnTransactions, this.OpUserId);
             results = SosCvaOperacionListView.VisibilitySettingsEnforcerFilter(cntx, results, this.OpUserId, input.OnlyOwnTransactions);
             results = SosCvaOperacionListView.LocalFilters(cntx, results, input);
 

@@ -73,11 +73,7 @@ namespace Peltafen.Compliance.Data.Query
             Connection.Close();
         }
 
-        public int ExecuteNonQuery(string statement, params SqlParameter[] parameters)
-        {
-            var command = Take(statement, parameters);
-            return command.ExecuteNonQuery();
-        }
+        public int ExecuteNonQuery(string statement, params SqlParameter[] parameters) => Take(statement, parameters).ExecuteNonQuery();
 
         public SqlDataReader ExecuteReader(string statement) => Take(statement).ExecuteReader();
 
