@@ -145,8 +145,8 @@ namespace Peltafen.Compliance.SosModule
         [HttpPost]
         public async Task DeleteAcumulador(EntityDto<long> input)
         {
-            var acud = await _sosAcumulatorConfigurationRepository.FirstOrDefaultAsync(input.Id);
-            await _sosAcumulatorConfigurationRepository.DeleteAsync(acud);
+            var acumuladorConfiguration = await _sosAcumulatorConfigurationRepository.FirstOrDefaultAsync(input.Id);
+            await _sosAcumulatorConfigurationRepository.DeleteAsync(acumuladorConfiguration);
         }
 
         /// <summary>
@@ -161,8 +161,8 @@ namespace Peltafen.Compliance.SosModule
             // Recovery only clears IsDeleted.
             using (CurrentUnitOfWork.DisableFilter(AbpDataFilters.SoftDelete))
             {
-                var acud = await _sosAcumulatorConfigurationRepository.FirstOrDefaultAsync(input.Id);
-                acud.IsDeleted = false;
+                var acumuladorConfiguration = await _sosAcumulatorConfigurationRepository.FirstOrDefaultAsync(input.Id);
+                acumuladorConfiguration.IsDeleted = false;
                 await CurrentUnitOfWork.SaveChangesAsync();
             }
         }
@@ -280,11 +280,11 @@ namespace Peltafen.Compliance.SosModule
                         var plataformFeaturesExiting = acumuladorConfiguration.ListColumnsRenderersForAcumulatorTable
                             .First(x => x.EntityTypeIdentifier == plataformFeatures.EntityTypeIdentifier);
 
-                        foreach (EntityColumnMetadata clientFeature in GetColumnsMetadata("BaseDatos", columnasDocumentoIdentifiers))
+                        foreach (EntityColumnMetadata column in GetColumnsMetadata("BaseDatos", columnasDocumentoIdentifiers))
                         {
-                            if (!plataformFeaturesExiting.ColumnNamesRenderers.Any(x => x.Name == clientFeature.Name))
+                            if (!plataformFeaturesExiting.ColumnNamesRenderers.Any(x => x.Name == column.Name))
                             {
-                                plataformFeaturesExiting.ColumnNamesRenderers.Add(new ColumnFeatures(clientFeature));
+                                plataformFeaturesExiting.ColumnNamesRenderers.Add(new ColumnFeatures(column));
                             }
                         }
                     }
@@ -306,7 +306,7 @@ namespace Peltafen.Compliance.SosModule
             // PlataformClientFeatures is returned as loaded.
             if (!acumuladorConfiguration.AcumulatorBusinessLayerConfiguration.IsNullOrWhiteSpace())
             {
-                var existeConfiguracion = sosAcumulatorBusinessLayer.GetAcumulatorConfiguration(acumuladorConfiguration.Acumulator);
+                var businessLayerConfiguration = sosAcumulatorBusinessLayer.GetAcumulatorConfiguration(acumuladorConfiguration.Acumulator);
                 var conListadoColumnas = false;
                 // Defaults to 1 entity. It becomes 2 only when the configuration uses both
                 // individual and company accounting.
@@ -322,15 +322,15 @@ namespace Peltafen.Compliance.SosModule
                 var conspValidateDataBeforeUpdateIndicatorInMasterParent = false;
                 var conViewConfiguraciones = false;
 
-                if (existeConfiguracion.IsNotNull())
+                if (businessLayerConfiguration.IsNotNull())
                 {
                     // The business-layer configuration is used dynamically, and its runtime type
                     // may lack some members. Each member is read only after reflection confirms it
                     // exists; otherwise its flag keeps the default set above.
-                    if (existeConfiguracion.GetType().GetProperty("UseIndividualAndCompanyAcounting").IsNotNull())
-                        noEntidades = existeConfiguracion.UseIndividualAndCompanyAcounting ? 2 : noEntidades;
+                    if (businessLayerConfiguration.GetType().GetProperty("UseIndividualAndCompanyAcounting").IsNotNull())
+                        noEntidades = businessLayerConfiguration.UseIndividualAndCompanyAcounting ? 2 : noEntidades;
 
-                    if (existeConfiguracion.GetType().GetProperty("AcumuladorColumns").IsNotNull())
+                    if (businessLayerConfiguration.GetType().GetProperty("AcumuladorColumns").IsNotNull())
                     {
                         conListadoColumnas = true;
 
@@ -340,7 +340,7 @@ namespace Peltafen.Compliance.SosModule
                         if (!acumuladorConfiguration.ColumnsForFilterByEntity.Any() && !acumuladorConfiguration.ColumnsForFilterTable.Any())
                         {
                             //Agrega todas las columnas de la tabla que se van a filtrar por entidad  
-                            foreach (var item in existeConfiguracion.AcumuladorColumns.Where(item => item.ApplyFilterByEmpresa).ToList())
+                            foreach (var item in businessLayerConfiguration.AcumuladorColumns.Where(item => item.ApplyFilterByEmpresa).ToList())
                             {
                                 EntityColumnMetadata entityColumnMetadata = new EntityColumnMetadata();
                                 item.MapTo(entityColumnMetadata);
@@ -348,7 +348,7 @@ namespace Peltafen.Compliance.SosModule
                             }
 
                             //Agrega todas las columnas de la tabla que se van a filtrar por la pantalla
-                            foreach (var item in existeConfiguracion.AcumuladorColumns.Where(item => item.ApplyFilterByPantalla).ToList())
+                            foreach (var item in businessLayerConfiguration.AcumuladorColumns.Where(item => item.ApplyFilterByPantalla).ToList())
                             {
                                 EntityColumnMetadata entityColumnMetadata = new EntityColumnMetadata();
                                 item.MapTo(entityColumnMetadata);
@@ -357,35 +357,35 @@ namespace Peltafen.Compliance.SosModule
                         }
                     }
 
-                    if (existeConfiguracion.GetType().GetProperty("UseSucursalesByEmpresa").IsNotNull())
-                        conSucursales = existeConfiguracion.UseSucursalesByEmpresa is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("UseSucursalesByEmpresa").IsNotNull())
+                        conSucursales = businessLayerConfiguration.UseSucursalesByEmpresa is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("UsedPaisOrigenDestino").IsNotNull())
-                        conPaisOrigenDestino = existeConfiguracion.UsedPaisOrigenDestino is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("UsedPaisOrigenDestino").IsNotNull())
+                        conPaisOrigenDestino = businessLayerConfiguration.UsedPaisOrigenDestino is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("UsedSucursalOrigenDestino").IsNotNull())
-                        conSucursalOrigenDestino = existeConfiguracion.UsedSucursalOrigenDestino is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("UsedSucursalOrigenDestino").IsNotNull())
+                        conSucursalOrigenDestino = businessLayerConfiguration.UsedSucursalOrigenDestino is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("UsedOficialCumplimientoOrigenDestino").IsNotNull())
-                        conOficialCumplimientoOrigenDestino = existeConfiguracion.UsedOficialCumplimientoOrigenDestino is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("UsedOficialCumplimientoOrigenDestino").IsNotNull())
+                        conOficialCumplimientoOrigenDestino = businessLayerConfiguration.UsedOficialCumplimientoOrigenDestino is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("UsedAgenciaAduanaOrigenDestino").IsNotNull())
-                        conAgenciaAduanaOrigenDestino = existeConfiguracion.UsedAgenciaAduanaOrigenDestino is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("UsedAgenciaAduanaOrigenDestino").IsNotNull())
+                        conAgenciaAduanaOrigenDestino = businessLayerConfiguration.UsedAgenciaAduanaOrigenDestino is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("UsedSWIFTMsgOrigenDestino").IsNotNull())
-                        conMensajeSwift = existeConfiguracion.UsedSWIFTMsgOrigenDestino is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("UsedSWIFTMsgOrigenDestino").IsNotNull())
+                        conMensajeSwift = businessLayerConfiguration.UsedSWIFTMsgOrigenDestino is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("spValidateDataBeforeBuildedListDynamicForTable").IsNotNull())
-                        conspValidateDataBeforeBuildedListDynamicForTable = existeConfiguracion.spValidateDataBeforeBuildedListDynamicForTable is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("spValidateDataBeforeBuildedListDynamicForTable").IsNotNull())
+                        conspValidateDataBeforeBuildedListDynamicForTable = businessLayerConfiguration.spValidateDataBeforeBuildedListDynamicForTable is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("spValidateDataAfterBuildedListDynamicForTable").IsNotNull())
-                        conspValidateDataAfterBuildedListDynamicForTable = existeConfiguracion.spValidateDataAfterBuildedListDynamicForTable is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("spValidateDataAfterBuildedListDynamicForTable").IsNotNull())
+                        conspValidateDataAfterBuildedListDynamicForTable = businessLayerConfiguration.spValidateDataAfterBuildedListDynamicForTable is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("spValidateDataBeforeUpdateIndicatorInMasterParent").IsNotNull())
-                        conspValidateDataBeforeUpdateIndicatorInMasterParent = existeConfiguracion.spValidateDataBeforeUpdateIndicatorInMasterParent is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("spValidateDataBeforeUpdateIndicatorInMasterParent").IsNotNull())
+                        conspValidateDataBeforeUpdateIndicatorInMasterParent = businessLayerConfiguration.spValidateDataBeforeUpdateIndicatorInMasterParent is true;
 
-                    if (existeConfiguracion.GetType().GetProperty("ViewWithoutCloudUIConfigurations").IsNotNull())
-                        conViewConfiguraciones = existeConfiguracion.ViewWithoutCloudUIConfigurations is true ? true : false;
+                    if (businessLayerConfiguration.GetType().GetProperty("ViewWithoutCloudUIConfigurations").IsNotNull())
+                        conViewConfiguraciones = businessLayerConfiguration.ViewWithoutCloudUIConfigurations is true;
                 }
 
                 // These flags are rebuilt on every edit load from the current business-layer
@@ -431,9 +431,9 @@ namespace Peltafen.Compliance.SosModule
                 ImportConfigList = await _importConfigurationRepository
                     .GetAllListAsync(item => item.IsActive),
                 RuleConfigurations = await _ruleConfigurationRepository
-                    .GetAllListAsync(item => (item.IsActive && item.IsActive) && item.TenantId == tenantId),
+                    .GetAllListAsync(item => item.IsActive && item.TenantId == tenantId),
                 MatrixConfigsIdentifierList = await _matrixConfigurationRepository
-                    .GetAllListAsync(item => (item.IsActive && item.IsActive) && item.TenantId == tenantId),
+                    .GetAllListAsync(item => item.IsActive && item.TenantId == tenantId),
                 Empresas = empresas,
                 ColumnsForFilterByEntity = acumuladorConfiguration.ColumnsForFilterByEntity,
                 ColumnsForFilterTable = acumuladorConfiguration.ColumnsForFilterTable,
@@ -464,10 +464,10 @@ namespace Peltafen.Compliance.SosModule
             {
                 // The tenant is set explicitly on insert from the session.
                 input.TenantId = tenantId;
-                var sg = await _sosCaptureConfigurationRepository.InsertAsync(input.MapTo<SosCaptureConfiguration>());
+                var captureConfiguration = await _sosCaptureConfigurationRepository.InsertAsync(input.MapTo<SosCaptureConfiguration>());
 
                 // The generated id is copied back onto the input.
-                input.Id = sg.Id;
+                input.Id = captureConfiguration.Id;
             }
             else
             {
@@ -500,11 +500,11 @@ namespace Peltafen.Compliance.SosModule
         [HttpPost]
         public async Task DeleteCaptureConfig(EntityDto<long> input)
         {
-            var sgcDto = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
-            if (sgcDto.JobId.IsNotNull() && BackgroundJobManager.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(sgcDto.JobId).Result)
-                await BackgroundJobManager.DeleteAsync(sgcDto.JobId);
+            var captureConfiguration = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
+            if (captureConfiguration.JobId.IsNotNull() && BackgroundJobManager.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(captureConfiguration.JobId).Result)
+                await BackgroundJobManager.DeleteAsync(captureConfiguration.JobId);
 
-            await _sosCaptureConfigurationRepository.DeleteAsync(sgcDto);
+            await _sosCaptureConfigurationRepository.DeleteAsync(captureConfiguration);
         }
 
         /// <summary>
@@ -519,13 +519,13 @@ namespace Peltafen.Compliance.SosModule
             var route = $"{SosConstants.SosModuleName}{GenericDataModel.MasterModelName}{GenericDataModel.WorkFlowModelName}";
             // All rule configurations are loaded and then filtered in memory by workflow route,
             // tenant, active state and deletion flag.
-            var list1 = _ruleConfigurationRepository
+            var ruleConfigurations = _ruleConfigurationRepository
                 .GetAllList()
                 .Where(x => x.RouteNameWorkFlow.Equals(route) && x.TenantId == tenantId && x.Activo && !x.IsDeleted)
                 .ToArray();
 
             route = $"{SosConstants.SosModuleName}{GenericDataModel.MasterModelName}{GenericDataModel.WorkFlowModelName}";
-            var list2 = _matrixConfigurationRepository
+            var matrixConfigurations = _matrixConfigurationRepository
                 .GetAllList()
                 .Where(x => x.RouteNameWorkFlow.Equals(route) && x.TenantId == tenantId && x.IsActive && !x.IsDeleted)
                 .ToArray();
@@ -533,12 +533,12 @@ namespace Peltafen.Compliance.SosModule
             var datamapper = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
 
             var listBEImported = new List<NameValue>();
-            var lis = new List<Type>();
-            lis.Add(typeof(SosComplianceTransactionPerson));
-            lis.Add(typeof(SosComplianceTransactionOthers));
-            lis.Add(typeof(AppBaseSwiftMessage));
+            var parameterizableTypes = new List<Type>();
+            parameterizableTypes.Add(typeof(SosComplianceTransactionPerson));
+            parameterizableTypes.Add(typeof(SosComplianceTransactionOthers));
+            parameterizableTypes.Add(typeof(AppBaseSwiftMessage));
 
-            var parameterizationInfoBrokers = GetParameterizationInfo(lis.ToArray());
+            var parameterizationInfoBrokers = GetParameterizationInfo(parameterizableTypes.ToArray());
 
             // The member whose StringChoiceValueItemAttribute lists the importable business entity
             // types is the one declared on SosCaptureConfiguration.
@@ -557,7 +557,7 @@ namespace Peltafen.Compliance.SosModule
                     ImportConfigurationId = item.ImportConfigurationId,
                     IdentificationCode = item.IdentificationCode,
                     Name = item.Name,
-                    SelectedItem = new NameValue(item.BussinessEntityType, item.BussinessEntityType.GetLocalizedString(lis))
+                    SelectedItem = new NameValue(item.BussinessEntityType, item.BussinessEntityType.GetLocalizedString(parameterizableTypes))
                 });
             }
 
@@ -597,8 +597,8 @@ namespace Peltafen.Compliance.SosModule
                 CaptureBusinessLayerConfiguration = datamapper.CaptureBusinessLayerConfiguration,
                 UseInformationManagementService = datamapper.UseInformationManagementService,
                 UseMatrixForCaptureLoadIdentifier = datamapper.UseMatrixForCaptureLoadIdentifier,
-                RuleConfigurationsList = list1,
-                MatrixConfigsIdentifierList = list2,
+                RuleConfigurationsList = ruleConfigurations,
+                MatrixConfigsIdentifierList = matrixConfigurations,
                 RequestSignatureLoadIdentifier = datamapper.RequestSignatureLoadIdentifier,
                 RequestSignatureLoadIdentifierDescription = datamapper.RequestSignatureLoadIdentifierDescription,
                 UseTransactionalProcess = useTransactionalProcess,
@@ -618,9 +618,9 @@ namespace Peltafen.Compliance.SosModule
         {
             using (CurrentUnitOfWork.DisableFilter(AbpDataFilters.SoftDelete))
             {
-                var audm = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
+                var captureConfiguration = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
 
-                audm.IsDeleted = false;
+                captureConfiguration.IsDeleted = false;
                 await CurrentUnitOfWork.SaveChangesAsync();
             }
         }
@@ -651,9 +651,9 @@ namespace Peltafen.Compliance.SosModule
 
             var resultQuery = query.OrderBy(input.Sorting).PageBy(input);
 
-            var productCategories = await resultQuery.ToListAsync();
+            var captureConfigurations = await resultQuery.ToListAsync();
 
-            foreach (var item in productCategories)
+            foreach (var item in captureConfigurations)
             {
                 // Each row's import list is replaced with the full import configurations whose ids
                 // it references. This issues one query per row on the page.
@@ -662,7 +662,7 @@ namespace Peltafen.Compliance.SosModule
 
                 // The profile matching the stored key supplies the display value. When no profile
                 // matches, the value is left unset.
-                var profile = await _captureJobLauncher.GetProfiles().FirstOrDefaultAsync(uploadIdx => uploadIdx.Identifier == item.ConfigurationProfilesKeyIdentifier);
+                var profile = await _captureJobLauncher.GetProfiles().FirstOrDefaultAsync(p => p.Identifier == item.ConfigurationProfilesKeyIdentifier);
 
                 if (profile != null)
                     item.ConfigurationProfilesKeyIdentifierValue = $"{profile.Key}_{profile.BusinessRuleKeys.FirstOrDefault()}";
@@ -670,7 +670,7 @@ namespace Peltafen.Compliance.SosModule
 
             return new PagedResultDto<SosCaptureConfigurationDto>(
                     rowCount,
-                    productCategories.MapTo<List<SosCaptureConfigurationDto>>()
+                    captureConfigurations.MapTo<List<SosCaptureConfigurationDto>>()
                 );
         }
 
@@ -684,10 +684,10 @@ namespace Peltafen.Compliance.SosModule
         {
             var context = _dbContextProvider.GetDbContext();
 
-            var sghDto = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
+            var captureConfiguration = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
             // The post-processing sequence value is matched against descriptive detail rows whose
             // parent key is this configuration's id. Without a sequence item nothing matches.
-            var result = await context.ComplianceFrameworkSequenceItems.FirstOrDefaultAsync(item => item.SequenceKey == sghDto.PostProcessingIdentifier);
+            var result = await context.ComplianceFrameworkSequenceItems.FirstOrDefaultAsync(item => item.SequenceKey == captureConfiguration.PostProcessingIdentifier);
             var descriptive = result == null ? null : await (from valor in context.Descriptives
                                      join detalle in context.Descriptives
                                      on new { valor.Functionality.EntityKey, valor.Functionality.FilterOrder }
@@ -698,13 +698,12 @@ namespace Peltafen.Compliance.SosModule
                                      && input.Id.ToString().Equals(detalle.Parentkey)
                                      && detalle.GetCodeOrDescription == result.SequenceValue
                                      select valor).FirstOrDefaultAsync();
-            var dto = new SosCaptureLaunchBusinessProcessOnlyDto
+            return new SosCaptureLaunchBusinessProcessOnlyDto
             {
                 HasBusinessProcessCapturesExcelFiles = true,
-                BusinessProcess = sghDto.PostProcessingIdentifier,
-                BusinessProcessValue = descriptive != null ? descriptive.GetCodeOrDescription : sghDto.PostProcessingIdentifier
+                BusinessProcess = captureConfiguration.PostProcessingIdentifier,
+                BusinessProcessValue = descriptive != null ? descriptive.GetCodeOrDescription : captureConfiguration.PostProcessingIdentifier
             };
-            return dto;
         }
 
         /// <summary>
@@ -716,7 +715,7 @@ namespace Peltafen.Compliance.SosModule
         public async Task LaunchCaptureBackgroundJob(EntityDto<long> input)
         {
             var context = _dbContextProvider.GetDbContext();
-            var resultsdata = await (from x in context.SosCaptureConfigurations
+            var captureConfiguration = await (from x in context.SosCaptureConfigurations
                                      where x.Id == input.Id
                                      select new
                                      {
@@ -724,12 +723,12 @@ namespace Peltafen.Compliance.SosModule
                                          x.UseCaptureWithProcessByJob
                                      }).FirstOrDefaultAsync();
 
-            var jobId = resultsdata.JobId;
-            var _existBackJob = await BackgroundJobManager.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(jobId);
+            var jobId = captureConfiguration.JobId;
+            var existedBackJob = await BackgroundJobManager.IsJobRegisteredAsync<SosWorkFlowCaptureJob>(jobId);
 
             // A new job is enqueued only when no job id is stored or the stored id is no longer
             // registered.
-            if ((jobId.IsNotNull() && _existBackJob == false) || jobId.IsNullOrWhiteSpace())
+            if ((jobId.IsNotNull() && existedBackJob == false) || jobId.IsNullOrWhiteSpace())
             {
                 jobId = await BackgroundJobManager.EnqueueAsync<SosWorkFlowCaptureJob, SosCaptureLaunchInfo>(new SosCaptureLaunchInfo
                 {
@@ -741,13 +740,13 @@ namespace Peltafen.Compliance.SosModule
 
                 // Only a configuration that asks for job processing keeps the id; for another, a
                 // second launch would remove the pending one below.
-                if (resultsdata.UseCaptureWithProcessByJob)
+                if (captureConfiguration.UseCaptureWithProcessByJob)
                     _sosCaptureConfigurationRepository.Update(input.Id, x => x.JobId = jobId);
             }
 
             // A registered job is removed when the configuration no longer asks for job
             // processing.
-            if (jobId.IsNotNull() && _existBackJob && !resultsdata.UseCaptureWithProcessByJob)
+            if (jobId.IsNotNull() && existedBackJob && !captureConfiguration.UseCaptureWithProcessByJob)
                 await BackgroundJobManager.DeleteAsync(jobId);
         }
 
@@ -759,11 +758,11 @@ namespace Peltafen.Compliance.SosModule
         [HttpPost]
         public async Task LaunchCaptureBackgroundJobWithoutCapture(EntityDto<long> input)
         {
-            var sgchDto = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
+            var captureConfiguration = await _sosCaptureConfigurationRepository.FirstOrDefaultAsync(input.Id);
 
             // Transactional configurations run a different job type. Both job types receive the
             // same launch information.
-            if (sgchDto.UseTransactionalProcess)
+            if (captureConfiguration.UseTransactionalProcess)
             {
                 await BackgroundJobManager.EnqueueAsync<SosParametrizationJobWithoutCapture, SosCaptureLaunchInfo>(new SosCaptureLaunchInfo
                 {
@@ -905,8 +904,8 @@ namespace Peltafen.Compliance.SosModule
         {
             using (CurrentUnitOfWork.DisableFilter(AbpDataFilters.SoftDelete))
             {
-                var pars = await _sosMonedaRepository.FirstOrDefaultAsync(input.Id);
-                pars.IsDeleted = false;
+                var moneda = await _sosMonedaRepository.FirstOrDefaultAsync(input.Id);
+                moneda.IsDeleted = false;
                 await CurrentUnitOfWork.SaveChangesAsync();
             }
         }
@@ -1043,7 +1042,7 @@ namespace Peltafen.Compliance.SosModule
 
             var rowCount = await query.CountAsync();
 
-            var AperturacionOperacionCuentaPersonConfig = await query.OrderBy(input.Sorting)
+            var configs = await query.OrderBy(input.Sorting)
                 .PageBy(input)
                 .ToListAsync();
 
@@ -1051,20 +1050,20 @@ namespace Peltafen.Compliance.SosModule
             // companies still show their company here.
             var empresas = await _empresaRepository.GetAllListAsync(item => item.IEmpresaCanProcessRuleConfigurations);
 
-            foreach (var item in AperturacionOperacionCuentaPersonConfig)
+            foreach (var item in configs)
             {
-                var parameters = item.CompanyCongigs;
-                foreach (var itemx in parameters)
+                var companyConfigs = item.CompanyCongigs;
+                foreach (var companyConfig in companyConfigs)
                 {
                     // Empresa stays null when the company cannot process rule configurations.
                     // CompanyId is still filled from Empresaid.
-                    itemx.Empresa = empresas.FirstOrDefault(y => y.Id == itemx.Empresaid);
-                    itemx.CompanyId = itemx.Empresaid.ToString();
+                    companyConfig.Empresa = empresas.FirstOrDefault(y => y.Id == companyConfig.Empresaid);
+                    companyConfig.CompanyId = companyConfig.Empresaid.ToString();
                 }
             }
 
             return new PagedResultDto<SosAperturacionOperacionCuentaPersonConfigDto>(
-                rowCount, AperturacionOperacionCuentaPersonConfig.MapTo<List<SosAperturacionOperacionCuentaPersonConfigDto>>());
+                rowCount, configs.MapTo<List<SosAperturacionOperacionCuentaPersonConfigDto>>());
         }
 
         /// <summary>
@@ -1111,7 +1110,7 @@ namespace Peltafen.Compliance.SosModule
         {
             var aper = await _sosApertiracionOperacionCuentaPersonConfigRepository.FirstOrDefaultAsync(input.Id);
             // Only non-deleted companies that can process rule configurations are listed.
-            var empres = await _empresaRepository.GetAllListAsync(item => item.IEmpresaCanProcessRuleConfigurations && !item.IsDeleted);
+            var empresas = await _empresaRepository.GetAllListAsync(item => item.IEmpresaCanProcessRuleConfigurations && !item.IsDeleted);
 
             var assignedEmpresas = aper.CompanyCongigs.Select(x => x.Empresaid);
 
@@ -1121,13 +1120,13 @@ namespace Peltafen.Compliance.SosModule
                 AperturaAlertConfigKeyIdentifier = aper.AperturaAlertConfigKeyIdentifier ?? AppAplicationSettings.OperacionCuentaPersonKey,
                 AperturaAlertObjectIdentifier = aper.AperturaAlertObjectIdentifier ?? AppAplicationSettings.OperacionCuentaPersonKey,
                 AperturaMatrixConfigKeyIdentifier = aper.AperturaMatrixConfigKeyIdentifier ?? AppAplicationSettings.OperacionCuentaPersonKey,
-                CompanyCongigs = empres.Where(empres => assignedEmpresas.Contains(empres.Id)).Select(empres => new EmpresaCongigsDto
+                CompanyCongigs = empresas.Where(empresa => assignedEmpresas.Contains(empresa.Id)).Select(empresa => new EmpresaCongigsDto
                 {
-                    Empresa = empres.MapTo<EmpresaDto>(),
-                    ListOperacionConfigParameters = aper.CompanyCongigs.FirstOrDefault(item => item.Empresaid == empres.Id).ListOperacionConfigParameters,
-                    ListPersonConfigParameters = aper.CompanyCongigs.FirstOrDefault(item => item.Empresaid == empres.Id).ListPersonConfigParameters,
-                    ListOtherConfigParameters = aper.CompanyCongigs.FirstOrDefault(item => item.Empresaid == empres.Id).ListOtherConfigParameters,
-                    CompanyId = empres.Id.ToString()
+                    Empresa = empresa.MapTo<EmpresaDto>(),
+                    ListOperacionConfigParameters = aper.CompanyCongigs.FirstOrDefault(item => item.Empresaid == empresa.Id).ListOperacionConfigParameters,
+                    ListPersonConfigParameters = aper.CompanyCongigs.FirstOrDefault(item => item.Empresaid == empresa.Id).ListPersonConfigParameters,
+                    ListOtherConfigParameters = aper.CompanyCongigs.FirstOrDefault(item => item.Empresaid == empresa.Id).ListOtherConfigParameters,
+                    CompanyId = empresa.Id.ToString()
                 }).ToList(),
                 AperturaAlertClientObjectTieneCampoConAperturaValor = _descriptiveRepository.GetAll().Any(value => value.Computer.Contains(AppAplicationSettings.DETALLEPARAMETROALERTA))
             };
@@ -1145,8 +1144,8 @@ namespace Peltafen.Compliance.SosModule
             // is cleared.
             using (CurrentUnitOfWork.DisableFilter(AbpDataFilters.SoftDelete))
             {
-                var perta = await _sosApertiracionOperacionCuentaPersonConfigRepository.FirstOrDefaultAsync(input.Id);
-                perta.IsDeleted = false;
+                var aper = await _sosApertiracionOperacionCuentaPersonConfigRepository.FirstOrDefaultAsync(input.Id);
+                aper.IsDeleted = false;
                 await CurrentUnitOfWork.SaveChangesAsync();
             }
         }
