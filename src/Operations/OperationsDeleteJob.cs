@@ -119,8 +119,8 @@ namespace Peltafen.Compliance.SosModule.Operations
                                 this.Logger.Info(message);
 
                         // The event carries the running index so callers can follow progress.
-                        CarrierEventArgs args2 = new CarrierEventArgs(this.JobTypeId, args.InvokedByUserId, TaskName, null, sos_Operation.Id, operId, contador);
-                        await this.EventBus.TriggerAsync(args2);
+                        CarrierEventArgs progressEvent = new CarrierEventArgs(this.JobTypeId, args.InvokedByUserId, TaskName, null, sos_Operation.Id, operId, contador);
+                        await this.EventBus.TriggerAsync(progressEvent);
 
                         contador++;
                     }

@@ -281,12 +281,12 @@ namespace Peltafen.Compliance.SosModule.Operations
                     case "Amount": sortResult.SortColumnName = sos_Operation.Amount; break;
                     default: sortResult.SortColumnName = sos_Operation.TransDate; break;
                 }
-                dmlOperation.Select["Select"].OrderBy
+                dmlOperation.Select[sos_Operation.Select].OrderBy
                     .Item(sortResult.SortDirection, sos_Operation.Ref, sortResult.SortColumnName)
                     ;
             }
             // Offset paging needs the ORDER BY above.
-            dmlOperation.Select["Select"].OffsetRows(filter.SkipCount, filter.MaxResultCount);
+            dmlOperation.Select[sos_Operation.Select].OffsetRows(filter.SkipCount, filter.MaxResultCount);
 
             var page = new List<SosOperationListView>();
             dbapi.CurrentCommand.Prepare();

@@ -32,7 +32,7 @@ namespace Peltafen.Compliance.SosModule.Operations
         {
             var stopWatch = Stopwatch.StartNew();
             object exceptionPoint = null;
-            var oo = new AlertOriginOperation
+            var originOperation = new AlertOriginOperation
             {
                 InvolveInStatistics = false,
                 Opinion = args[OpinionArgName] as string,
@@ -44,10 +44,10 @@ namespace Peltafen.Compliance.SosModule.Operations
 
             // Only builds flagged for the developer check that an opinion was given.
             if (ComplianceConsts.ManufacturerIsDeveloper)
-                System.Diagnostics.Debug.Assert(!String.IsNullOrEmpty(oo.Opinion));
+                System.Diagnostics.Debug.Assert(!String.IsNullOrEmpty(originOperation.Opinion));
 
             // Without an operation id the job is logged as a failure and ends.
-            if (String.IsNullOrEmpty(oo.OriginOperationId))
+            if (String.IsNullOrEmpty(originOperation.OriginOperationId))
             {
                 exceptionPoint = new ValidationException("No se pueden quitar la operaciones de las estadísticas porque el Id de operacion no existe.");
                 this.Logger.Fatal(exceptionPoint);
@@ -62,7 +62,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                 {
                     await StoreContractsProvisioner.EnsureStoreContractsAsync();
 
-                    if (await this.CancelTokenService.IsCanceledAsync(tenant.Id, CancelTokenType.OnRemoveFromStatisticst, oo.OriginOperationId))
+                    if (await this.CancelTokenService.IsCanceledAsync(tenant.Id, CancelTokenType.OnRemoveFromStatisticst, originOperation.OriginOperationId))
                         this.RequestStop();
 
                     // Only one element is handled, so contador is always 0 here.
@@ -77,12 +77,12 @@ namespace Peltafen.Compliance.SosModule.Operations
                         return;
                     }
 
-                    // The authorization uses the statistics exclusion and the opinion set on oo
-                    // above.
-                    await ComplianceSosApplicationModule.AlertService.AuthorizeOperationalAlertAsync(oo);
+                    // The authorization uses the statistics exclusion and the opinion set on
+                    // originOperation above.
+                    await ComplianceSosApplicationModule.AlertService.AuthorizeOperationalAlertAsync(originOperation);
 
-                    CarrierEventArgs args2 = new CarrierEventArgs(this.JobTypeId, args.InvokedByUserId, TaskName, null, sos_Operation.Id, oo.OriginOperationId, contador);
-                    await this.EventBus.TriggerAsync(args2);
+                    CarrierEventArgs progressEvent = new CarrierEventArgs(this.JobTypeId, args.InvokedByUserId, TaskName, null, sos_Operation.Id, originOperation.OriginOperationId, contador);
+                    await this.EventBus.TriggerAsync(progressEvent);
 
                     contador++;
                 }

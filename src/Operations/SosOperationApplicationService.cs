@@ -38,7 +38,7 @@ namespace Peltafen.Compliance.SosModule.Operations
         {
             // The task status is created first so the job code can be followed.
             string launchCode = await this.TaskStatusService.CreateTaskStatusAsync(this.TenantId, Operations.OperationsDeleteJob.TaskName,
-                $"", this.TenantId.ToString(), "0"
+                "", this.TenantId.ToString(), "0"
             );
 
             await this.BackgroundJobManager.EnqueueAsync<Operations.OperationsDeleteJob, JobArgs>(
@@ -58,16 +58,16 @@ namespace Peltafen.Compliance.SosModule.Operations
             // Enum.Parse throws on an unknown business name; a business with no case returns null.
             var business = (SosBusinesses)Enum.Parse(typeof(SosBusinesses), businessValue, true);
             OperationsServiceBase service = null;
-            IOperationsService[] serviceOptions = this.ResolveAll<OperationsServiceBase>();
+            var serviceOptions = this.ResolveAll<OperationsServiceBase>();
             switch (business)
             {
                 case SosBusinesses.Cambio:
                     // Se obtienen los servicios de acumulado desde Winsor Castle Resolver
-                    service = Array.Find(serviceOptions, (s) => s is Operations.OperationsServiceSos) as OperationsServiceBase;
+                    service = Array.Find(serviceOptions, (s) => s is Operations.OperationsServiceSos);
                     break;
                 case SosBusinesses.Psp:
                     // Se obtienen los servicios de acumulado desde Winsor Castle Resolver
-                    service = Array.Find(serviceOptions, (s) => s is Psp.PspOperationsService) as OperationsServiceBase;
+                    service = Array.Find(serviceOptions, (s) => s is Psp.PspOperationsService);
                     break;
             }
             if (service == null)
@@ -81,16 +81,16 @@ namespace Peltafen.Compliance.SosModule.Operations
         {
             var business = (SosBusinesses)Enum.Parse(typeof(SosBusinesses), input.Business, true);
             OperationsServiceBase service = null;
-            IOperationsService[] serviceOptions = this.ResolveAll<OperationsServiceBase>();
+            var serviceOptions = this.ResolveAll<OperationsServiceBase>();
             switch (business)
             {
                 case SosBusinesses.Cambio:
                     // Se obtienen los servicios de acumulado desde Winsor Castle Resolver
-                    service = Array.Find(serviceOptions, (s) => s is Operations.OperationsServiceSos) as OperationsServiceBase;
+                    service = Array.Find(serviceOptions, (s) => s is Operations.OperationsServiceSos);
                     break;
                 case SosBusinesses.Psp:
                     // Se obtienen los servicios de acumulado desde Winsor Castle Resolver
-                    service = Array.Find(serviceOptions, (s) => s is Psp.PspOperationsService) as OperationsServiceBase;
+                    service = Array.Find(serviceOptions, (s) => s is Psp.PspOperationsService);
                     break;
             }
             if (service == null)
@@ -138,7 +138,7 @@ namespace Peltafen.Compliance.SosModule.Operations
             // Saves the opinion, authorizes the alert outside statistics, and then queues the
             // background job.
             var operational = await this.AlertService.GetOperationalAlertAndUpdateOpinionAsync(input.OperationalAlertId, input.Opinion);
-            var oo = new AlertOriginOperation
+            var originOperation = new AlertOriginOperation
             {
                 InvolveInStatistics = false,
                 Opinion = input.Opinion,
@@ -149,12 +149,12 @@ namespace Peltafen.Compliance.SosModule.Operations
                 SeFileCode = operational.SeFileCode,
                 SeInformationResultId = operational.SeInformationResultId
             };
-            var alert = await this.AlertService.AuthorizeOperationalAlertAsync(oo);
+            var alert = await this.AlertService.AuthorizeOperationalAlertAsync(originOperation);
             var alertClob = await this.AlertService.GetAlertClobAsync(alert.Id);
 
             // The alert id is both the key of the task status and the job description.
             string launchCode = await this.TaskStatusService.CreateTaskStatusAsync(this.TenantId, RemoveOperationsFromStatistictsJob.TaskName,
-                $"", alert.Id, "1");
+                "", alert.Id, "1");
 
             // Las operaciones también deben ser eliminadas de estadísticas
             await this.BackgroundJobManager.EnqueueAsync<Operations.RemoveOperationsFromStatistictsJob, JobArgs>(
@@ -165,7 +165,7 @@ namespace Peltafen.Compliance.SosModule.Operations
                     InvokedByUserId = this.SosUserId,
                     TenantId = this.TenantId
                 }
-                .SetParameter(RemoveOperationsFromStatistictsJob.OriginOperationIdsArgName, oo.OriginOperationId)
+                .SetParameter(RemoveOperationsFromStatistictsJob.OriginOperationIdsArgName, originOperation.OriginOperationId)
                 .SetParameter(RemoveOperationsFromStatistictsJob.OpinionArgName, input.Opinion)
             );
         }

@@ -5,7 +5,7 @@ using Peltafen.Compliance.Data.Query;
 namespace Peltafen.Compliance.SosModule.Operations
 {
     /// <summary>
-    /// Which operations of a business to preview or delete. The person and type criteria exclude
+    /// Which operations of a business to preview or delete. The person and type criteria keep
     /// the operations that have those values.
     /// </summary>
     public class SosOperationFilter : PagedResultRequestDto
