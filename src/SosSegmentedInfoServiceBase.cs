@@ -351,7 +351,7 @@ convert(varchar(8),
                             // index 2 gives -2), so it cannot clash with the non-negative keys;
                             // when no definition matches, FindIndex returns -1 and the key becomes
                             // 1.
-                            var innerSelectKey = +rulePredicateDefinitions.FindIndex(d => d.PredicateControl.Control == (int)ControlKind.Rsapjwb) * -1;
+                            var innerSelectKey = -rulePredicateDefinitions.FindIndex(d => d.PredicateControl.Control == (int)ControlKind.Rsapjwb);
 
                             var innerSelect = new SqlExpressionVariable(
                                 $@"(SELECT TOP 1 {{VAR:{fieldNameColumn}}} FROM ({{VAR:{sqlTermColumn}}}) AS wb {(tran.OpdTable == "SOS_TRANSACCION_ALERTA" ? "ORDER BY 1 DESC" : "")})",

@@ -13,13 +13,11 @@ namespace Peltafen.Compliance.SosModule
         /// </summary>
         public override IEnumerable<SettingDefinition> GetSettingDefinitions(SettingDefinitionProviderContext context)
         {
-            var result = new List<SettingDefinition>
+            return new List<SettingDefinition>
             {
-                new SettingDefinition("AcumulaPersonasCuenta", "1", scopes: SettingScopes.Tenant),
+                new SettingDefinition(SosSettingNames.AcumulaPersonasCuenta, "1", scopes: SettingScopes.Tenant),
                 new SettingDefinition(SosSettingNames.FinDeSemanaP, "true", scopes: SettingScopes.Tenant)
             };
-
-            return result;
         }
     }
 

@@ -27,12 +27,10 @@ namespace Peltafen.Compliance.SosModule
             {
                 using var dbContextWrapper = IocResolver.ResolveAsDisposable<ComplianceDbContext>();
                 var dbContext = dbContextWrapper.Object;
-                var metadatos = dbContext.SosUmbral;
+                var umbrales = dbContext.SosUmbral;
 
-                var filtrado = await metadatos.FindByTenant(tenantId).ToArrayAsync();
-                var resultado = Array.ConvertAll(filtrado, id => new NameValue(id.Valor, id.Id.ToString()));
-
-                return resultado;
+                var filtrado = await umbrales.FindByTenant(tenantId).ToArrayAsync();
+                return Array.ConvertAll(filtrado, umbral => new NameValue(umbral.Valor, umbral.Id.ToString()));
             });
         }
 
@@ -42,13 +40,13 @@ namespace Peltafen.Compliance.SosModule
             {
                 using var dbContextWrapper = IocResolver.ResolveAsDisposable<ComplianceDbContext>();
                 var dbContext = dbContextWrapper.Object;
-                var metadata = dbContext.SosUmbral;
+                var umbrales = dbContext.SosUmbral;
 
                 // The name must be a numeric id; anything else makes long.Parse throw.
                 var id = long.Parse(name);
-                var acum = await metadata.FindByTenantAndId(tenantId, id).FirstOrDefaultAsync();
+                var umbral = await umbrales.FindByTenantAndId(tenantId, id).FirstOrDefaultAsync();
                 // An unknown id returns a readable placeholder text instead of null.
-                return acum != null ? acum.Valor : $"Información no disponible [{id}]";
+                return umbral != null ? umbral.Valor : $"Información no disponible [{id}]";
             });
         }
     }

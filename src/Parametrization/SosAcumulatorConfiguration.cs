@@ -9,8 +9,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 using Peltafen.Compliance.Commons;
 using Peltafen.Compliance.EntityFrameworkCore;
-
-using System.Collections.Generic;
 using Peltafen.Compliance.Dto;
 
 namespace Peltafen.Compliance.SosModule.Parametrization

@@ -97,8 +97,8 @@ namespace Peltafen.Compliance.SosModule.PersonInformationServices
 
                     // There is one section per distinct combination of catalog, case, with,
                     // through and modality.
-                    var condition = subAccumulators.GroupBy(a => new { a.CatalogId, a.CaseCatalogId, a.WhithCatalogId, a.ThroughCatalogId, a.Modality });
-                    foreach (var group in condition)
+                    var subAccumulatorGroups = subAccumulators.GroupBy(a => new { a.CatalogId, a.CaseCatalogId, a.WhithCatalogId, a.ThroughCatalogId, a.Modality });
+                    foreach (var group in subAccumulatorGroups)
                     {
                         var section = new InfoServiceResultSection() { Id = (resultSet.Sections.Count() + 1).ToString(), Name = group.Key.CatalogId, BasicFields = new List<DataModelField>() };
                         section.BasicFields.Add(new DataModelField() { Name = "CatalogId", Value = group.Key.CatalogId });
@@ -117,12 +117,12 @@ namespace Peltafen.Compliance.SosModule.PersonInformationServices
                         section.BasicFields.Add(new DataModelField() { Name = "Product", Value = group.Key });
                         // Only the first debit and the first credit of each product are shown, not
                         // a sum, so when a product has several rows the rest are left out.
-                        var debitOperation = group.Where(o => o.ValueType == SosValueType.Debt).FirstOrDefault();
-                        if (debitOperation != null)
-                            section.BasicFields.Add(new DataModelField() { Name = "Debit", Value = Convert.ToDecimal(debitOperation.Amount, enUsNumFormat).ToString() });
-                        var creditOperation = group.Where(o => o.ValueType == SosValueType.Cred).FirstOrDefault();
-                        if (creditOperation != null)
-                            section.BasicFields.Add(new DataModelField() { Name = "Credit", Value = Convert.ToDecimal(creditOperation.Amount, enUsNumFormat).ToString() });
+                        var debitAcumulator = group.Where(o => o.ValueType == SosValueType.Debt).FirstOrDefault();
+                        if (debitAcumulator != null)
+                            section.BasicFields.Add(new DataModelField() { Name = "Debit", Value = Convert.ToDecimal(debitAcumulator.Amount, enUsNumFormat).ToString() });
+                        var creditAcumulator = group.Where(o => o.ValueType == SosValueType.Cred).FirstOrDefault();
+                        if (creditAcumulator != null)
+                            section.BasicFields.Add(new DataModelField() { Name = "Credit", Value = Convert.ToDecimal(creditAcumulator.Amount, enUsNumFormat).ToString() });
                         resultSet.Sections.Add(section);
                     }
                 }
