@@ -59,12 +59,11 @@ namespace Peltafen.Compliance.SosModule
                 // Returns an empty array when the person has no links; it is not an error.
                 var sosCuentaPeople = await this._sosCuentaPersonRepository.GetAllListAsync(p => p.PersonId == personId);
 
-                var mapper = ObjectMapper;
                 var result = new List<Universal.SosCuentaPersonDto>();
                 foreach (var sosCuentaPerson in sosCuentaPeople)
                 {
                     sosCuentaPerson.Person = person;
-                    var resDto = mapper.Map<Universal.SosCuentaPersonDto>(sosCuentaPerson);
+                    var resDto = ObjectMapper.Map<Universal.SosCuentaPersonDto>(sosCuentaPerson);
                     result.Add(resDto);
                 }
                 return result.ToArray();
@@ -85,10 +84,7 @@ namespace Peltafen.Compliance.SosModule
             }
 
 
-            var dto = JsonConvert.DeserializeObject<SosAlertSnapshot?>(snapshotStore.Snapshot);
-            
-
-            return dto;
+            return JsonConvert.DeserializeObject<SosAlertSnapshot>(snapshotStore.Snapshot);
         }
 
         [HttpPost]
@@ -99,7 +95,7 @@ namespace Peltafen.Compliance.SosModule
                 // An edit passes its own id so the duplicate check skips the row being edited; a
                 // new account passes 0, which no stored row matches, so every existing account
                 // with the same number counts as a duplicate.
-                var isDuplicateNumero = await this.ValidateNumero(input.Id ?? 0, this.AbpSession.TenantId.Value, input);
+                var isDuplicateNumero = await this.ExistsCuentaNumero(input.Id ?? 0, this.AbpSession.TenantId.Value, input);
 
                 if (isDuplicateNumero)
                 {
@@ -292,14 +288,11 @@ namespace Peltafen.Compliance.SosModule
         /// Returns true when another account in the current tenant already has the same Numero. An
         /// empty or null Numero is never treated as a duplicate.
         /// </summary>
-        private async Task<bool> ValidateNumero(long id, int tenantId, SosCuentaEditInput input)
+        private async Task<bool> ExistsCuentaNumero(long id, int tenantId, SosCuentaEditInput input)
         {
             using var _ = UnitOfWorkManager.Current.SetTenantId(this.AbpSession.TenantId);
-            var provisional = string.IsNullOrEmpty(input.Numero)
-                ? false
-                : await this._sosCuentaRepository.FirstOrDefaultAsync(cp => cp.Id != id && cp.Numero == input.Numero) != null;
-
-            return provisional;
+            return !string.IsNullOrEmpty(input.Numero)
+                && await this._sosCuentaRepository.FirstOrDefaultAsync(cp => cp.Id != id && cp.Numero == input.Numero) != null;
         }
 
         [HttpPost]

@@ -10,11 +10,11 @@ namespace Peltafen.Compliance.SosModule.Universal
     {
         public override void Upsert(int? tenantId, long? userId, IDataModel model, string executionId, string data)
         {
-            // The model must be a CuentaDataModel whose Persona is a PersonDataModel; otherwise
-            // the casts throw InvalidCastException.
+            // The model must be a CuentaDataModel; otherwise the cast throws
+            // InvalidCastException.
             var cuentaDataModel = (CuentaDataModel)model;
-            var cuenta = MapToCuenta(cuentaDataModel, tenantId!.Value);
-            var personModel = (PersonDataModel)cuentaDataModel.Persona;
+            var cuenta = MapToCuenta(cuentaDataModel, tenantId.Value);
+            var personModel = cuentaDataModel.Persona;
             var person = MapToPerson(personModel);
 
             int personId;
@@ -24,7 +24,7 @@ namespace Peltafen.Compliance.SosModule.Universal
             if (!CuentaExists(cuenta.Numero, tenantId))
             {
                 personId = (int)ComplianceSosApplicationModule.PersonIntegracionService.UpsertPersona(
-                    person, tenantId!.Value, true, userId: userId, descriptivos: this.Descripciones);
+                    person, tenantId.Value, true, userId: userId, descriptivos: this.Descripciones);
 
                 cuenta.Id = ComplianceSosApplicationModule.SosCuentaRepository.InsertAndGetId(cuenta);
             }
@@ -38,7 +38,7 @@ namespace Peltafen.Compliance.SosModule.Universal
                 if (existingPerson is null)
                 {
                     personId = (int)ComplianceSosApplicationModule.PersonIntegracionService.UpsertPersona(
-                        person, tenantId!.Value);
+                        person, tenantId.Value);
                 }
                 else
                 {
@@ -56,9 +56,9 @@ namespace Peltafen.Compliance.SosModule.Universal
 
             // The beneficiary link names the person of Beneficiario, stored as a person the way
             // the holder is.
-            PersonDataModel beneficiarioPersonModel = (PersonDataModel)cuentaDataModel.Beneficiario;
+            PersonDataModel beneficiarioPersonModel = cuentaDataModel.Beneficiario;
             var beneficiarioId = (int)ComplianceSosApplicationModule.PersonIntegracionService.UpsertPersona(
-                MapToPerson(beneficiarioPersonModel), tenantId!.Value, true, userId: userId, descriptivos: this.Descripciones);
+                MapToPerson(beneficiarioPersonModel), tenantId.Value, true, userId: userId, descriptivos: this.Descripciones);
             SosCuentaPersonDataModel beneficiarioModel = this.GetSosCuentaPerson("Beneficiario", 0M, beneficiarioPersonModel, cuenta.Id, beneficiarioId);
             Upsert(tenantId, userId, beneficiarioModel);
         }
